@@ -1,0 +1,311 @@
+using System;
+using System.Collections;
+using System.Text;
+using System.IO;
+
+namespace Config
+{
+    /// <summary>
+    /// Holds the whole file as a line array; every read, write and insert works on Data, and
+    /// nothing reaches disk until Save is called.
+    /// </summary>
+    internal class IniFile
+    {
+        private string FileName;
+        public string[] Data = new string[0];
+
+        /// <summary>
+        /// A missing file is not an error: Data stays empty, so reads fall back to their defaults
+        /// and the first write builds the file from nothing.
+        /// </summary>
+        public IniFile(string FileName)
+        {
+            this.FileName = FileName;
+
+            if (!File.Exists(FileName)) return;
+            
+            FileStream fs   =new FileStream(FileName, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite);
+            byte[] buffer =new byte[fs.Length];
+            fs.Read(buffer, 0, (int)(fs.Length));
+            // Carriage returns are stripped so that both CRLF and LF files split into the same
+            // lines; Save writes CRLF back.
+            Data=Encoding.UTF8.GetString(buffer, 0, (int)(fs.Length)).Replace("\r", "").Split('\n');
+            
+            fs.Close();
+        }
+
+        /// <summary>
+        /// Section and key names match case-insensitively after trimming spaces; only the first
+        /// matching section is searched, and an absent key yields an empty string.
+        /// </summary>
+        private string GetKeyValueString(string SectionName, string KeyName)
+        {
+            int i;
+            string src = "";
+
+            try
+            {
+                string str1 = "";
+                string str2 = "";
+                string str3 = "";
+                int index = -1;
+                char[] trimChars = new char[] { ' ' };
+
+                SectionName = SectionName.TrimEnd(trimChars).TrimStart(trimChars);
+                KeyName = KeyName.TrimEnd(trimChars).TrimStart(trimChars);
+
+                for (i = 0; i < Data.Length; i++)
+                {
+                    str1 = Data[i];
+                    str1 = str1.TrimStart(trimChars).TrimEnd(trimChars);
+
+                    if (str1.Length == 0) continue;
+                    if ((str1[0].ToString() == "[") && (str1[str1.Length - 1].ToString() == "]"))
+                    {
+                        str1 = str1.Substring(1, (str1.Length - 2)).TrimEnd(trimChars).TrimStart(trimChars);
+                        if (SectionName.ToLower() == str1.ToLower())
+                        {
+                            // Поиск ключа
+                            for (int j = (i + 1); j < (Data.Length); j++)
+                            {
+                                str2 = Data[j].TrimStart(trimChars).TrimEnd(trimChars);
+                                if (str2 == "") continue;
+                                // Any line starting with "[" ends the section, even one that is
+                                // not a well-formed header.
+                                if (str2[0].ToString() == "[") break;
+
+                                index = str2.IndexOf("=");
+                                if (index == -1) continue;
+                                str3 = str2.Substring(0, index);
+                                str3 = str3.TrimStart(trimChars).TrimEnd(trimChars);
+                                if (str3.ToLower() == KeyName.ToLower())
+                                {
+                                    src = str2.Substring(index + 1, (str2.Length - index - 1));
+                                    src = src.TrimStart(trimChars).TrimEnd(trimChars);
+                                    break;
+                                }
+                            }
+                            // Stops after the first matching section, so keys in a later duplicate
+                            // section are never seen.
+                            break;
+                        }
+                    }
+                }
+            }
+            catch { }
+
+            return src;
+        }
+
+        /// <summary>
+        /// Copies through an ArrayList and replaces the caller's array; pos may equal the length to
+        /// append at the end.
+        /// </summary>
+        private void InsertString(ref string[] ar, string Value, int pos)
+        {
+            ArrayList arrl = new ArrayList(ar.Length + 1);
+            foreach (string s0 in ar) arrl.Add(s0);
+            
+            arrl.Insert(pos, Value);
+            ar= new string[arrl.Count];
+
+            for (int i = 0; i < arrl.Count; i++) { string s2 = (string)arrl[i]; ar[i]= s2; }
+            arrl.Clear();
+        }
+
+        /// <summary>
+        /// Replaces the first matching key in place, adds the key at the end of its section, or
+        /// appends a new section when none matches.
+        /// </summary>
+        private void SetKeyValueString(string SectionName, string KeyName, string Value)
+        {
+            try
+            {
+                string str1 = "";
+                string str2 = "";
+                string str3 = "";
+                int index = -1;
+                char[] trimChars = new char[]{' '};
+
+                SectionName = SectionName.TrimEnd(trimChars).TrimStart(trimChars);
+                KeyName = KeyName.TrimEnd(trimChars).TrimStart(trimChars);
+                
+                // i3 ends up equal to Data.Length when no section matches, because it counts every
+                // line, including skipped blank ones.
+                bool SectionIsFinded=false;
+                int i3=0;
+                for (int i = 0; i < Data.Length; i++)
+                {
+                    i3++;
+                    str1 = Data[i];
+                    str1 = str1.TrimStart(trimChars).TrimEnd(trimChars);
+
+                    if (str1.Length==0) continue;
+                    if ((str1[0].ToString() == "[") && (str1[str1.Length - 1].ToString() == "]"))
+                    {
+                        str1 = str1.Substring(1, (str1.Length - 2)).TrimEnd(trimChars).TrimStart(trimChars);
+                        if (SectionName.ToLower() == str1.ToLower())
+                        {
+                            SectionIsFinded = true;
+                            // Поиск ключа
+                            bool KeyIsFinded = false;
+                            // i4 starts at the header index and gains one per scanned line, so it
+                            // points just past the last line scanned; on hitting the next header
+                            // it is moved back to that header's index.
+                            int i4 = i;
+                            for (int j = i; j < (Data.Length); j++)
+                            {
+                                i4++;
+                                str2 = Data[j].TrimStart(trimChars).TrimEnd(trimChars);
+                                if (str2 == "") continue;
+                                if ((j > i) && (str2[0].ToString() == "[")) { i4--; break; }
+
+                                index = str2.IndexOf("=");
+                                if (index == -1) continue;
+                                str3 = str2.Substring(0, index);
+                                str3 = str3.TrimStart(trimChars).TrimEnd(trimChars);
+                                if (str3.ToLower() == KeyName.ToLower())
+                                {
+                                    KeyIsFinded = true;
+                                    Data[j] = KeyName + " = " + Value;
+                                    return;
+                                }
+                            }
+
+                            
+                            if (!KeyIsFinded)
+                            {
+                                try
+                                {
+                                    // If the section ends with a blank line, the new key goes
+                                    // before it so the blank line keeps separating sections. The
+                                    // try guards i4 of zero.
+                                    if (Data[i4 - 1].TrimStart(trimChars).TrimEnd(trimChars) == "") i4--;
+                                }
+                                catch { }
+
+                                InsertString(ref Data, KeyName + " = " + Value, i4);
+                                return;
+                            }
+
+                            break;
+                        }
+                    }
+                }
+
+                if (!SectionIsFinded)
+                {
+                    try
+                    {
+                        if (Data[i3 - 1].TrimStart(trimChars).TrimEnd(trimChars) == "") i3--;
+                    }
+                    catch { }
+
+
+                    // With existing lines, a blank separator is inserted first. With an empty
+                    // file, i3 becomes -1 so the header lands at index 0 and the key at index 1.
+                    if (i3 > 0) InsertString(ref Data, "", i3); else i3--;
+                    InsertString(ref Data, "[" + SectionName + "]", (i3 + 1));
+                    InsertString(ref Data, KeyName + " = " + Value, (i3 + 2));
+                }
+            }
+            catch {}
+        }
+
+        public void Clear()
+        {
+            Data = new string[0];
+        }
+
+        /// <summary>
+        /// Rewrites the whole file from Data, with every line ending in CRLF, including the last.
+        /// Any I/O failure returns false instead of throwing.
+        /// </summary>
+        public bool Save()
+        {
+            try
+            {
+                FileStream fs = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
+                string str1 = "";
+                
+                for (int i = 0; i < Data.Length; i++) str1 = str1 + Data[i] + "\r\n";
+                
+                byte[] buffer = Encoding.UTF8.GetBytes(str1);
+                fs.Write(buffer,0,buffer.Length);
+                
+                fs.Close();
+                return true;
+            }
+            catch { return false; }
+        }
+
+        public int ReadKey(string SectionName, string KeyName, int DefaultValue)
+        {
+            int Value = DefaultValue;
+            try
+            {
+                string tmpStr = GetKeyValueString(SectionName, KeyName);
+                // A missing key gives an empty string, which fails to convert, so the default is
+                // returned; non-numeric text does the same.
+                Value = Convert.ToInt32(tmpStr);
+            }
+            catch { }
+            return Value;
+        }
+
+        public bool ReadKey(string SectionName, string KeyName, bool DefaultValue)
+        {
+            bool Value = DefaultValue;
+            try
+            {
+                string tmpStr = GetKeyValueString(SectionName, KeyName);
+                // Booleans are stored as integers: "0" reads false and any other integer reads
+                // true; text such as "true" falls back to the default.
+                Value = Convert.ToBoolean(Convert.ToInt32(tmpStr));
+            }
+            catch { }
+            return Value;
+        }
+
+        public string ReadKey(string SectionName, string KeyName, string DefaultValue)
+        {
+            string Value = DefaultValue;
+            try
+            {
+                // Unlike the numeric overloads, a missing key returns an empty string, not
+                // DefaultValue.
+                Value = GetKeyValueString(SectionName, KeyName);
+            }
+            catch { }
+            return Value;
+        }
+
+        public void WriteKey(string SectionName, string KeyName, string Value)
+        {
+            try
+            {
+                SetKeyValueString(SectionName, KeyName, Value);
+            }
+            catch { }
+        }
+
+        public void WriteKey(string SectionName, string KeyName, bool Value)
+        {
+            try
+            {
+                // Booleans are written as "1" or "0" to match the integer parsing in ReadKey.
+                SetKeyValueString(SectionName, KeyName, Convert.ToInt32(Value).ToString());
+            }
+            catch { }
+        }
+
+        public void WriteKey(string SectionName, string KeyName, int Value)
+        {
+            try
+            {
+                SetKeyValueString(SectionName, KeyName, Value.ToString());
+            }
+            catch { }
+        }
+    }
+}
