@@ -270,8 +270,8 @@ namespace MobileEconomist
 			DownButton = ActiveScreen.IsButtonClicked(X, Y);
 			if (DownButton != null && DownButton.Enabled)
 			{
-				if (DownButton.ActionType != ActionTypeEnum.Expand && DoPlaySound) SoundOutput.Play();
-				if (DownButton.ActionType != ActionTypeEnum.Expand && DoVibrate) DoVibrateProc(30);
+				if (DownButton.ActionType != ActionTypes.Expand && DoPlaySound) SoundOutput.Play();
+				if (DownButton.ActionType != ActionTypes.Expand && DoVibrate) DoVibrateProc(30);
 				UpdateButtonOnScreen(DownButton, true);
 			}
 			while (DoBacklight && DownButton != null)

@@ -17,36 +17,6 @@ namespace MobileEconomist
 {
     partial class MainForm : Form
     {
-        #region Variable & Const Definition
-        [DllImport("coredll.dll", SetLastError = true)]
-        private static extern bool SystemParametersInfo(uint uiAction, uint uiParam, ref int pvParam, uint fWinIni);
-        [DllImport("coredll.dll")]
-        private static extern int ShowWindow(IntPtr hWnd, int nCmdShow); private const uint SPI_SETFONTSMOOTHING = 0x004B;
-        #region properties
-        private Profiler profiler = new Profiler();
-        private BackupType backupType;
-        private Item IncomeRootArticles;
-        private bool DoUnloadLoad = false;
-        private static string ExePath;
-        private Bitmap NextBitmap;
-        private ScreenClass ActiveScreen;
-        private ScreenClass NextScreen;
-        private ArrayList ScreenPath;
-        private static SQLiteConnection Connection;
-        private string MiscScreenText;
-        private MiscScreenType miscScreenType;
-        private RestorePoint CurrentRestorePoint = null;
-        private int CurrentRestorePointIndex = 0;
-        private int CurrentRestorePointsSize = 0;
-        private ArrayList RestorePoints = new ArrayList();
-        private string Language;
-        private ScreenOrientation OriginalOrientation = SystemSettings.ScreenOrientation;
-        private int FontSmoothing = 0;
-        internal static string BlockedSerials = "";
-        private static string Serial = "";
-
-        #endregion
-        #endregion
 
         #region restore points
 

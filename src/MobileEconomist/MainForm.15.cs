@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Drawing;
 using System.IO;
-using OpenNETCF.Configuration;
 using System.Windows.Forms;
 
 namespace MobileEconomist

@@ -9,7 +9,6 @@ using System.Security.Cryptography;
 using System.Runtime.InteropServices;
 using System.IO;
 using OpenNETCF.Threading;
-using OpenNETCF.Win32;
 using System.Collections;
 using Microsoft.WindowsCE.Forms;
 

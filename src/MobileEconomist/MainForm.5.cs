@@ -487,7 +487,7 @@ namespace MobileEconomist
 						// The value is right-aligned like a calculator display. The pending
 						// operation sign is in the lower left corner and the memory value, when it
 						// is non-zero, in the upper left.
-						gMain.DrawString(Support.Sys.GetMoneyString(ActiveScreen.ScreenValue, true, NumberFormat), Font19, BlackBrush, new Rectangle(tempRect.Left + (int)(3 * ScaleKoeff), tempRect.Top + (int)(3 * ScaleKoeff), tempRect.Width - (int)(4 * ScaleKoeff), tempRect.Height - (int)(3 * ScaleKoeff)), sf);
+						gMain.DrawString(Support.SupportUtilities.GetMoneyString(ActiveScreen.ScreenValue, true, NumberFormat), Font19, BlackBrush, new Rectangle(tempRect.Left + (int)(3 * ScaleKoeff), tempRect.Top + (int)(3 * ScaleKoeff), tempRect.Width - (int)(4 * ScaleKoeff), tempRect.Height - (int)(3 * ScaleKoeff)), sf);
 						
 						sf.Alignment = StringAlignment.Near;
 						sf.LineAlignment = StringAlignment.Far;
@@ -497,7 +497,7 @@ namespace MobileEconomist
 						{
 							sf.Alignment = StringAlignment.Near;
 							sf.LineAlignment = StringAlignment.Near;
-							gMain.DrawString("M=" + Support.Sys.GetMoneyString(Memory.ToString(), true, NumberFormat), Font8, RedBrush, new Rectangle(tempRect.Left + (int)(4 * ScaleKoeff), tempRect.Top + (int)(2 * ScaleKoeff), tempRect.Width - (int)(4 * ScaleKoeff), tempRect.Height - (int)(4 * ScaleKoeff)), sf);
+							gMain.DrawString("M=" + Support.SupportUtilities.GetMoneyString(Memory.ToString(), true, NumberFormat), Font8, RedBrush, new Rectangle(tempRect.Left + (int)(4 * ScaleKoeff), tempRect.Top + (int)(2 * ScaleKoeff), tempRect.Width - (int)(4 * ScaleKoeff), tempRect.Height - (int)(4 * ScaleKoeff)), sf);
 						}
 					}
 				}
@@ -641,7 +641,7 @@ namespace MobileEconomist
 								  sf.Alignment = StringAlignment.Center;
 								  // The authorization-code entry shows the raw register string,
 								  // not a money value.
-								  tempString = Support.Sys.GetRegisterString(ActiveScreen.ScreenValue);
+								  tempString = Support.SupportUtilities.GetRegisterString(ActiveScreen.ScreenValue);
 								  gMain.DrawString(tempString, Font12, BlackBrush, new Rectangle(tempRect.Left + 3, tempRect.Top + 3, tempRect.Width - 4, tempRect.Height - 3), sf);
                 }
                 else
@@ -649,11 +649,11 @@ namespace MobileEconomist
                   if(ActiveScreen.Name == "TransferRateScreen" || ActiveScreen.Name == "TransfersHistoryChangeRateScreen")
                   {
                     // Exchange rates use a different money formatter from plain amounts.
-                    tempString = Support.Sys.GetMoneyString2(ActiveScreen.ScreenValue, true, false, NumberFormat);
+                    tempString = Support.SupportUtilities.GetMoneyString2(ActiveScreen.ScreenValue, true, false, NumberFormat);
                   }
                   else
                   {
-                    tempString = Support.Sys.GetMoneyString(ActiveScreen.ScreenValue, true, NumberFormat);
+                    tempString = Support.SupportUtilities.GetMoneyString(ActiveScreen.ScreenValue, true, NumberFormat);
                   }
 								  gMain.DrawString(tempString, Font19, BlackBrush, new Rectangle(tempRect.Left + 3, tempRect.Top + 3, tempRect.Width - 4, tempRect.Height - 3), sf);
                 }
@@ -782,7 +782,7 @@ namespace MobileEconomist
 									// languages after it. TYPE is placed on the side opposite the
 									// amount.
 									tempString = ReportTable.Rows[j]["KIND"].ToString() + 
-										GetAccountCurrency(ReportTable.Rows[j]["ACCOUNT"].ToString()) + " " + Support.Sys.GetMoneyString(ReportTable.Rows[j]["VALUE"].ToString(), false, NumberFormat);
+										GetAccountCurrency(ReportTable.Rows[j]["ACCOUNT"].ToString()) + " " + Support.SupportUtilities.GetMoneyString(ReportTable.Rows[j]["VALUE"].ToString(), false, NumberFormat);
 									sf.Alignment = StringAlignment.Near;
 									gMain.DrawString(tempString, Font8, BlackBrush,
 										new Rectangle((int)(tempRect2.Left + 4 * ScaleKoeff), tempRect2.Top, (int)(tempRect2.Width - 12 * ScaleKoeff), tempRect2.Height), sf);
@@ -793,7 +793,7 @@ namespace MobileEconomist
 								else
 								{
 									tempString = ReportTable.Rows[j]["KIND"].ToString() + 
-										Support.Sys.GetMoneyString(ReportTable.Rows[j]["VALUE"].ToString(), false, NumberFormat) + " " + GetAccountCurrency(ReportTable.Rows[j]["ACCOUNT"].ToString());
+										Support.SupportUtilities.GetMoneyString(ReportTable.Rows[j]["VALUE"].ToString(), false, NumberFormat) + " " + GetAccountCurrency(ReportTable.Rows[j]["ACCOUNT"].ToString());
 									sf.Alignment = StringAlignment.Far;
 									gMain.DrawString(tempString, Font8, BlackBrush,
 										new Rectangle((int)(tempRect2.Left + 4 * ScaleKoeff), tempRect2.Top, (int)(tempRect2.Width - 12 * ScaleKoeff), tempRect2.Height), sf);
@@ -872,24 +872,24 @@ namespace MobileEconomist
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.Sys.GetMoneyString(IncomeSum, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(IncomeSum, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.Sys.GetMoneyString(IncomeSum, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(IncomeSum, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 46, 192, 28));
 				gMain.DrawString(tempString, Font8, GreenBrush, tempRect, sf);
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.Sys.GetMoneyString(ExpenseSum, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(ExpenseSum, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.Sys.GetMoneyString(ExpenseSum, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(ExpenseSum, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 62, 192, 28));
 				gMain.DrawString(tempString, Font8, RedBrush, tempRect, sf);
@@ -906,12 +906,12 @@ namespace MobileEconomist
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.Sys.GetMoneyString(CurrentBalance, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(CurrentBalance, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.Sys.GetMoneyString(CurrentBalance, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(CurrentBalance, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 98, 192, 28));
 				gMain.DrawString(tempString, Font8, tempBrush, tempRect, sf);
@@ -926,12 +926,12 @@ namespace MobileEconomist
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.Sys.GetMoneyString(LastBalance, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(LastBalance, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.Sys.GetMoneyString(LastBalance, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(LastBalance, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 114, 192, 28));
 				gMain.DrawString(tempString, Font8, tempBrush, tempRect, sf);
@@ -946,12 +946,12 @@ namespace MobileEconomist
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.Sys.GetMoneyString(BalanceNew, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(BalanceNew, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.Sys.GetMoneyString(BalanceNew, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(BalanceNew, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 130, 192, 28));
 				gMain.DrawString(tempString, Font8, tempBrush, tempRect, sf);
@@ -966,24 +966,24 @@ namespace MobileEconomist
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.Sys.GetMoneyString(BalanceOld, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(BalanceOld, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.Sys.GetMoneyString(BalanceOld, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(BalanceOld, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 146, 192, 28));
 				gMain.DrawString(tempString, Font8, tempBrush, tempRect, sf);
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.Sys.GetMoneyString(ActiveScreen.ScreenValue, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(ActiveScreen.ScreenValue, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.Sys.GetMoneyString(ActiveScreen.ScreenValue, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(ActiveScreen.ScreenValue, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 184, 192, 28));
 				gMain.DrawString(tempString, Font8, BlackBrush, tempRect, sf);
@@ -1317,7 +1317,7 @@ namespace MobileEconomist
 				// removed before formatting and the current account's currency is added.
 				if(TransferRate != GetWord("_Not_defined"))
 				{
-					gMain.DrawString(Support.Sys.GetMoneyString2(TransferRate.Replace("-", ""), false, true, NumberFormat) + " " + CurrentAccountCurrency, Font10, BlackBrush, tempRect, sf);
+					gMain.DrawString(Support.SupportUtilities.GetMoneyString2(TransferRate.Replace("-", ""), false, true, NumberFormat) + " " + CurrentAccountCurrency, Font10, BlackBrush, tempRect, sf);
 				}
 				else
 				{
@@ -1480,7 +1480,7 @@ namespace MobileEconomist
 				sf.LineAlignment = StringAlignment.Center;
 				gMain.DrawString(CurrentTransactionArticleName, Font12, BlackBrush, tempRect, sf);
 				sf.LineAlignment = StringAlignment.Far;
-				gMain.DrawString(Support.Sys.GetMoneyString(CurrentTransactionValue, false, NumberFormat), Font14, BlackBrush, tempRect, sf);
+				gMain.DrawString(Support.SupportUtilities.GetMoneyString(CurrentTransactionValue, false, NumberFormat), Font14, BlackBrush, tempRect, sf);
 				if(CurrentTransactionComment != "")
 				{
 					DrawMultiLineString(gMain, CurrentTransactionComment, ScaleRect(new Rectangle(12, 106, 216, 28)), GrayBrush, Font10, ' ', StringAlignment.Center, true);
@@ -1499,8 +1499,8 @@ namespace MobileEconomist
 				sf.LineAlignment = StringAlignment.Center;
 				gMain.DrawString(GetWord("_Transfer") + " -> " + CurrentTransactionArticleName.Replace(" <-", ""), Font12, BlackBrush, tempRect, sf);
 				sf.LineAlignment = StringAlignment.Far;
-				gMain.DrawString(Support.Sys.GetMoneyString(CurrentTransactionValue, false, NumberFormat) + " (" + GetWord("_Rate").ToLower() + ": " + 
-					Support.Sys.GetMoneyString2(CurrentTransactionRate, false, true, NumberFormat) + " " + CurrentAccountCurrency + ")", Font14, BlackBrush, tempRect, sf);
+				gMain.DrawString(Support.SupportUtilities.GetMoneyString(CurrentTransactionValue, false, NumberFormat) + " (" + GetWord("_Rate").ToLower() + ": " + 
+					Support.SupportUtilities.GetMoneyString2(CurrentTransactionRate, false, true, NumberFormat) + " " + CurrentAccountCurrency + ")", Font14, BlackBrush, tempRect, sf);
 				if(CurrentTransactionComment != "")
 				{
 					DrawMultiLineString(gMain, CurrentTransactionComment, ScaleRect(new Rectangle(12, 106, 216, 28)), GrayBrush, Font10, ' ', StringAlignment.Center, true);
@@ -1715,7 +1715,7 @@ namespace MobileEconomist
 							}
 
 							string kind = HistoryTable.Rows[j]["ARTICLE_NAME"].ToString();
-							string kval = Support.Sys.GetMoneyString(HistoryTable.Rows[j]["VALUE"].ToString(), false, NumberFormat);
+							string kval = Support.SupportUtilities.GetMoneyString(HistoryTable.Rows[j]["VALUE"].ToString(), false, NumberFormat);
 							Brush kindBrush = BlackBrush;
 							if(ActiveScreen.Name == "DepositeHistoryScreen" || ActiveScreen.Name == "DebtsHistoryScreen" ||
 								ActiveScreen.Name == "AllHistoryScreen" || ActiveScreen.Name == "FindHistoryScreen")
@@ -1848,7 +1848,7 @@ namespace MobileEconomist
 					{
 						sf.Alignment = StringAlignment.Far;
 					}
-					gMain.DrawString(Support.Sys.GetMoneyString(CurrentReportSum.ToString(), false, NumberFormat), Font10, BlueBrush, tempRect2, sf);
+					gMain.DrawString(Support.SupportUtilities.GetMoneyString(CurrentReportSum.ToString(), false, NumberFormat), Font10, BlueBrush, tempRect2, sf);
 
 					if(ReportList.Count == 0)
 					{
@@ -1919,7 +1919,7 @@ namespace MobileEconomist
 							{
 								sf.Alignment = StringAlignment.Far;
 							}
-							gMain.DrawString(Support.Sys.GetMoneyString(ReportList[CurrentChartIndex].value.ToString(), false, NumberFormat), Font10, BlackBrush, tempRect3, sf);
+							gMain.DrawString(Support.SupportUtilities.GetMoneyString(ReportList[CurrentChartIndex].value.ToString(), false, NumberFormat), Font10, BlackBrush, tempRect3, sf);
 						}
 						if(reportType == ReportType.Pie)
 						{
@@ -1986,7 +1986,7 @@ namespace MobileEconomist
 							{
 								sf.Alignment = StringAlignment.Far;
 							}
-							gMain.DrawString(Support.Sys.GetMoneyString(ReportList[CurrentChartIndex].value.ToString(), false, NumberFormat), Font10, BlackBrush, tempRect3, sf);
+							gMain.DrawString(Support.SupportUtilities.GetMoneyString(ReportList[CurrentChartIndex].value.ToString(), false, NumberFormat), Font10, BlackBrush, tempRect3, sf);
 						}
 						if(reportType == ReportType.General || reportType == ReportType.ByPercent)
 						{
@@ -2025,7 +2025,7 @@ namespace MobileEconomist
 								sf.LineAlignment = StringAlignment.Center;
 								if(reportType == ReportType.General)
 								{
-									gMain.DrawString(Support.Sys.GetMoneyString(ReportList[i].value.ToString(), false, NumberFormat), Font10, BlackBrush, new Rectangle(tempRect2.Left + (int)(3 * ScaleKoeff), tempRect2.Top, tempRect2.Width - (int)(6 * ScaleKoeff), tempRect2.Height), sf);
+									gMain.DrawString(Support.SupportUtilities.GetMoneyString(ReportList[i].value.ToString(), false, NumberFormat), Font10, BlackBrush, new Rectangle(tempRect2.Left + (int)(3 * ScaleKoeff), tempRect2.Top, tempRect2.Width - (int)(6 * ScaleKoeff), tempRect2.Height), sf);
 								}
 								if(reportType == ReportType.ByPercent)
 								{
@@ -2127,7 +2127,7 @@ namespace MobileEconomist
 							{
 								sf.Alignment = StringAlignment.Far;
 							}
-							gMain.DrawString(Support.Sys.GetMoneyString(ReportTable.Rows[j]["VALUE"].ToString(), false, NumberFormat), Font10, BlackBrush, new Rectangle((int)(tempRect2.Left + 3 * ScaleKoeff), tempRect2.Top, (int)(tempRect2.Width - 6 * ScaleKoeff), tempRect2.Height), sf);
+							gMain.DrawString(Support.SupportUtilities.GetMoneyString(ReportTable.Rows[j]["VALUE"].ToString(), false, NumberFormat), Font10, BlackBrush, new Rectangle((int)(tempRect2.Left + 3 * ScaleKoeff), tempRect2.Top, (int)(tempRect2.Width - 6 * ScaleKoeff), tempRect2.Height), sf);
 						}
 						int maxPage = CurrentReportSize / 8;
 						if(CurrentReportSize % 8 > 0)
@@ -2401,20 +2401,20 @@ namespace MobileEconomist
                   }
                   if(Language == "he")
                   {
-                    tempString = accountItem.Tag + " " + Support.Sys.GetMoneyString(BottomExpenseValue, false, NumberFormat);
+                    tempString = accountItem.Tag + " " + Support.SupportUtilities.GetMoneyString(BottomExpenseValue, false, NumberFormat);
                   }
                   else
                   {
-                    tempString = Support.Sys.GetMoneyString(BottomExpenseValue, false, NumberFormat) + " " + accountItem.Tag;
+                    tempString = Support.SupportUtilities.GetMoneyString(BottomExpenseValue, false, NumberFormat) + " " + accountItem.Tag;
                   }
                   pg.DrawString(tempString, Font8, RedBrush, t2, sf);
                   if(Language == "he")
                   {
-                    tempString = accountItem.Tag + " " + Support.Sys.GetMoneyString(BottomIncomeValue, false, NumberFormat);
+                    tempString = accountItem.Tag + " " + Support.SupportUtilities.GetMoneyString(BottomIncomeValue, false, NumberFormat);
                   }
                   else
                   {
-                    tempString = Support.Sys.GetMoneyString(BottomIncomeValue, false, NumberFormat) + " " + accountItem.Tag;
+                    tempString = Support.SupportUtilities.GetMoneyString(BottomIncomeValue, false, NumberFormat) + " " + accountItem.Tag;
                   }
                   pg.DrawString(tempString, Font8, GreenBrush, t3, sf);
                 }
@@ -2428,11 +2428,11 @@ namespace MobileEconomist
                 }
                 if(Language == "he")
                 {
-                  tempString = accountItem.Tag + " " + Support.Sys.GetMoneyString(BottomSumValue, false, NumberFormat);
+                  tempString = accountItem.Tag + " " + Support.SupportUtilities.GetMoneyString(BottomSumValue, false, NumberFormat);
                 }
                 else
                 {
-                  tempString = Support.Sys.GetMoneyString(BottomSumValue, false, NumberFormat) + " " + accountItem.Tag;
+                  tempString = Support.SupportUtilities.GetMoneyString(BottomSumValue, false, NumberFormat) + " " + accountItem.Tag;
                 }
                 pg.DrawString(tempString, Font8, textBrush, t1, sf);
               }

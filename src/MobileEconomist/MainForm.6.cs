@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using System.Data.SQLite;
-using OpenNETCF.WindowsCE.Messaging;
 namespace MobileEconomist
 {
 	/// <summary>
@@ -41,7 +40,7 @@ namespace MobileEconomist
             {
                 // On any failure CurrentHistorySize keeps its previous value, and an error screen
                 // is shown.
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetDepositeHistory(string Account)
@@ -66,7 +65,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         /// <summary>
@@ -85,7 +84,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         /// <summary>
@@ -188,7 +187,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetIncomeHistorySize(string Account)
@@ -206,7 +205,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetIncomeHistory(string Account)
@@ -229,7 +228,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetTransferHistorySize(string Account)
@@ -246,7 +245,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetTransferHistory(string Account)
@@ -288,7 +287,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetExpenseHistorySize(string Account)
@@ -305,7 +304,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetExpenseHistory(string Account)
@@ -326,7 +325,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetFindHistorySize(string Account)
@@ -344,7 +343,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetFindHistory(string Account)
@@ -412,7 +411,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetAllHistorySize(string Account)
@@ -427,7 +426,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetAllHistory(string Account)
@@ -493,7 +492,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         /// <summary>
@@ -524,7 +523,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetExpenseReport2Size(string Account)
@@ -548,7 +547,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetIncomeReport1Size(string Account)
@@ -575,7 +574,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
         private void GetIncomeReport2Size(string Account)
@@ -597,7 +596,7 @@ namespace MobileEconomist
             }
             catch
             {
-                this.MakeMiscScreen(MiscScreenType.mstError, this.GetWord("_Database_error"));
+                this.MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
             }
         }
 	}

@@ -5,7 +5,6 @@ using System.Xml;
 using System.Data.SQLite;
 using System.Data;
 using System.IO;
-using OpenNETCF.Configuration;
 
 
 namespace MobileEconomist

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Data;
 using System.IO;
 using System.Xml;
-using OpenNETCF.Configuration;
 using Microsoft.Win32;
 using System.Xml.Serialization;
 

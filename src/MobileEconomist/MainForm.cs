@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using OpenNETCF.Media;
 using OpenNETCF.Drawing.Imaging;
-using OpenNETCF.WindowsCE.Forms;
 using System.Xml;
 using System.Data;
 using System.Data.SQLite;
@@ -15,7 +14,6 @@ using System.Runtime.InteropServices;  // Call WinAPI
 using System.Globalization;
 using System.Text;
 using System.IO;
-using OpenNETCF.Configuration;
 using Support;
 #if AUTHORIZATION_NEED
 using ClientAllianceMsm;
@@ -95,7 +93,7 @@ namespace MobileEconomist
         private ActionTypes CurrentAccountActionType;
         private ActionTypes CurrentIncomeActionType;
         private ActionTypes CurrentExpenseActionType;
-        private enum LongOpertionType {lotExport,lotSetNewWeekPeriod};
+        private enum LongOpertionType {lotExport,lotSetNewWeekPeriod,lotRestore,lotBackup};
         private LongOpertionType longOpertionType = LongOpertionType.lotExport;
         private string MainNextScreen = "";
         private string MainActionType = "";
@@ -105,7 +103,7 @@ namespace MobileEconomist
         private bool DoLoad = false;
         private bool DoUnloadLoad = false;
         private bool DoLoadUserData = false;
-        static private string ExePath = Support.Sys.GetExePath();
+        static private string ExePath = Support.SupportUtilities.GetExePath();
         // Timers
         Timer HideTimer = new Timer();
         Timer MouseDownTimer = new Timer();
@@ -131,7 +129,7 @@ namespace MobileEconomist
         XmlDocument XMLDoc = new XmlDocument();
         XmlDocument Options = new XmlDocument();
         string MiscScreenText = "";
-        enum MiscScreenType {mstInfo,mstWarnning,mstError,mstReam};
+        enum MiscScreenType {mstInfo,mstWarning,mstError,mstReam};
         MiscScreenType miscScreenType = MiscScreenType.mstInfo;
         private Bitmap TemplateButtonBitmap = new Bitmap(70,70, PixelFormat.Format32bppRgb);
         static internal bool ShiftState = true;
@@ -315,7 +313,7 @@ namespace MobileEconomist
             profiler.AddItem("UpdateFonts");
             UpdateFonts(FontName);
             profiler.AddItem("PNGImageFactory create");
-            PNGImageFactory = (IImagingFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("327ABDA8-072B-11D3-9D7B-0000F81EF32E")));
+            PNGImageFactory = new ImagingFactory();
             PNGImageFactory.CreateImageFromFile(ExePath + "\\Images\\System\\ButtonTemplate.png", out MainButtonImage);
             PNGImageFactory.CreateImageFromFile(ExePath + "\\Images\\System\\ActiveButtonTemplate.png", out a_MainButtonImage);
             PNGImageFactory.CreateImageFromFile(ExePath + "\\Images\\System\\Digit.png", out LongDigitButtonImage);

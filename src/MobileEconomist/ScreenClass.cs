@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections;
 using System.IO;
 using OpenNETCF.Drawing.Imaging;
-using OpenNETCF.WindowsCE.Messaging;
 
 
 namespace MobileEconomist
