@@ -96,7 +96,7 @@ namespace MobileEconomist
 
 					// A missing icon file falls back to the default category icon, so the button
 					// still shows a picture.
-					if (!File.Exists(path + sb.Image)) PNGImageFactory.CreateImageFromFile(ExePath + @"images\system\category.png", out image);
+					if (!File.Exists(path + sb.Image)) PNGImageFactory.CreateImageFromFile(ExePath + @"Images\System\Category.png", out image);
 					else PNGImageFactory.CreateImageFromFile(path + sb.Image, out image);
 					// The icon is inset 9 pixels inside the 70-pixel face, giving a 48x48 area.
 					r = new RECT((int)((sb.BoundsRect.X + 9) * ScaleKoeff), (int)((26 + sb.BoundsRect.Y + 9) * ScaleKoeff), (int)((sb.BoundsRect.X + 57) * ScaleKoeff), (int)((26 + sb.BoundsRect.Y + 57) * ScaleKoeff));

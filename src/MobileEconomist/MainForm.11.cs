@@ -233,7 +233,7 @@ namespace MobileEconomist
 					CurrentItemText = btn.item.Text;
 					CurrentItemImage = btn.item.Image;
 					NewItemText = GetWord("_Not_defined");
-					NewItemImage = "system/category.png";
+					NewItemImage = "System/Category.png";
 				}
 			}
 
@@ -242,7 +242,7 @@ namespace MobileEconomist
 				if (btn.ActionType == ActionTypes.MakeScreen && btn.item != null)
 				{
 					NewItemText = GetWord("_Not_defined");
-					NewItemImage = "system/category.png";
+					NewItemImage = "System/Category.png";
 				}
 			}
 

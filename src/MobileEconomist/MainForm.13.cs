@@ -636,7 +636,7 @@ namespace MobileEconomist
                     case ActionTypes.SetCurrency:
                         {
                             string ImageFile = "user\\" + Button.Text + ".png";
-                            if (File.Exists(ExePath + @"images\" + ImageFile) == false)
+                            if (File.Exists(ExePath + @"Images\" + ImageFile) == false)
                                 ImageFile = "user\\Account.png";
                             // Button.NextScreen tells whether the pick belongs to a new account or
                             // to an edit. The New* and Current* fields are kept apart so that
@@ -731,17 +731,17 @@ namespace MobileEconomist
                                 (Button.NextScreen == "NewAccountScreen")
                                 )
                             {
-                                // Stores the image path with the leading "images\" removed. The
+                                // Stores the image path with the leading "Images\" removed. The
                                 // SetCurrency branch likewise stores paths relative to that
                                 // folder.
-                                NewItemImage = Button.Image.Replace("images\\", "");
+                                NewItemImage = Button.Image.Replace("Images\\", "");
                             }
                             if ((Button.NextScreen == "IncomeArticleEditScreen") ||
                                 (Button.NextScreen == "ExpenseArticleEditScreen") ||
                                 (Button.NextScreen == "AccountEditScreen")
                                 )
                             {
-                                CurrentItemImage = Button.Image.Replace("images\\", "");
+                                CurrentItemImage = Button.Image.Replace("Images\\", "");
                             }
 
                             string ScreenName = "";

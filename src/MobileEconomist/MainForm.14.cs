@@ -172,8 +172,8 @@ namespace MobileEconomist
                 {
                     if (File.Exists(ExePath + "backup" + "\\" + fName + "\\options.xml"))
                     {
-                        File.Delete(ExePath + "options.xml");
-                        File.Copy(ExePath + "backup" + "\\" + fName + "\\options.xml", ExePath + "options.xml");
+                        File.Delete(ExePath + "Options.xml");
+                        File.Copy(ExePath + "backup" + "\\" + fName + "\\options.xml", ExePath + "Options.xml");
 
                         string[] LanguagesDir = System.IO.Directory.GetDirectories(ExePath + "backup" + "\\" + fName + "\\languages");
                         for (int i = 0; i < LanguagesDir.Length; i++)
@@ -379,7 +379,7 @@ namespace MobileEconomist
                 if (!di.Exists)
                     throw (new Exception());
                 File.Copy(ExePath + "MobileEconomist.db", path + "\\" + "MobileEconomist.db");
-                File.Copy(ExePath + "options.xml", path + "\\" + "options.xml");
+                File.Copy(ExePath + "Options.xml", path + "\\" + "options.xml");
                 // Every language folder must hold all three XML files. A missing one throws and
                 // leaves a partial backup folder behind.
                 string[] Languages = Directory.GetDirectories(ExePath + "languages");

@@ -544,7 +544,7 @@ namespace MobileEconomist
             if (item1.Items[i].Image.StartsWith("MobileEconomistImagesPack"))
               xButton.Image = item1.Items[i].Image;
             else
-              xButton.Image = @"images\" + item1.Items[i].Image;
+              xButton.Image = @"Images\" + item1.Items[i].Image;
             xButton.BoundsRect.Width = 72;
             xButton.BoundsRect.Height = 90;
             xButton.item = item1.Items[i];
@@ -701,7 +701,7 @@ namespace MobileEconomist
             if (item1.Items[i].Image.StartsWith("MobileEconomistImagesPack"))
               xButton.Image = item1.Items[i].Image;
             else
-              xButton.Image = @"images\" + item1.Items[i].Image;
+              xButton.Image = @"Images\" + item1.Items[i].Image;
             xButton.BoundsRect.Width = 72;
             xButton.BoundsRect.Height = 90;
             xButton.item = item1.Items[i];
@@ -857,7 +857,7 @@ namespace MobileEconomist
       string[] MainImagesDir2 = new string[0];
       MainImagesDir = new string[0];
 
-      MainImagesDir2 = Directory.GetFiles(ExePath + "images\\user", "*.png");
+      MainImagesDir2 = Directory.GetFiles(ExePath + "Images\\user", "*.png");
 
       // ExePath is expected to end with a backslash. Trimming it and cutting at the last backslash
       // gives the parent folder. For example, "\Program Files\ME\" becomes "\Program Files".

@@ -48,7 +48,7 @@ namespace MobileEconomist
                             if (MainImagesDir[i].IndexOf("MobileEconomistImagesPack") != -1)
                                 RelativePath = "MobileEconomistImagesPack\\";
                             else
-                                RelativePath = "images\\user\\";
+                                RelativePath = "Images\\user\\";
                             sb.Image = RelativePath + MainImagesDir[i].Substring(MainImagesDir[i].LastIndexOf("\\") + 1);
                             sb.BoundsRect.Width = 72;
                             sb.BoundsRect.Height = 90;

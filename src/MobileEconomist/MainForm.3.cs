@@ -426,7 +426,7 @@ namespace MobileEconomist
 						((ScreenButton)sc.Buttons[0]).BoundsRect.Y=54;
 						ScreenButton btn=new ScreenButton(sc);
 						btn.ActionType=ActionTypes.MakeScreen;
-						btn.Image="images\\system\\Register.png";
+						btn.Image="Images\\System\\Register.png";
 						btn.NextScreen="EnterExpenseScreen";
 						btn.Text=GetWord("_Register");
 						btn.BoundsRect.X=19; btn.BoundsRect.Y=200; btn.BoundsRect.Width=72; btn.BoundsRect.Height=90;

@@ -715,7 +715,7 @@ namespace MobileEconomist
 			FileStream fs;
 			try
 			{
-				fs = new FileStream(ExePath + "\\Languages\\" + Language + "\\" + Language + "_income_articles.xml", FileMode.Open, FileAccess.Read);
+				fs = new FileStream(ExePath + "\\languages\\" + Language + "\\" + Language + "_income_articles.xml", FileMode.Open, FileAccess.Read);
 				IncomeRootArticles = (Item)serializer.Deserialize(fs);
 				if (IncomeRootArticles == null)
 					IncomeRootArticles = new Item();
@@ -728,7 +728,7 @@ namespace MobileEconomist
 
 			try
 			{
-				fs = new FileStream(ExePath + "\\Languages\\" + Language + "\\" + Language + "_expense_articles.xml", FileMode.Open, FileAccess.Read);
+				fs = new FileStream(ExePath + "\\languages\\" + Language + "\\" + Language + "_expense_articles.xml", FileMode.Open, FileAccess.Read);
 				ExpenseRootArticles = (Item)serializer.Deserialize(fs);
 				if (ExpenseRootArticles == null)
 					ExpenseRootArticles = new Item();
@@ -741,7 +741,7 @@ namespace MobileEconomist
 
 			try
 			{
-				fs = new FileStream(ExePath + "\\Languages\\" + Language + "\\" + Language + "_accounts.xml", FileMode.Open, FileAccess.Read);
+				fs = new FileStream(ExePath + "\\languages\\" + Language + "\\" + Language + "_accounts.xml", FileMode.Open, FileAccess.Read);
 				AccountsRootItem = (Item)serializer.Deserialize(fs);
 				if (AccountsRootItem == null)
 					AccountsRootItem = new Item();

@@ -21,7 +21,7 @@ namespace MobileEconomist
 		{
 			try
 			{
-				String fileName = ExePath + @"\Languages\" + Language + @"\" + Language + "_income_articles.xml";
+				String fileName = ExePath + @"\languages\" + Language + @"\" + Language + "_income_articles.xml";
 				// A leftover temp file from an earlier failed save must go, because
 				// FileMode.CreateNew throws if the file already exists.
 				if (File.Exists(fileName + ".tmp")) File.Delete(fileName + ".tmp");
@@ -54,7 +54,7 @@ namespace MobileEconomist
 		{
 			try
 			{
-				String fileName = ExePath + @"\Languages\" + Language + @"\" + Language + "_expense_articles.xml";
+				String fileName = ExePath + @"\languages\" + Language + @"\" + Language + "_expense_articles.xml";
 				if (File.Exists(fileName + ".tmp")) File.Delete(fileName + ".tmp");
 				XmlSerializer s = new XmlSerializer(typeof(Item));
 				FileStream fs = new FileStream(fileName + ".tmp", FileMode.CreateNew, FileAccess.Write);
@@ -81,7 +81,7 @@ namespace MobileEconomist
 		{
 			try
 			{
-				String fileName = ExePath + @"\Languages\" + Language + @"\" + Language + "_accounts.xml";
+				String fileName = ExePath + @"\languages\" + Language + @"\" + Language + "_accounts.xml";
 				if (File.Exists(fileName + ".tmp")) File.Delete(fileName + ".tmp");
 				XmlSerializer s = new XmlSerializer(typeof(Item));
 				FileStream fs = new FileStream(fileName + ".tmp", FileMode.CreateNew, FileAccess.Write);

@@ -278,6 +278,10 @@ namespace MobileEconomist
             profiler.AddItem("MainForm create - Start");
             InitializeComponent();
             profiler.AddItem("MainForm create - InitializeComponent end");
+            // The device maximizes the form at once; without a window manager Mono does not, so
+            // the form takes the whole screen itself.
+            this.StartPosition = FormStartPosition.Manual;
+            this.Bounds = Screen.PrimaryScreen.Bounds;
             SoundOutput.SoundLocation = ExePath + "\\sounds\\sound1.wav";
             SystemSettings.ScreenOrientation = ScreenOrientation.Angle0;
             SystemParametersInfo(SPI_GETFONTSMOOTHING, 0, ref FontSmoothing, 0);

@@ -33,7 +33,7 @@ namespace MobileEconomist
 		{
 			try
 			{
-				Bitmap bmp = new Bitmap(ExePath+btn.Image);
+				Bitmap bmp = new Bitmap((ExePath+btn.Image).Replace('\\', Path.DirectorySeparatorChar));
 				Graphics tmpGraphics = Graphics.FromImage(bmp);
 				SolidBrush sb = new SolidBrush(Color.DimGray);
 				StringFormat format = new StringFormat();
@@ -140,7 +140,7 @@ namespace MobileEconomist
                         // shows one. Either icon is inset 9 pixels and sized 48x48.
                         if (!File.Exists(newPath + btn.Image))
                         {
-                            MainForm.PNGImageFactory.CreateImageFromFile(ExePath + "images\\system\\category.png", out OpenNETCF.Drawing.Imaging.IImage MainButtonImageBig);
+                            MainForm.PNGImageFactory.CreateImageFromFile(ExePath + "Images\\System\\Category.png", out OpenNETCF.Drawing.Imaging.IImage MainButtonImageBig);
                             rect = new OpenNETCF.Drawing.Imaging.RECT(
                                 btn.BoundsRect.X + 9,
                                 26 + btn.BoundsRect.Y + 9,
@@ -168,7 +168,7 @@ namespace MobileEconomist
                     {
                         try
                         {
-                            MainForm.PNGImageFactory.CreateImageFromFile(ExePath + "images\\system\\locked.png", out OpenNETCF.Drawing.Imaging.IImage LockedImage);
+                            MainForm.PNGImageFactory.CreateImageFromFile(ExePath + "Images\\System\\locked.png", out OpenNETCF.Drawing.Imaging.IImage LockedImage);
                             rect = new OpenNETCF.Drawing.Imaging.RECT(
                                 btn.BoundsRect.X + btn.BoundsRect.Width - 23,
                                 26 + btn.BoundsRect.Y + 2,
@@ -252,7 +252,7 @@ namespace MobileEconomist
                     {
                         // This branch has no try, so a missing or unreadable bitmap throws out of
                         // GetScreen.
-                        Bitmap tmp = new Bitmap(ExePath + btn.Image);
+                        Bitmap tmp = new Bitmap((ExePath + btn.Image).Replace('\\', Path.DirectorySeparatorChar));
                         canvas.DrawImage(tmp, btn.BoundsRect.X, 26 + btn.BoundsRect.Y);
                         tmp.Dispose();
                     }

@@ -11,13 +11,13 @@ namespace Support
     }
 
     /// <summary>
-    /// Returns the folder of the running module with its trailing backslash, so a file name can be
+    /// Returns the folder of the running module with its trailing separator, so a file name can be
     /// appended directly.
     /// </summary>
     internal static string GetExePath()
     {
       string ss = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
-      ss = ss.Substring(0, ss.LastIndexOf(@"\") + 1);
+      ss = ss.Substring(0, ss.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
       return ss;
     }
 
