@@ -55,6 +55,8 @@ namespace MobileEconomist
 					}
 					else
 					{
+						// GDI+ draws nothing on a Graphics while its device context is out.
+						dc1.ReleaseHdc(hdc);
 						SolidBrush sb1 = new SolidBrush(Color.DimGray);
 						StringFormat sf = new StringFormat();
 						sf.LineAlignment = StringAlignment.Center;
@@ -62,6 +64,7 @@ namespace MobileEconomist
 						ActiveScreen.DrawTextButton(dc1, sb, sf, sb1);
 						sf.Dispose();
 						sb1.Dispose();
+						hdc = dc1.GetHdc();
 					}
 					dc1.ReleaseHdc(hdc);
 					dc1.Dispose();
@@ -140,6 +143,7 @@ namespace MobileEconomist
 						image.Draw(hdc, r, null);
 					}
 
+					dc1.ReleaseHdc(hdc);
 					sb1 = new SolidBrush(Color.Gray);
 					StringFormat sf = new StringFormat();
 					sf.LineAlignment = StringAlignment.Center;
@@ -147,7 +151,6 @@ namespace MobileEconomist
 					ActiveScreen.DrawTextButton(dc1, sb, sf, sb1);
 					sf.Dispose();
 					sb1.Dispose();
-					dc1.ReleaseHdc(hdc);
 					dc1.Dispose();
 
 					PartUpdateRect = new Rectangle((int)(DownButton.BoundsRect.X * ScaleKoeff), (int)((26 + DownButton.BoundsRect.Y) * ScaleKoeff), (int)(sb.BoundsRect.Width * ScaleKoeff), (int)(sb.BoundsRect.Height * ScaleKoeff));
@@ -181,6 +184,7 @@ namespace MobileEconomist
 						image.Draw(hdc, r, null);
 					}
 
+					dc1.ReleaseHdc(hdc);
 					sb1 = new SolidBrush(Color.Gray);
 					StringFormat sf = new StringFormat();
 					sf.LineAlignment = StringAlignment.Center;
@@ -188,7 +192,6 @@ namespace MobileEconomist
 					ActiveScreen.DrawTextButton(dc1, sb, sf, sb1);
 					sf.Dispose();
 					sb1.Dispose();
-					dc1.ReleaseHdc(hdc);
 					dc1.Dispose();
 
 					PartUpdateRect = new Rectangle((int)(DownButton.BoundsRect.X * ScaleKoeff), (int)((26 + DownButton.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.Width +3) * ScaleKoeff), (int)(sb.BoundsRect.Height * ScaleKoeff));
@@ -214,6 +217,7 @@ namespace MobileEconomist
 					if (IsPressed) image.Draw(hdc, r, null);
 					else image1.Draw(hdc, r, null);
 
+					dc1.ReleaseHdc(hdc);
 					var sb1 = new SolidBrush(Color.DimGray);
 					StringFormat sf = new StringFormat();
 					sf.LineAlignment = StringAlignment.Center;
@@ -221,7 +225,6 @@ namespace MobileEconomist
 					ActiveScreen.DrawTextButton(dc1, sb, sf, sb1);
 					sf.Dispose();
 					sb1.Dispose();
-					dc1.ReleaseHdc(hdc);
 					dc1.Dispose();
 
 					PartUpdateRect = new Rectangle((int)(DownButton.BoundsRect.X * ScaleKoeff), (int)((26 + DownButton.BoundsRect.Y) * ScaleKoeff), (int)(108 * ScaleKoeff), (int)(41 * ScaleKoeff));

@@ -473,8 +473,9 @@ namespace MobileEconomist
 					}
 					else if (value == "=")
 					{
-						decimal ResultOp = 0;
 						Operand2 = Convert.ToDecimal(Sc.ScreenValue.Replace(',', '.'), NumberFormat);
+						// With no operation pending, "=" keeps the value shown.
+						decimal ResultOp = Operand2;
 						if (MakeOperation(Operand1, Operand2, Operation, ref ResultOp))
 						{
 							Operation = "";

@@ -242,6 +242,8 @@ namespace MobileEconomist
                 }
                 else
                 {
+                    // GDI+ draws nothing on a Graphics while its device context is out.
+                    canvas.ReleaseHdc(DC);
                     // The calculator's c and x keys get their label painted into the bitmap. A
                     // scale of 1 is passed because the canvas is still in 240x320 design space.
                     if (Name == "CalcScreen" && btn.ActionType == ActionTypes.Digit && (btn.Name == "c" || btn.Name == "x"))
@@ -256,6 +258,7 @@ namespace MobileEconomist
                         canvas.DrawImage(tmp, btn.BoundsRect.X, 26 + btn.BoundsRect.Y);
                         tmp.Dispose();
                     }
+                    DC = canvas.GetHdc();
                 }
             }
             canvas.ReleaseHdc(DC);

@@ -34,6 +34,9 @@ namespace MobileEconomist.Tests
                 CopyFolder(Path.Combine(Built, name), Dir + name);
             foreach (string name in new[] { "MobileEconomist.xml", "Options.xml", "MobileEconomist.db" })
                 File.Copy(Path.Combine(Built, name), Dir + name);
+            // Sound plays on a thread of its own that would outlive the folder; the LED sleeps.
+            Options.Set(Dir, "PlaySound", "0");
+            Options.Set(Dir, "Vibrate", "0");
             if (prepare != null) prepare(Dir);
             Start();
         }
@@ -75,11 +78,15 @@ namespace MobileEconomist.Tests
         public ScreenButton Button(string name)
         {
             ScreenButton button = Screen.GetButtonByName(name);
+            foreach (ScreenButton b in Screen.Buttons)
+                if (button == null && b.Text == MainForm.GetWord("_" + name))
+                    button = b;
             Assert.True(button != null, "no button " + name + " on " + ScreenName);
             return button;
         }
 
-        /// <summary>A short tap at the centre of the named button of the active screen.</summary>
+        /// <summary>A short tap at the centre of the button of the active screen with this name, or
+        /// with the caption of the word "_" + name (Back, More).</summary>
         public App Tap(string name)
         {
             MouseDown(Button(name));
