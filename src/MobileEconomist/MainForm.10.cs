@@ -400,13 +400,13 @@ namespace MobileEconomist
 				{
 					MouseDownTimer.Enabled = false;
 					if (wideScreenType == WideScreenType.wstNone) OnScreenClick(new Point((int)(e.X / ScaleKoeff), (int)((e.Y - (Height - ScreenHeight) / 2) / ScaleKoeff)), true);
-					if (wideScreenType == WideScreenType.wstBalance)
+					else if (wideScreenType == WideScreenType.wstBalance)
 					{
 						var Y = (int)(e.Y / ScaleKoeff);
 						if (ActiveScreen.Name == "FirstPasswordScreen") Y = (int)((e.Y - (Height - ScreenHeight) / 2) / ScaleKoeff);
 						OnScreenClick(new Point((int)(e.X / ScaleKoeff), Y), true);
 					}
-					if (wideScreenType == WideScreenType.wstWhite) OnScreenClick(new Point((int)(e.X / ScaleKoeff), (int)(e.Y / ScaleKoeff)), true);
+					else if (wideScreenType == WideScreenType.wstWhite) OnScreenClick(new Point((int)(e.X / ScaleKoeff), (int)(e.Y / ScaleKoeff)), true);
 				}
 				DownButton = null;
 			}
