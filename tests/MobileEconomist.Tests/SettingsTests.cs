@@ -218,9 +218,10 @@ namespace MobileEconomist.Tests
         {
             using (var app = new App())
             {
+                Assert.Equal(FormBorderStyle.None, app.Form.FormBorderStyle);
                 app.LongPress("Exit");
                 Assert.False(app.Form.IsDisposed);
-                Assert.Equal(FormWindowState.Normal, app.Form.WindowState);
+                Assert.Equal(FormBorderStyle.FixedDialog, app.Form.FormBorderStyle);
 
                 app.Tap("Settings", "Setup");
                 MethodInfo keyUp = typeof(MainForm).GetMethod("MenuForm_KeyUp", BindingFlags.Instance | BindingFlags.NonPublic);
