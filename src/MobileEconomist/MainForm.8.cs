@@ -122,7 +122,13 @@ namespace MobileEconomist
 				
 				// update account balance
 				command.CommandText = "update transactions SET VALUE=" + Value + " where ACCOUNT=@account and ARTICLE='0'";
-				command.ExecuteNonQuery();
+				if (command.ExecuteNonQuery() == 0)
+				{
+					// create record for new account
+					command.Parameters.AddWithValue("@value", Convert.ToDouble(Value, NumberFormat));
+					command.CommandText = "insert into transactions (ID, ACCOUNT, ARTICLE, VALUE, DT) values ((select ifnull(max(ID), 0) + 1 from transactions), @account, '0', @value, datetime('now', 'localtime'))";
+					command.ExecuteNonQuery();
+				}
 
 				trans.Commit();
 				trans.Dispose();
