@@ -178,7 +178,7 @@ namespace MobileEconomist
                         string[] LanguagesDir = System.IO.Directory.GetDirectories(ExePath + "backup" + "\\" + fName + "\\languages");
                         for (int i = 0; i < LanguagesDir.Length; i++)
                         {
-                            int idxx = LanguagesDir[i].LastIndexOf("\\");
+                            int idxx = LanguagesDir[i].LastIndexOfAny(new char[] { '\\', '/' });
                             string LName = LanguagesDir[i].Substring(idxx + 1, LanguagesDir[i].Length - idxx - 1);
                             // Each language is restored on its own. A failure in one leaves the
                             // others untouched, and files missing from the backup keep their
@@ -255,7 +255,7 @@ namespace MobileEconomist
                     for (int i = 0; i < LanguagesDir.Length; i++)
                     {
 
-                        int idxx = LanguagesDir[i].LastIndexOf("\\");
+                        int idxx = LanguagesDir[i].LastIndexOfAny(new char[] { '\\', '/' });
                         string LName = LanguagesDir[i].Substring(idxx + 1, LanguagesDir[i].Length - idxx - 1);
 
                         if (File.Exists(ExePath + "backup" + "\\" + FolderName + "\\languages" + "\\" + LName + "\\" + LName + "_accounts.xml"))
@@ -385,7 +385,7 @@ namespace MobileEconomist
                 string[] Languages = Directory.GetDirectories(ExePath + "languages");
                 for (int i = 0; i < Languages.Length; i++)
                 {
-                    int idx = Languages[i].LastIndexOf("\\");
+                    int idx = Languages[i].LastIndexOfAny(new char[] { '\\', '/' });
                     string LName = Languages[i].Substring(idx + 1, Languages[i].Length - idx - 1);
                     di = Directory.CreateDirectory(path + "\\" + "languages" + "\\" + LName);
                     if (di == null)
