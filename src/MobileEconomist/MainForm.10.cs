@@ -94,7 +94,7 @@ namespace MobileEconomist
 					if (sb.Image.StartsWith("MobileEconomistImagesPack"))
 					{
 						path = path.Substring(0, ExePath.Length - 1);
-						path = path.Substring(0, path.LastIndexOf("\\") + 1);
+						path = path.Substring(0, path.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 					}
 
 					// A missing icon file falls back to the default category icon, so the button

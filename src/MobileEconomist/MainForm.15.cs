@@ -859,10 +859,10 @@ namespace MobileEconomist
 
       MainImagesDir2 = Directory.GetFiles(ExePath + "Images\\user", "*.png");
 
-      // ExePath is expected to end with a backslash. Trimming it and cutting at the last backslash
+      // ExePath is expected to end with a separator. Trimming it and cutting at the last separator
       // gives the parent folder. For example, "\Program Files\ME\" becomes "\Program Files".
       string path = ExePath.Substring(0, ExePath.Length - 1);
-      path = path.Substring(0, path.LastIndexOf("\\"));
+      path = path.Substring(0, path.LastIndexOfAny(new char[] { '\\', '/' }));
 
       if (Directory.Exists(path + "\\MobileEconomistImagesPack"))
       {

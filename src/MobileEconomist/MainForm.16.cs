@@ -49,7 +49,7 @@ namespace MobileEconomist
                                 RelativePath = "MobileEconomistImagesPack\\";
                             else
                                 RelativePath = "Images\\user\\";
-                            sb.Image = RelativePath + MainImagesDir[i].Substring(MainImagesDir[i].LastIndexOf("\\") + 1);
+                            sb.Image = RelativePath + MainImagesDir[i].Substring(MainImagesDir[i].LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                             sb.BoundsRect.Width = 72;
                             sb.BoundsRect.Height = 90;
                             scr.Buttons.Add(sb);

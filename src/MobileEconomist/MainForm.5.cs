@@ -358,7 +358,7 @@ namespace MobileEconomist
               if(NewItemImage.StartsWith("MobileEconomistImagesPack"))
               {
                 tempMsg = tempMsg.Substring(0, ExePath.Length - 1);
-                tempMsg = tempMsg.Substring(0, tempMsg.LastIndexOf("\\") + 1);
+                tempMsg = tempMsg.Substring(0, tempMsg.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
               }
               else
               {
@@ -1165,7 +1165,7 @@ namespace MobileEconomist
 						if(CurrentItemImage.StartsWith("MobileEconomistImagesPack"))
 						{
 							tempMsg = tempMsg.Substring(0, ExePath.Length - 1);
-							tempMsg = tempMsg.Substring(0, tempMsg.LastIndexOf("\\") + 1);
+							tempMsg = tempMsg.Substring(0, tempMsg.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 						}
 						else
 						{

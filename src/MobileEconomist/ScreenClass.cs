@@ -132,7 +132,7 @@ namespace MobileEconomist
                     if (btn.Image.StartsWith("MobileEconomistImagesPack"))
                     {
                         newPath = newPath.Substring(0, ExePath.Length - 1);
-                        newPath = newPath.Substring(0, newPath.LastIndexOf("\\") + 1);
+                        newPath = newPath.Substring(0, newPath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                     }
                     try
                     {
