@@ -1215,7 +1215,10 @@ namespace MobileEconomist
 						// The currency is drawn inside the try after the image, so a failed image
 						// load also skips the currency text.
 						tempRect = ScaleRect(new Rectangle(164, 136, 228, 64));
+						sf.Alignment = StringAlignment.Near;
+						gMain.ReleaseHdc(h);
 						gMain.DrawString(CurrentCurrency, Font10, BlackBrush, tempRect, sf);
+						h = gMain.GetHdc();
 					}
 					catch{}
 					finally
@@ -1247,7 +1250,9 @@ namespace MobileEconomist
 							destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(110 * ScaleKoeff), (int)(147 * ScaleKoeff), (int)(158 * ScaleKoeff), (int)(195 * ScaleKoeff));
 							image.Draw(h, destRect, null);
 							tempRect = ScaleRect(new Rectangle(164, 136, 228, 64));
+							gMain.ReleaseHdc(h);
 							gMain.DrawString(NewCurrency, Font10, BlackBrush, tempRect, sf);
+							h = gMain.GetHdc();
 						}
 						catch{}
 						finally
