@@ -57,6 +57,14 @@ namespace MobileEconomist
 			if (NewScreen.Name == "IncomeArticles0:0" && btn.item != null) CurrentAccount = btn.Name;
 			if (NewScreen.Name == "OperationsScreen" && btn.item != null) CurrentAccount = btn.Name;
 			if (NewScreen.Name == "ReportsMainScreen" && btn.item != null) CurrentAccount = btn.Name;
+			// A currency picked on the currency chooser (the button is named by the code) makes the
+			// reports cover the accounts kept in that currency.
+			if (NewScreen.Name == "ReportsMainScreen" && ActiveScreen.Name.StartsWith("CurrencySelectScreen"))
+			{
+				Accounts.Clear();
+				for (int i = 0; i < AccountsRootItem.Items.Count; i++)
+					if (AccountsRootItem.Items[i].Tag == btn.Name) Accounts.Add(AccountsRootItem.Items[i].ID.ToString());
+			}
 			// Unlike the screens above, the history root always takes the button name as the
 			// account, whether or not the button holds an item.
 			if (NewScreen.Name == "HistoryMainScreen")
