@@ -2349,6 +2349,7 @@ namespace MobileEconomist
                                 {
                                     case ReportMode.Expanded:
                                         CurrentReportIndex = 0;
+                                        CurrentChartIndex = 0;
                                         reportMode = ReportMode.Collapsed;
                                         MakeReportList();
                                         break;

@@ -506,11 +506,11 @@ namespace MobileEconomist
 		{
 			try
 			{
-				// Wraps the chart index in both directions. With an empty table the index ends at
-				// -1. Any exception in a tick is ignored.
+				// Wraps the chart index in both directions over the chart's items. With an empty
+				// list the index ends at -1. Any exception in a tick is ignored.
 				CurrentChartIndex+=ChartAutoRotateValue;
-				if(CurrentChartIndex<0) CurrentChartIndex=ReportTable.Rows.Count-1;
-				if(CurrentChartIndex>ReportTable.Rows.Count-1) CurrentChartIndex=0;
+				if(CurrentChartIndex<0) CurrentChartIndex=ReportList.Count-1;
+				if(CurrentChartIndex>ReportList.Count-1) CurrentChartIndex=0;
 
 				InvalidateScreen();
 			}
