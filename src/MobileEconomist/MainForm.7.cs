@@ -325,6 +325,8 @@ namespace MobileEconomist
                 cmd.Parameters.Add(new SQLiteParameter("@DT", DT));
                 if (Article != "")
                 {
+                    // A category without subcategories is stored as "root-0", as AddTransaction does.
+                    if (Article.IndexOf("-") == -1) Article = Article + "-0";
                     cmd.Parameters.Add(new SQLiteParameter("@Article", Article));
                     cmd.CommandText = "update transactions SET VALUE=" + NewValue + ", COMMENT=@Comment, ARTICLE = @Article, DT=@DT where ID=" + CurrentTransactionID;
                 }
