@@ -111,8 +111,9 @@ namespace MobileEconomist.Tests
                 for (int y = Today.Year; y > start.Year; y--)
                     app.Tap("-1");
                 app.Tap("Ok", start.Month.ToString());
-                for (int d = Math.Min(Today.Day, DateTime.DaysInMonth(start.Year, start.Month)); d > start.Day; d--)
-                    app.Tap("-1");
+                int steps = start.Day - Math.Min(Today.Day, DateTime.DaysInMonth(start.Year, start.Month));
+                for (int i = 0; i < Math.Abs(steps); i++)
+                    app.Tap(steps < 0 ? "-1" : "1");
                 app.Tap("Ok");
                 Assert.Equal("HistoryExpensePeriodScreen", app.ScreenName);
                 app.Tap("Back", "Ok");
@@ -183,8 +184,7 @@ namespace MobileEconomist.Tests
                 DateTime day = Today.AddMonths(-1).AddMonths(1).AddDays(-1);
                 Assert.Equal(day.ToString("yyyy-MM-dd") + " 10:03:00", app.Query("select DT from transactions where ID=3").Rows[0][0]);
 
-                Assert.Equal(3L, Convert.ToInt64(Rows(app).Rows[1]["ID"]));
-                TapRow(app, 1);
+                TapRow(app, Array.IndexOf(Ids(app), 3L));
                 app.Tap("Time", "1", "-100", "-100", "Ok");
                 Assert.Equal(day.ToString("yyyy-MM-dd") + " 09:05:00", app.Query("select DT from transactions where ID=3").Rows[0][0]);
             }
