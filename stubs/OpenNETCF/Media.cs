@@ -1,8 +1,12 @@
-// Stand-in for OpenNETCF.Media.SoundPlayer: hands on to System.Media.SoundPlayer.
+// Stand-in for OpenNETCF.Media.SoundPlayer: hands on to System.Media.SoundPlayer where the host has a
+// sound device, and plays nothing where it has none (there Mono's player never leaves its play loop).
 namespace OpenNETCF.Media
 {
     public class SoundPlayer
     {
+        static readonly bool HasSoundDevice = System.Environment.OSVersion.Platform != System.PlatformID.Unix
+            || System.IO.Directory.Exists("/dev/snd") && System.IO.Directory.GetFiles("/dev/snd", "pcmC*D*p").Length > 0;
+
         readonly System.Media.SoundPlayer player = new System.Media.SoundPlayer();
 
         public string SoundLocation
@@ -12,7 +16,7 @@ namespace OpenNETCF.Media
 
         public void Play()
         {
-            player.Play();
+            if (HasSoundDevice) player.Play();
         }
     }
 }
