@@ -28,8 +28,10 @@ namespace Config
             byte[] buffer =new byte[fs.Length];
             fs.Read(buffer, 0, (int)(fs.Length));
             // Carriage returns are stripped so that both CRLF and LF files split into the same
-            // lines; Save writes CRLF back.
+            // lines; Save writes CRLF back. The empty piece after the last line break is no line,
+            // so a load and a save leave the file as it was.
             Data=Encoding.UTF8.GetString(buffer, 0, (int)(fs.Length)).Replace("\r", "").Split('\n');
+            if (Data.Length > 1 && Data[Data.Length - 1] == "") Array.Resize(ref Data, Data.Length - 1);
             
             fs.Close();
         }
@@ -272,9 +274,9 @@ namespace Config
             string Value = DefaultValue;
             try
             {
-                // Unlike the numeric overloads, a missing key returns an empty string, not
-                // DefaultValue.
+                // As with the numeric overloads, a missing or empty key returns DefaultValue.
                 Value = GetKeyValueString(SectionName, KeyName);
+                if (Value == "") Value = DefaultValue;
             }
             catch { }
             return Value;

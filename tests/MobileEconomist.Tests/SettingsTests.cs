@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -142,6 +143,19 @@ namespace MobileEconomist.Tests
                 Assert.Contains("Российский рубль = RUB", (System.Collections.Generic.List<string>)typeof(MainForm)
                     .GetField("CurrencyTable", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
             }
+        }
+
+        [Fact]
+        public void AKeyMissingFromALanguageFileReadsAsTheDefaultGiven()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "[English]\r\n_Back = Back\r\n");
+
+            var ini = new Config.IniFile(file);
+            File.Delete(file);
+
+            Assert.Equal("Back", ini.ReadKey("English", "_Back", "none"));
+            Assert.Equal("none", ini.ReadKey("English", "_Missing", "none"));
         }
 
         [Fact]
