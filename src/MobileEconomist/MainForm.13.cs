@@ -2421,11 +2421,11 @@ namespace MobileEconomist
                         break;
                     case ActionTypes.ExportLastMonth:
                         {
-                            // The same month arithmetic applied one month earlier. The start of
-                            // last month is computed from today's day number after moving back a
-                            // month, so on the 31st a shorter previous month clamps first.
-                            ExportDate1 = DateTime.Today.AddMonths(-1).AddDays(-DateTime.Today.Day + 1);
-                            ExportDate2 = DateTime.Today.AddMonths(-1).AddDays(-DateTime.Today.Day + 1).AddMonths(1).AddSeconds(-1); ;
+                            // The same month arithmetic applied one month earlier. The first of
+                            // this month is found before moving back a month, so a shorter
+                            // previous month cannot clamp the day.
+                            ExportDate1 = DateTime.Today.AddDays(-DateTime.Today.Day + 1).AddMonths(-1);
+                            ExportDate2 = DateTime.Today.AddDays(-DateTime.Today.Day + 1).AddMonths(-1).AddMonths(1).AddSeconds(-1); ;
 
                             string ScreenName = ((ScreenPathItem)ScreenPath[ScreenPath.Count - 3]).ScreenName;
                             ScreenClass Scr = LoadScreen(ScreenName);
@@ -2511,8 +2511,8 @@ namespace MobileEconomist
                     case ActionTypes.HistoryExpenseLastMonth:
                     case ActionTypes.HistoryIncomeLastMonth:
                         {
-                            ReportDate1 = DateTime.Today.AddMonths(-1).AddDays(-DateTime.Today.Day + 1);
-                            ReportDate2 = DateTime.Today.AddMonths(-1).AddDays(-DateTime.Today.Day + 1).AddMonths(1).AddSeconds(-1); ;
+                            ReportDate1 = DateTime.Today.AddDays(-DateTime.Today.Day + 1).AddMonths(-1);
+                            ReportDate2 = DateTime.Today.AddDays(-DateTime.Today.Day + 1).AddMonths(-1).AddMonths(1).AddSeconds(-1); ;
 
                             string ScreenName = ((ScreenPathItem)ScreenPath[ScreenPath.Count - 3]).ScreenName;
                             ScreenClass Scr = LoadScreen(ScreenName);

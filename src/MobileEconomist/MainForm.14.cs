@@ -95,7 +95,7 @@ namespace MobileEconomist
         #region deleting a restore point
         /// <summary>
         /// FileName is "folder\MobileEconomist.db", so only the folder part is passed on for
-        /// deletion. On success the list is rebuilt.
+        /// deletion. The list is then rebuilt, and false tells that the folder could not be removed.
         /// </summary>
         private bool DeleteRestorePoint()
         {
@@ -111,9 +111,9 @@ namespace MobileEconomist
                     throw (new Exception());
                 int idx = CurrentRestorePoint.FileName.LastIndexOf("\\");
                 string fName = CurrentRestorePoint.FileName.Substring(0, idx);
-                this.DeleteBackupFolder(fName);
+                bool deleted = this.DeleteBackupFolder(fName);
                 GetRestoreInfo();
-                return true;
+                return deleted;
             }
             catch
             {

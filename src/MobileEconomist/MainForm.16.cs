@@ -221,7 +221,7 @@ namespace MobileEconomist
                 sb1.BoundsRect.Width = 72;
                 sb1.BoundsRect.Height = 90;
                 scr.Buttons.Add(sb1);
-                if (RealScreenNumber * 6 + 6 < Dirs.Length)
+                if (RealScreenNumber * 6 + 6 < ButtonNumber)
                 {
                     sb1 = new ScreenButton(scr);
                     sb1.ActionType = ActionTypes.MakeScreen;
@@ -291,10 +291,12 @@ namespace MobileEconomist
             #region IComparer<ReportItem> Members
 
             /// <summary>
-            /// Sorts by value in descending order.
+            /// Sorts by value in descending order; equal values compare equal.
             /// </summary>
             public int Compare(ReportItem x, ReportItem y)
             {
+                if (x.value == y.value)
+                    return 0;
                 if (x.value > y.value)
                     return -1;
                 else

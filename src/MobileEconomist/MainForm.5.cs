@@ -35,13 +35,17 @@ namespace MobileEconomist
 
         // In balance mode the screen is drawn from the top and the panel fills the space below it.
         // The PIN screen stays centred because it is drawn split around the gap (see the end of
-        // this method).
+        // this method). In white mode every screen is drawn from the top.
         if(wideScreenType == WideScreenType.wstBalance)
         {
           if(ActiveScreen.Name != "FirstPasswordScreen")
           {
             yPos = 0;
           }
+        }
+        if(wideScreenType == WideScreenType.wstWhite)
+        {
+          yPos = 0;
         }
 
 			  // The source rectangle and the destination offset are the same, so only the changed
@@ -263,6 +267,7 @@ namespace MobileEconomist
 						gMain.DrawLine(p, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
 						gMain.DrawLine(p, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
 					}
+					p.Dispose();
 				}
 			}
 
@@ -1212,19 +1217,16 @@ namespace MobileEconomist
 						PNGImageFactory.CreateImageFromFile(ExePath + "Images\\" + CurrentItemImage, out image);
 						destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(110 * ScaleKoeff), (int)(147 * ScaleKoeff), (int)(158 * ScaleKoeff), (int)(195 * ScaleKoeff));
 						image.Draw(h, destRect, null);
-						// The currency is drawn inside the try after the image, so a failed image
-						// load also skips the currency text.
-						tempRect = ScaleRect(new Rectangle(164, 136, 228, 64));
-						sf.Alignment = StringAlignment.Near;
-						gMain.ReleaseHdc(h);
-						gMain.DrawString(CurrentCurrency, Font10, BlackBrush, tempRect, sf);
-						h = gMain.GetHdc();
 					}
 					catch{}
 					finally
 					{
 						gMain.ReleaseHdc(h);
 					}
+					// The currency is drawn after the image, whether or not the image loaded.
+					tempRect = ScaleRect(new Rectangle(164, 136, 228, 64));
+					sf.Alignment = StringAlignment.Near;
+					gMain.DrawString(CurrentCurrency, Font10, BlackBrush, tempRect, sf);
 				}
 			}
 
@@ -1249,16 +1251,14 @@ namespace MobileEconomist
 							PNGImageFactory.CreateImageFromFile(ExePath + "Images\\" + NewItemImage, out image);
 							destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(110 * ScaleKoeff), (int)(147 * ScaleKoeff), (int)(158 * ScaleKoeff), (int)(195 * ScaleKoeff));
 							image.Draw(h, destRect, null);
-							tempRect = ScaleRect(new Rectangle(164, 136, 228, 64));
-							gMain.ReleaseHdc(h);
-							gMain.DrawString(NewCurrency, Font10, BlackBrush, tempRect, sf);
-							h = gMain.GetHdc();
 						}
 						catch{}
 						finally
 						{
 							gMain.ReleaseHdc(h);
 						}
+						tempRect = ScaleRect(new Rectangle(164, 136, 228, 64));
+						gMain.DrawString(NewCurrency, Font10, BlackBrush, tempRect, sf);
 					}
 				}
 			}
@@ -1632,13 +1632,16 @@ namespace MobileEconomist
 					if(RowUpdateRect.Width != 0)
 					{
 						int rowYPos = (this.Height - ScreenHeight) / 2;
-            if(wideScreenType == WideScreenType.wstBalance)
+            if(wideScreenType != WideScreenType.wstNone)
             {
               rowYPos = 0;
             }
 
 						e.Graphics.DrawImage(destBitmap, RowUpdateRect.Left, rowYPos + RowUpdateRect.Top, RowUpdateRect, GraphicsUnit.Pixel);
 						System.Threading.Thread.Sleep(60);
+						sf.Dispose();
+						gMain.Dispose();
+						destBitmap.Dispose();
 						return;
 					}
 				}
@@ -1810,13 +1813,16 @@ namespace MobileEconomist
 					if(RowUpdateRect.Width != 0)
 					{
 						int rowYPos = (this.Height - ScreenHeight) / 2;
-            if(wideScreenType == WideScreenType.wstBalance)
+            if(wideScreenType != WideScreenType.wstNone)
             {
               rowYPos = 0;
             }
 						
 						e.Graphics.DrawImage(destBitmap, RowUpdateRect.Left, rowYPos + RowUpdateRect.Top, RowUpdateRect, GraphicsUnit.Pixel);
 						System.Threading.Thread.Sleep(60);
+						sf.Dispose();
+						gMain.Dispose();
+						destBitmap.Dispose();
 						return;
 					}
 				}
@@ -2480,11 +2486,13 @@ namespace MobileEconomist
         }
       }
 
-			// The waiting bar is drawn over the finished frame, offset by yPos like the screen.
+			// The waiting bar is drawn over the finished frame, offset by yPos like the screen, which
+			// sits at the top in the balance and white modes.
 			if(ShowWaitingBar)
 			{
+				int barYPos = wideScreenType == WideScreenType.wstNone ? yPos : 0;
 				PNGImageFactory.CreateImageFromFile(ExePath + "Images\\System\\WaitingBar.png", out image);
-				destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(22 * ScaleKoeff), yPos + (int)(128 * ScaleKoeff), (int)(218 * ScaleKoeff), yPos + (int)(205 * ScaleKoeff));
+				destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(22 * ScaleKoeff), barYPos + (int)(128 * ScaleKoeff), (int)(218 * ScaleKoeff), barYPos + (int)(205 * ScaleKoeff));
 				h = e.Graphics.GetHdc();
 				image.Draw(h, destRect, null);
 				e.Graphics.ReleaseHdc(h);
@@ -2510,13 +2518,12 @@ namespace MobileEconomist
 				profiler.AddItem("LoadArticlesTable - End");
 				if(wideScreenType == WideScreenType.wstBalance)
 				{
-					// Now that accounts exist, only the panel area is invalidated to replace the
-					// "Loading" text. That area is the same as e.ClipRectangle only for a full
-					// paint, so the panel check above depends on how the invalidation reaches
-					// Paint.
+					// Now that accounts exist, the panel is drawn again to replace the "Loading"
+					// text. The whole form is invalidated, because the panel check above draws
+					// it only on a full-window paint.
 					if(yPos != 0)
 					{
-						this.Invalidate(new Rectangle(0, ScreenHeight, this.Width, this.Height - ScreenHeight));
+						this.Invalidate();
 					}
 				}
 			}

@@ -32,7 +32,7 @@ namespace MobileEconomist
                                     "(select ACCOUNT, ARTICLE, VALUE, DT, TR_TYPE, COMMENT from transactions where STATE=-1 "+
                                         Account + "AND ARTICLE<>'0' " + GetDateTimeFilterStringForExport() + 
                                             " union select ARTICLE as ACCOUNT, ACCOUNT as ARTICLE,  abs(VALUE) as VALUE, DT, TR_TYPE, COMMENT from transactions where TR_TYPE=10 " +
-                                                           Account.Replace("ACCOUNT", "ARTICLE") + " ) ORDER BY ACCOUNT, DT";
+                                                           Account.Replace("ACCOUNT", "ARTICLE") + GetDateTimeFilterStringForExport() + " ) ORDER BY ACCOUNT, DT";
 
                 SQLiteDataAdapter dap = new SQLiteDataAdapter(cmd);
                 dap.Fill(ReportTable);
@@ -77,7 +77,7 @@ namespace MobileEconomist
                         {
                             Category = GetCategoryName(ReportTable.Rows[i]["ARTICLE"].ToString(), "Expense");
                         }
-                        if (value > 0)
+                        if (value >= 0)
                         {
                             Category = GetCategoryName(ReportTable.Rows[i]["ARTICLE"].ToString(), "Income");
                         }
@@ -430,6 +430,8 @@ namespace MobileEconomist
                 if (o.ToString() == "1")
                 {
                     transaction.Commit();
+                    transaction.Dispose();
+                    cmd.Dispose();
                     return;
                 }
 

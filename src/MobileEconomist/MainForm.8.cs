@@ -422,8 +422,12 @@ namespace MobileEconomist
 			}
 			catch
 			{
-				trans.Rollback();
-				trans.Dispose();
+				// The amount is converted before the transaction begins, so there may be none.
+				if (trans != null)
+				{
+					trans.Rollback();
+					trans.Dispose();
+				}
 
 				MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
 

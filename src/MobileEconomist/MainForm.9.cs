@@ -15,7 +15,7 @@ namespace MobileEconomist
 		/// <summary>
 		/// Writes to a ".tmp" file first and replaces the real file only once the temp file reloads
 		/// as XML, so a failed or partial write never overwrites the last good file. If the check
-		/// fails, the old file stays and the temp file is left on disk.
+		/// fails, the old file stays, the temp file is left on disk and false is returned.
 		/// </summary>
 		private bool SaveIncomeArticles()
 		{
@@ -39,6 +39,7 @@ namespace MobileEconomist
 					File.Copy(fileName + ".tmp", fileName);
 					File.Delete(fileName + ".tmp");
 				}
+				else return false;
 				return true;
 			}
 			catch
@@ -66,6 +67,7 @@ namespace MobileEconomist
 					File.Copy(fileName + ".tmp", fileName);
 					File.Delete(fileName + ".tmp");
 				}
+				else return false;
 				return true;
 			}
 			catch
@@ -93,6 +95,7 @@ namespace MobileEconomist
 					File.Copy(fileName + ".tmp", fileName);
 					File.Delete(fileName + ".tmp");
 				}
+				else return false;
 				return true;
 			}
 			catch
@@ -392,8 +395,8 @@ namespace MobileEconomist
 		{
 			try
 			{
-				// Taken once, before any edit below, and used for both the single-dot rule and the
-				// decimal-place limit.
+				// Taken before any edit below, and used for both the single-dot rule and the
+				// decimal-place limit. Clearing the display for a new number clears it too.
 				int indexOfCommaInValue = Sc.ScreenValue.IndexOf(".");
 
 				if (value == "x" || value == "c")
@@ -513,6 +516,7 @@ namespace MobileEconomist
 							if (Sc.Name != "EnterExpenseDigitsScreen" && IsNewOperand)
 							{
 								Sc.ScreenValue = "0";
+								indexOfCommaInValue = -1;
 								IsNewOperandEntered = true;
 								IsNewOperand = false;
 							}

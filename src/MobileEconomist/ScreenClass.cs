@@ -262,6 +262,7 @@ namespace MobileEconomist
                 }
             }
             canvas.ReleaseHdc(DC);
+            canvas.Dispose();
 
             // Scaling happens only when the device width differs from 240. If it fails, the
             // 240x320 image is kept.
@@ -272,6 +273,8 @@ namespace MobileEconomist
                     Bitmap scaled = new Bitmap(MainForm.ScreenWidth, MainForm.ScreenHeight);
                     Graphics scaledGraphics = Graphics.FromImage(scaled);
                     scaledGraphics.DrawImage(screen, new Rectangle(0, 0, MainForm.ScreenWidth, MainForm.ScreenHeight), new Rectangle(0, 0, 240, 320), GraphicsUnit.Pixel);
+                    scaledGraphics.Dispose();
+                    screen.Dispose();
                     screen = scaled;
                 }
                 catch { }

@@ -46,6 +46,17 @@ namespace MobileEconomist.Tests
         }
 
         [Fact]
+        public void ADotAfterAFractionalResultStartsTheNextNumber()
+        {
+            using (var app = Calc("7"))
+            {
+                app.Tap("/", "2", "=", "+", ".", "5");
+
+                Assert.Equal("0.5", app.Screen.ScreenValue);
+            }
+        }
+
+        [Fact]
         public void TheMemoryKeysAddSubtractRecallAndClear()
         {
             using (var app = Calc("5"))

@@ -167,6 +167,14 @@ namespace MobileEconomist.Tests
                 app.Tap("-5");
                 Assert.Equal(0, app.Get("CurrentRestorePointIndex"));
                 Assert.Equal(6, ((ArrayList)app.Get("RestorePoints")).Count);
+
+                folder = ((RestorePoint)((ArrayList)app.Get("RestorePoints"))[1]).FileName.Split('\\')[0];
+                File.WriteAllText(app.Dir + "backup/" + folder + "/note.txt", "");
+                TapRestorePoint(app, folder);
+                app.Tap("Delete");
+
+                Assert.Equal(MainForm.GetWord("_Restore_message3"), Message(app));
+                Assert.True(Directory.Exists(app.Dir + "backup/" + folder));
             }
         }
 
@@ -179,6 +187,8 @@ namespace MobileEconomist.Tests
                 Record(app, 1, 2002, "2-0", "-12.5", now, "bus");
                 Record(app, 2, 2002, "1-1", "-3", now.AddDays(1), "later");
                 Record(app, 3, 2004, "1-0", "40", now, "card");
+                app.Execute("insert into transactions (ID, ACCOUNT, ARTICLE, VALUE, DT, TR_TYPE) values (4, 2004, '2002', -5, '"
+                    + now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss") + "', 10)");
 
                 app.Tap("Settings", "Data", "Export", "Account", "2002", "Period", "Periods", "Today");
                 Assert.Equal("DataExportScreen", app.ScreenName);
