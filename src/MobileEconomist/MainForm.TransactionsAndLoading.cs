@@ -185,17 +185,17 @@ namespace MobileEconomist
 					object DestinationBalance = command.ExecuteScalar();
 				
 					// SourceBalance = SourceBalance + (old Value) - (new Value)
-					string V = (Convert.ToDecimal(SourceBalance) + Math.Abs(Convert.ToDecimal(CurrentTransactionValue, NumberFormat)) - Math.Abs(Convert.ToDecimal(NewValue, NumberFormat))).ToString(NumberFormat);
+					string newBalance = (Convert.ToDecimal(SourceBalance) + Math.Abs(Convert.ToDecimal(CurrentTransactionValue, NumberFormat)) - Math.Abs(Convert.ToDecimal(NewValue, NumberFormat))).ToString(NumberFormat);
 					
-					command.CommandText = "update transactions SET VALUE=" + V + " where STATE=-1 AND ACCOUNT=@account and ARTICLE='0'";
+					command.CommandText = "update transactions SET VALUE=" + newBalance + " where STATE=-1 AND ACCOUNT=@account and ARTICLE='0'";
 					command.ExecuteNonQuery();
 
 					
 					// DestinationBalance = DestinationBalance - (oldValue / oldRate) + (newValue / newRate)
 
-					V = (Convert.ToDecimal(DestinationBalance) - Math.Abs(Convert.ToDecimal(CurrentTransactionValue, NumberFormat) / Convert.ToDecimal(CurrentTransactionRate, NumberFormat)) + Math.Abs(Convert.ToDecimal(NewValue, NumberFormat)) / Convert.ToDecimal(Rate, NumberFormat)).ToString(NumberFormat);
+					newBalance = (Convert.ToDecimal(DestinationBalance) - Math.Abs(Convert.ToDecimal(CurrentTransactionValue, NumberFormat) / Convert.ToDecimal(CurrentTransactionRate, NumberFormat)) + Math.Abs(Convert.ToDecimal(NewValue, NumberFormat)) / Convert.ToDecimal(Rate, NumberFormat)).ToString(NumberFormat);
 				
-					command.CommandText = "update transactions SET VALUE=" + V + " where STATE=-1 AND ACCOUNT=@article and ARTICLE='0'";
+					command.CommandText = "update transactions SET VALUE=" + newBalance + " where STATE=-1 AND ACCOUNT=@article and ARTICLE='0'";
 					command.ExecuteNonQuery();
 				}
 
@@ -242,10 +242,10 @@ namespace MobileEconomist
 			
 				int nID = 0;
 
-				decimal dVal = Convert.ToDecimal(Value, NumberFormat);
+				decimal amount = Convert.ToDecimal(Value, NumberFormat);
 				// The destination receives the amount divided by the rate. Example: 300 at rate 30
 				// credits 10.
-				decimal dValTransfer = Convert.ToDecimal(Value, NumberFormat) / Convert.ToDecimal(TransferRate, NumberFormat);
+				decimal receivedAmount = Convert.ToDecimal(Value, NumberFormat) / Convert.ToDecimal(TransferRate, NumberFormat);
 				
 				command.CommandText = "select VALUE from transactions where STATE=-1 AND ACCOUNT=@current and ARTICLE='0'";
 				object SourceBalance = command.ExecuteScalar();
@@ -299,12 +299,12 @@ namespace MobileEconomist
 					return false;
 				}
 
-				string V = (Convert.ToDecimal(SourceBalance, NumberFormat) - Convert.ToDecimal(dVal, NumberFormat)).ToString(NumberFormat);
-				command.CommandText = "update transactions SET VALUE=" + V + " where ACCOUNT=@current and ARTICLE='0'";
+				string newBalance = (Convert.ToDecimal(SourceBalance, NumberFormat) - Convert.ToDecimal(amount, NumberFormat)).ToString(NumberFormat);
+				command.CommandText = "update transactions SET VALUE=" + newBalance + " where ACCOUNT=@current and ARTICLE='0'";
 				command.ExecuteNonQuery();
 
-				V = (Convert.ToDecimal(DestinationBalance, NumberFormat) + Convert.ToDecimal(dValTransfer, NumberFormat)).ToString(NumberFormat);
-				command.CommandText = "update transactions SET VALUE=" + V + " where ACCOUNT=@transfer and ARTICLE='0'";
+				newBalance = (Convert.ToDecimal(DestinationBalance, NumberFormat) + Convert.ToDecimal(receivedAmount, NumberFormat)).ToString(NumberFormat);
+				command.CommandText = "update transactions SET VALUE=" + newBalance + " where ACCOUNT=@transfer and ARTICLE='0'";
 				command.ExecuteNonQuery();
 
 				// add new ID
@@ -321,7 +321,7 @@ namespace MobileEconomist
 				// A transfer is one row on the source account with ARTICLE set to the destination
 				// account, a negative VALUE, the rate, and TR_TYPE 10. EditTransferTransaction
 				// reads this shape back.
-				command.CommandText = "insert into transactions (ID, ACCOUNT, ARTICLE, VALUE, DT, RATE, TR_TYPE, COMMENT) values (" + nID.ToString() + ", @current, @transfer, " + Convert.ToDecimal(-dVal, NumberFormat).ToString(NumberFormat) + ", datetime('now', 'localtime'), '" + Convert.ToDecimal(TransferRate, NumberFormat).ToString(NumberFormat) + "', 10, @comment)";
+				command.CommandText = "insert into transactions (ID, ACCOUNT, ARTICLE, VALUE, DT, RATE, TR_TYPE, COMMENT) values (" + nID.ToString() + ", @current, @transfer, " + Convert.ToDecimal(-amount, NumberFormat).ToString(NumberFormat) + ", datetime('now', 'localtime'), '" + Convert.ToDecimal(TransferRate, NumberFormat).ToString(NumberFormat) + "', 10, @comment)";
 
 				command.ExecuteNonQuery();
 			
@@ -393,8 +393,8 @@ namespace MobileEconomist
 				}
 
 				// add Value to previows account value
-				string V = (Convert.ToDouble(Balance, NumberFormat) + Convert.ToDouble(Value, NumberFormat)).ToString(NumberFormat);;
-				command.CommandText = "update transactions SET VALUE=" + V + " where ACCOUNT=@account and ARTICLE='0'";
+				string newBalance = (Convert.ToDouble(Balance, NumberFormat) + Convert.ToDouble(Value, NumberFormat)).ToString(NumberFormat);;
+				command.CommandText = "update transactions SET VALUE=" + newBalance + " where ACCOUNT=@account and ARTICLE='0'";
 				command.ExecuteNonQuery();
 
 				// add new ID
@@ -527,8 +527,8 @@ namespace MobileEconomist
 					}
 
 					// add Value to previows account value
-					string V = (Convert.ToDouble(Balance, NumberFormat) + Convert.ToDouble(Value, NumberFormat)).ToString(NumberFormat);;
-					command.CommandText = "update transactions SET VALUE=" + V + " where ACCOUNT=@account and ARTICLE='0'";
+					string newBalance = (Convert.ToDouble(Balance, NumberFormat) + Convert.ToDouble(Value, NumberFormat)).ToString(NumberFormat);;
+					command.CommandText = "update transactions SET VALUE=" + newBalance + " where ACCOUNT=@account and ARTICLE='0'";
 					command.ExecuteNonQuery();
 
 					// add new ID
@@ -575,14 +575,14 @@ namespace MobileEconomist
 			try {
 			LanguageTable.Clear();
 
-			Config.IniFile l = new Config.IniFile(ExePath + "languages\\" + Language + "\\" + Language + "_data.ini");
-			for (int i=0; i<l.Data.Length; i++)
+			Config.IniFile iniFile = new Config.IniFile(ExePath + "languages\\" + Language + "\\" + Language + "_data.ini");
+			for (int i=0; i<iniFile.Data.Length; i++)
 			{
         // Empty lines and "[section]" headers are skipped. Entries stay as "key = value" text.
-        if (l.Data[i] != ""
-          && !l.Data[i].StartsWith("["))
+        if (iniFile.Data[i] != ""
+          && !iniFile.Data[i].StartsWith("["))
         {
-				  LanguageTable.Add(l.Data[i]);
+				  LanguageTable.Add(iniFile.Data[i]);
         }
 			}
 			// sorting table
@@ -590,13 +590,13 @@ namespace MobileEconomist
 
 			CurrencyTable.Clear();
 
-			l = new Config.IniFile(ExePath + "languages\\" + Language + "\\" + Language + "_currency.ini");
+			iniFile = new Config.IniFile(ExePath + "languages\\" + Language + "\\" + Language + "_currency.ini");
 			// The first character of the currency file's first line is dropped before the lines
 			// are filtered.
-			l.Data[0] = l.Data[0].Substring(1);
-			for (int i=0; i<l.Data.Length; i++)
+			iniFile.Data[0] = iniFile.Data[0].Substring(1);
+			for (int i=0; i<iniFile.Data.Length; i++)
 			{
-				if (l.Data[i] != "" && !l.Data[i].StartsWith("[")) CurrencyTable.Add(l.Data[i]);
+				if (iniFile.Data[i] != "" && !iniFile.Data[i].StartsWith("[")) CurrencyTable.Add(iniFile.Data[i]);
 			}
 			// sorting table
 			CurrencyTable.Sort();
@@ -671,46 +671,46 @@ namespace MobileEconomist
 					DoBacklight = false;
 				}
 				
-				int temp = 1;
+				int settingCode = 1;
 				try
 				{
-					temp = Convert.ToInt32(node.Attributes["BackupType"].Value);
+					settingCode = Convert.ToInt32(node.Attributes["BackupType"].Value);
 				}
 				catch
 				{
-					temp = 1;
+					settingCode = 1;
 				}
 				// A number outside 0 to 2 leaves backupType as it was. The same holds for the two
 				// settings below.
-				if (temp == 0) backupType = BackupType.btDay;
-				if (temp == 1) backupType = BackupType.btWeek;
-				if (temp == 2) backupType = BackupType.btMonth;
+				if (settingCode == 0) backupType = BackupType.btDay;
+				if (settingCode == 1) backupType = BackupType.btWeek;
+				if (settingCode == 2) backupType = BackupType.btMonth;
 				
-				temp = 0;
+				settingCode = 0;
 				try
 				{
-					temp = Convert.ToInt32(node.Attributes["ScreenType"].Value);
+					settingCode = Convert.ToInt32(node.Attributes["ScreenType"].Value);
 				}
 				catch
 				{
-					temp = 0;
+					settingCode = 0;
 				}
-				if (temp == 0) wideScreenType = WideScreenType.wstNone;
-				if (temp == 1) wideScreenType = WideScreenType.wstBalance;
-				if (temp == 2) wideScreenType = WideScreenType.wstWhite;
+				if (settingCode == 0) wideScreenType = WideScreenType.wstNone;
+				if (settingCode == 1) wideScreenType = WideScreenType.wstBalance;
+				if (settingCode == 2) wideScreenType = WideScreenType.wstWhite;
 				
-				temp = 0;
+				settingCode = 0;
 				try
 				{
-					temp = Convert.ToInt32(node.Attributes["ReturnType"].Value);
+					settingCode = Convert.ToInt32(node.Attributes["ReturnType"].Value);
 				}
 				catch
 				{
-					temp = 0;
+					settingCode = 0;
 				}
-				if (temp == 0) returnType = ReturnType.rtMenu;
-				if (temp == 1) returnType = ReturnType.rtAccount;
-				if (temp == 2) returnType = ReturnType.rtCategory;
+				if (settingCode == 0) returnType = ReturnType.rtMenu;
+				if (settingCode == 1) returnType = ReturnType.rtAccount;
+				if (settingCode == 2) returnType = ReturnType.rtCategory;
 			}
 			catch
 			{
@@ -828,13 +828,13 @@ namespace MobileEconomist
         /// Predicate used with List.Find. It takes only one argument, so the key being searched for
         /// is passed through the static CryptoKey set by GetWord.
         /// </summary>
-        private static bool MatchesKey(string s)
+        private static bool MatchesKey(string entry)
         {
             try{
-            int i = s.IndexOf('=');
-            if (i != -1)
+            int separatorIndex = entry.IndexOf('=');
+            if (separatorIndex != -1)
             {
-                return s.Substring(0, i).Trim(' ') == CryptoKey;
+                return entry.Substring(0, separatorIndex).Trim(' ') == CryptoKey;
             }
             return false;
             }catch{return false;}
@@ -850,12 +850,11 @@ namespace MobileEconomist
                 {
                     // look up s in tables
                     CryptoKey = Key;
-                    string value = LanguageTable.Find(MatchesKey);
-                    if (null != value && "" != value) 
+                    string entry = LanguageTable.Find(MatchesKey);
+                    if (null != entry && "" != entry) 
                     {
-                        int i = value.IndexOf('=');
-                        string result = value.Substring(i + 1).Trim();
-                        return result;
+                        int separatorIndex = entry.IndexOf('=');
+                        return entry.Substring(separatorIndex + 1).Trim();
                     }
 
                     // An untranslated key falls back to its own text with underscores as spaces.
