@@ -25,9 +25,9 @@ namespace MobileEconomist
 				// A leftover temp file from an earlier failed save must go, because
 				// FileMode.CreateNew throws if the file already exists.
 				if (File.Exists(fileName + ".tmp")) File.Delete(fileName + ".tmp");
-				XmlSerializer s = new XmlSerializer(typeof(Item));
+				XmlSerializer serializer = new XmlSerializer(typeof(Item));
 				FileStream fs = new FileStream(fileName + ".tmp", FileMode.CreateNew, FileAccess.Write);
-				s.Serialize(fs, IncomeRootArticles);
+				serializer.Serialize(fs, IncomeRootArticles);
 				// The stream must be closed before TestXMLFile reopens the file and before
 				// File.Copy reads it.
 				fs.Close();
@@ -57,9 +57,9 @@ namespace MobileEconomist
 			{
 				String fileName = ExePath + @"\languages\" + Language + @"\" + Language + "_expense_articles.xml";
 				if (File.Exists(fileName + ".tmp")) File.Delete(fileName + ".tmp");
-				XmlSerializer s = new XmlSerializer(typeof(Item));
+				XmlSerializer serializer = new XmlSerializer(typeof(Item));
 				FileStream fs = new FileStream(fileName + ".tmp", FileMode.CreateNew, FileAccess.Write);
-				s.Serialize(fs, ExpenseRootArticles);
+				serializer.Serialize(fs, ExpenseRootArticles);
 				fs.Close();
 				if (TestXMLFile(fileName + ".tmp"))
 				{
@@ -85,9 +85,9 @@ namespace MobileEconomist
 			{
 				String fileName = ExePath + @"\languages\" + Language + @"\" + Language + "_accounts.xml";
 				if (File.Exists(fileName + ".tmp")) File.Delete(fileName + ".tmp");
-				XmlSerializer s = new XmlSerializer(typeof(Item));
+				XmlSerializer serializer = new XmlSerializer(typeof(Item));
 				FileStream fs = new FileStream(fileName + ".tmp", FileMode.CreateNew, FileAccess.Write);
-				s.Serialize(fs, AccountsRootItem);
+				serializer.Serialize(fs, AccountsRootItem);
 				fs.Close();
 				if (TestXMLFile(fileName + ".tmp"))
 				{
@@ -208,14 +208,14 @@ namespace MobileEconomist
 				profiler.AddItem("XMLDoc.Load");
 				XMLDoc.Load(ExePath + "MobileEconomist.xml");
 
-				DataColumn _dc;
-				_dc = new DataColumn("ARTICLE_NAME", Type.GetType("System.String"));
-				HistoryTable.Columns.Add(_dc);
+				DataColumn column;
+				column = new DataColumn("ARTICLE_NAME", Type.GetType("System.String"));
+				HistoryTable.Columns.Add(column);
 
-				_dc = new DataColumn("ARTICLE_NAME", Type.GetType("System.String"));
-				ReportTable.Columns.Add(_dc);
-				_dc = new DataColumn("ACCOUNT_NAME", Type.GetType("System.String"));
-				ReportTable.Columns.Add(_dc);
+				column = new DataColumn("ARTICLE_NAME", Type.GetType("System.String"));
+				ReportTable.Columns.Add(column);
+				column = new DataColumn("ACCOUNT_NAME", Type.GetType("System.String"));
+				ReportTable.Columns.Add(column);
 
 				profiler.AddItem("LoadScreen - ActiveScreen - start");
 				if (ActiveScreen != null)
@@ -298,17 +298,17 @@ namespace MobileEconomist
 					Sc.ScreenValue = "";
 				return;
 			}
-			string sValues = GetWord(btn.Text);
+			string letters = GetWord(btn.Text);
 			// Wraps the cycle back to the first letter once index runs past the end. Example:
 			// index 3 on "abc" gives "a".
-			if (index >= sValues.Length) index = 0;
-			string sValue = sValues[index].ToString();
-			if (ShiftState) sValue = sValue.ToString().ToUpper();
-			if (sValue == "_") sValue = " "; // для пробелов на кнопке используется символ '_'
+			if (index >= letters.Length) index = 0;
+			string letter = letters[index].ToString();
+			if (ShiftState) letter = letter.ToString().ToUpper();
+			if (letter == "_") letter = " "; // для пробелов на кнопке используется символ '_'
 			if (MouseUpTimer.Enabled)
-				Sc.ScreenValue = Sc.ScreenValue.Substring(0, Sc.ScreenValue.Length - 1) + sValue;
+				Sc.ScreenValue = Sc.ScreenValue.Substring(0, Sc.ScreenValue.Length - 1) + letter;
 			else
-				Sc.ScreenValue = Sc.ScreenValue + sValue;
+				Sc.ScreenValue = Sc.ScreenValue + letter;
 		}
 		/// <summary>
 		/// The clear key shows "x" when the display is "0" with no pending operation, and "c"
@@ -357,35 +357,35 @@ namespace MobileEconomist
 				ScreenName = "MainMenuScreen";
 			else
 				ScreenName = ((ScreenPathItem)(ScreenPath[ScreenPath.Count - 2])).ScreenName;
-			ScreenClass OpenScreenName = LoadScreen(ScreenName);
-			if (OpenScreenName.Name == "ExpenseDigitsScreen" ||
-				OpenScreenName.Name == "IncomeDigitsScreen" ||
-				OpenScreenName.Name == "DepositeDigitsScreen" ||
-				OpenScreenName.Name == "DebtsDigitsScreen" ||
-				OpenScreenName.Name == "ExpenseHistoryDigitsScreen" ||
-				OpenScreenName.Name == "IncomeHistoryDigitsScreen" ||
-				OpenScreenName.Name == "DepositeHistoryDigitsScreen" ||
-				OpenScreenName.Name == "DebtsHistoryDigitsScreen" ||
-				OpenScreenName.Name == "TransfersHistoryDigitsScreen" ||
-				OpenScreenName.Name == "TransfersHistoryChangeRateScreen" ||
-				OpenScreenName.Name == "EmptyDigitsScreen" ||
-				OpenScreenName.Name == "TransferDigitsScreen" ||
-				OpenScreenName.Name == "TransferRateScreen")
+			ScreenClass previousScreen = LoadScreen(ScreenName);
+			if (previousScreen.Name == "ExpenseDigitsScreen" ||
+				previousScreen.Name == "IncomeDigitsScreen" ||
+				previousScreen.Name == "DepositeDigitsScreen" ||
+				previousScreen.Name == "DebtsDigitsScreen" ||
+				previousScreen.Name == "ExpenseHistoryDigitsScreen" ||
+				previousScreen.Name == "IncomeHistoryDigitsScreen" ||
+				previousScreen.Name == "DepositeHistoryDigitsScreen" ||
+				previousScreen.Name == "DebtsHistoryDigitsScreen" ||
+				previousScreen.Name == "TransfersHistoryDigitsScreen" ||
+				previousScreen.Name == "TransfersHistoryChangeRateScreen" ||
+				previousScreen.Name == "EmptyDigitsScreen" ||
+				previousScreen.Name == "TransferDigitsScreen" ||
+				previousScreen.Name == "TransferRateScreen")
 			{
 				try
 				{
 					// Amount screens take the absolute value of the result, with "," replaced by
 					// "." to match NumberFormat. If the value fails to parse, the screen keeps its
 					// own value.
-					OpenScreenName.ScreenValue = Math.Abs(Convert.ToDouble(CurrentValue, NumberFormat)).ToString().Replace(",", ".");
+					previousScreen.ScreenValue = Math.Abs(Convert.ToDouble(CurrentValue, NumberFormat)).ToString().Replace(",", ".");
 				}
 				catch {}
 			}
 
-			if (OpenScreenName != null)
+			if (previousScreen != null)
 			{
-				DeleteScreenFromPath(ActiveScreen, OpenScreenName);
-				NextScreen = OpenScreenName;
+				DeleteScreenFromPath(ActiveScreen, previousScreen);
+				NextScreen = previousScreen;
 				NextBitmap = NextScreen.GetScreen();
 				MakeContentScreen(NextBitmap, NextScreen);
 				OpenScreen(-1);
@@ -397,7 +397,7 @@ namespace MobileEconomist
 			{
 				// Taken before any edit below, and used for both the single-dot rule and the
 				// decimal-place limit. Clearing the display for a new number clears it too.
-				int indexOfCommaInValue = Sc.ScreenValue.IndexOf(".");
+				int indexOfDotInValue = Sc.ScreenValue.IndexOf(".");
 
 				if (value == "x" || value == "c")
 				{
@@ -516,7 +516,7 @@ namespace MobileEconomist
 							if (Sc.Name != "EnterExpenseDigitsScreen" && IsNewOperand)
 							{
 								Sc.ScreenValue = "0";
-								indexOfCommaInValue = -1;
+								indexOfDotInValue = -1;
 								IsNewOperandEntered = true;
 								IsNewOperand = false;
 							}
@@ -525,7 +525,7 @@ namespace MobileEconomist
 						if (value == ".")
 						{
 							if (Sc.Name == "SetPassword1Screen" || Sc.Name == "SetPassword2Screen") return;
-							if (indexOfCommaInValue == -1)
+							if (indexOfDotInValue == -1)
 								Sc.ScreenValue = Sc.ScreenValue + value;
 							UpdateCButton(Sc);
 						}
@@ -549,7 +549,7 @@ namespace MobileEconomist
 								if (Sc.ScreenValue == "0") Sc.ScreenValue = "";
 							}
 
-							if (indexOfCommaInValue == -1)
+							if (indexOfDotInValue == -1)
 							{
 								Sc.ScreenValue = Sc.ScreenValue + value;
 								UpdateCButton(Sc);
@@ -561,7 +561,7 @@ namespace MobileEconomist
 							// over 2 and a digit is added ("1.23"). "1.23" gives 3 and is refused.
 							int maxLength = 2;
 							if (Sc.Name == "TransferRateScreen" || Sc.Name == "TransfersHistoryChangeRateScreen") maxLength = 10;
-							if (Sc.ScreenValue.Length - indexOfCommaInValue > maxLength)
+							if (Sc.ScreenValue.Length - indexOfDotInValue > maxLength)
 								UpdateCButton(Sc);
 							else
 							{
