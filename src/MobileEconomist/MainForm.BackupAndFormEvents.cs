@@ -46,39 +46,39 @@ namespace MobileEconomist
                             if (dirs.Length - 1 - i >= CurrentRestorePointIndex)
                             {
                                 FileInfo file = new FileInfo(di.FullName + "\\" + "MobileEconomist.db");
-                                RestorePoint p = new RestorePoint();
-                                p.FileName = di.Name + "\\" + "MobileEconomist.db";
+                                RestorePoint restorePoint = new RestorePoint();
+                                restorePoint.FileName = di.Name + "\\" + "MobileEconomist.db";
                                 if (Language == "he")
                                 {
                                     // For Hebrew the unit is placed before the number. Integer
                                     // division truncates, so 1536 bytes shows as 1.
-                                    p.FileSize = "KB " + (file.Length / 1024).ToString();
+                                    restorePoint.FileSize = "KB " + (file.Length / 1024).ToString();
                                 }
                                 else
                                 {
-                                    p.FileSize = (file.Length / 1024).ToString() + "KB";
+                                    restorePoint.FileSize = (file.Length / 1024).ToString() + "KB";
                                 }
                                 // With the prefixes removed, the rest is "2014-3-7_9-5-12". Part
                                 // [1] becomes the time "9:5:12" and part [0] is split into year,
                                 // month and day.
                                 string fName = di.Name.Replace("backup_", "").Replace("auto_", "");
                                 if (di.Name.IndexOf("auto_") != -1)
-                                        p.Auto = true;
-                                p.TimeText = fName.Split('_')[1].Replace('-', ':');
+                                        restorePoint.Auto = true;
+                                restorePoint.TimeText = fName.Split('_')[1].Replace('-', ':');
                                 fName = fName.Split('_')[0];
-                                string[] values = fName.Split('-');
+                                string[] dateParts = fName.Split('-');
                                 if (Language == "he")
                                 {
                                     // Hebrew order is year, day, month name. Otherwise it is day,
                                     // month name, year. The month word is looked up by its
                                     // unpadded number, such as _Month3.
-                                    p.DateText = values[0] + ", " + values[2] + " " + GetWord("_Month" + values[1]);
+                                    restorePoint.DateText = dateParts[0] + ", " + dateParts[2] + " " + GetWord("_Month" + dateParts[1]);
                                 }
                                 else
                                 {
-                                    p.DateText = values[2] + " " + GetWord("_Month" + values[1]) + " " + values[0];
+                                    restorePoint.DateText = dateParts[2] + " " + GetWord("_Month" + dateParts[1]) + " " + dateParts[0];
                                 }
-                                RestorePoints.Add(p);
+                                RestorePoints.Add(restorePoint);
                             }
                         }
                     }
@@ -110,8 +110,8 @@ namespace MobileEconomist
                 if (!System.IO.File.Exists(ExePath + "backup" + "\\" + CurrentRestorePoint.FileName))
                     throw (new Exception());
                 int idx = CurrentRestorePoint.FileName.LastIndexOf("\\");
-                string fName = CurrentRestorePoint.FileName.Substring(0, idx);
-                bool deleted = this.DeleteBackupFolder(fName);
+                string folderName = CurrentRestorePoint.FileName.Substring(0, idx);
+                bool deleted = this.DeleteBackupFolder(folderName);
                 GetRestoreInfo();
                 return deleted;
             }
@@ -163,45 +163,45 @@ namespace MobileEconomist
                 File.Delete(ExePath + "MobileEconomist.db");
 
                 int idx = CurrentRestorePoint.FileName.LastIndexOf("\\");
-                string fName = CurrentRestorePoint.FileName.Substring(0, idx);
+                string folderName = CurrentRestorePoint.FileName.Substring(0, idx);
 
-                File.Copy(ExePath + "backup" + "\\" + fName + "\\MobileEconomist.db", ExePath + "MobileEconomist.db");
+                File.Copy(ExePath + "backup" + "\\" + folderName + "\\MobileEconomist.db", ExePath + "MobileEconomist.db");
                 // Failures while restoring options and language files are swallowed, so a restored
                 // database still reports success even if these files are stale.
                 try
                 {
-                    if (File.Exists(ExePath + "backup" + "\\" + fName + "\\options.xml"))
+                    if (File.Exists(ExePath + "backup" + "\\" + folderName + "\\options.xml"))
                     {
                         File.Delete(ExePath + "Options.xml");
-                        File.Copy(ExePath + "backup" + "\\" + fName + "\\options.xml", ExePath + "Options.xml");
+                        File.Copy(ExePath + "backup" + "\\" + folderName + "\\options.xml", ExePath + "Options.xml");
 
-                        string[] LanguagesDir = System.IO.Directory.GetDirectories(ExePath + "backup" + "\\" + fName + "\\languages");
+                        string[] LanguagesDir = System.IO.Directory.GetDirectories(ExePath + "backup" + "\\" + folderName + "\\languages");
                         for (int i = 0; i < LanguagesDir.Length; i++)
                         {
-                            int idxx = LanguagesDir[i].LastIndexOfAny(new char[] { '\\', '/' });
-                            string LName = LanguagesDir[i].Substring(idxx + 1, LanguagesDir[i].Length - idxx - 1);
+                            int separatorIndex = LanguagesDir[i].LastIndexOfAny(new char[] { '\\', '/' });
+                            string LName = LanguagesDir[i].Substring(separatorIndex + 1, LanguagesDir[i].Length - separatorIndex - 1);
                             // Each language is restored on its own. A failure in one leaves the
                             // others untouched, and files missing from the backup keep their
                             // current version.
                             try
                             {
-                                if (File.Exists(ExePath + "backup" + "\\" + fName + "\\languages" + "\\" + LName + "\\" + LName + "_accounts.xml"))
+                                if (File.Exists(ExePath + "backup" + "\\" + folderName + "\\languages" + "\\" + LName + "\\" + LName + "_accounts.xml"))
                                 {
                                     if (File.Exists(ExePath + "languages" + "\\" + LName + "\\" + LName + "_accounts.xml"))
                                         File.Delete(ExePath + "languages" + "\\" + LName + "\\" + LName + "_accounts.xml");
-                                    File.Copy(ExePath + "backup" + "\\" + fName + "\\languages" + "\\" + LName + "\\" + LName + "_accounts.xml", ExePath + "languages" + "\\" + LName + "\\" + LName + "_accounts.xml");
+                                    File.Copy(ExePath + "backup" + "\\" + folderName + "\\languages" + "\\" + LName + "\\" + LName + "_accounts.xml", ExePath + "languages" + "\\" + LName + "\\" + LName + "_accounts.xml");
                                 }
-                                if (File.Exists(ExePath + "backup" + "\\" + fName + "\\languages" + "\\" + LName + "\\" + LName + "_expense_articles.xml"))
+                                if (File.Exists(ExePath + "backup" + "\\" + folderName + "\\languages" + "\\" + LName + "\\" + LName + "_expense_articles.xml"))
                                 {
                                     if (File.Exists(ExePath + "languages" + "\\" + LName + "\\" + LName + "_expense_articles.xml"))
                                         File.Delete(ExePath + "languages" + "\\" + LName + "\\" + LName + "_expense_articles.xml");
-                                    File.Copy(ExePath + "backup" + "\\" + fName + "\\languages" + "\\" + LName + "\\" + LName + "_expense_articles.xml", ExePath + "languages" + "\\" + LName + "\\" + LName + "_expense_articles.xml");
+                                    File.Copy(ExePath + "backup" + "\\" + folderName + "\\languages" + "\\" + LName + "\\" + LName + "_expense_articles.xml", ExePath + "languages" + "\\" + LName + "\\" + LName + "_expense_articles.xml");
                                 }
-                                if (File.Exists(ExePath + "backup" + "\\" + fName + "\\languages" + "\\" + LName + "\\" + LName + "_income_articles.xml"))
+                                if (File.Exists(ExePath + "backup" + "\\" + folderName + "\\languages" + "\\" + LName + "\\" + LName + "_income_articles.xml"))
                                 {
                                     if (File.Exists(ExePath + "languages" + "\\" + LName + "\\" + LName + "_income_articles.xml"))
                                         File.Delete(ExePath + "languages" + "\\" + LName + "\\" + LName + "_income_articles.xml");
-                                    File.Copy(ExePath + "backup" + "\\" + fName + "\\languages" + "\\" + LName + "\\" + LName + "_income_articles.xml", ExePath + "languages" + "\\" + LName + "\\" + LName + "_income_articles.xml");
+                                    File.Copy(ExePath + "backup" + "\\" + folderName + "\\languages" + "\\" + LName + "\\" + LName + "_income_articles.xml", ExePath + "languages" + "\\" + LName + "\\" + LName + "_income_articles.xml");
                                 }
                             }
                             catch
@@ -220,8 +220,7 @@ namespace MobileEconomist
                 {
                 }
                 // Reconnects to the database file that was just copied in.
-                string conn = "Data Source = " + ExePath + "MobileEconomist.db";
-                ConnectToDatabase(conn);
+                ConnectToDatabase("Data Source = " + ExePath + "MobileEconomist.db");
                 return true;
             }
             catch
@@ -255,8 +254,8 @@ namespace MobileEconomist
                     for (int i = 0; i < LanguagesDir.Length; i++)
                     {
 
-                        int idxx = LanguagesDir[i].LastIndexOfAny(new char[] { '\\', '/' });
-                        string LName = LanguagesDir[i].Substring(idxx + 1, LanguagesDir[i].Length - idxx - 1);
+                        int separatorIndex = LanguagesDir[i].LastIndexOfAny(new char[] { '\\', '/' });
+                        string LName = LanguagesDir[i].Substring(separatorIndex + 1, LanguagesDir[i].Length - separatorIndex - 1);
 
                         if (File.Exists(ExePath + "backup" + "\\" + FolderName + "\\languages" + "\\" + LName + "\\" + LName + "_accounts.xml"))
                             File.Delete(ExePath + "backup" + "\\" + FolderName + "\\languages" + "\\" + LName + "\\" + LName + "_accounts.xml");
@@ -308,30 +307,30 @@ namespace MobileEconomist
                             // Name part [2] is the date, for example "2014-3-7". It is compared as
                             // text with unpadded DateTime parts, which matches how MakeBackup
                             // writes it.
-                            string[] v = di.Name.Split('_')[2].Split('-');
+                            string[] dateParts = di.Name.Split('_')[2].Split('-');
                             switch (backupType)
                             {
                                 case BackupType.btMonth:
-                                    if ((v[0] != System.DateTime.Now.Year.ToString()) || (v[1] != System.DateTime.Now.Month.ToString()))
+                                    if ((dateParts[0] != System.DateTime.Now.Year.ToString()) || (dateParts[1] != System.DateTime.Now.Month.ToString()))
                                         DeleteBackupFolder(di.Name);
                                     else
                                         return;
                                     break;
                                 case BackupType.btWeek:
-                                    DateTime d = new DateTime(Convert.ToInt32(v[0]), Convert.ToInt32(v[1]), Convert.ToInt32(v[2]), 0, 0, 1);
+                                    DateTime backupDate = new DateTime(Convert.ToInt32(dateParts[0]), Convert.ToInt32(dateParts[1]), Convert.ToInt32(dateParts[2]), 0, 0, 1);
                                     // Weeks start on Monday, and week 1 is the one holding January
                                     // 1. Only the week numbers are compared.
-                                    int w1 = (System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(
+                                    int currentWeek = (System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(
                                         System.DateTime.Now, CalendarWeekRule.FirstDay, DayOfWeek.Monday));
-                                    int w2 = (System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(
-                                        d, CalendarWeekRule.FirstDay, DayOfWeek.Monday));
-                                    if (w1 != w2)
+                                    int backupWeek = (System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(
+                                        backupDate, CalendarWeekRule.FirstDay, DayOfWeek.Monday));
+                                    if (currentWeek != backupWeek)
                                         DeleteBackupFolder(di.Name);
                                     else
                                         return;
                                     break;
                                 case BackupType.btDay:
-                                    if ((v[0] != System.DateTime.Now.Year.ToString()) || (v[1] != System.DateTime.Now.Month.ToString()) || (v[2] != System.DateTime.Now.Day.ToString()))
+                                    if ((dateParts[0] != System.DateTime.Now.Year.ToString()) || (dateParts[1] != System.DateTime.Now.Month.ToString()) || (dateParts[2] != System.DateTime.Now.Day.ToString()))
                                         DeleteBackupFolder(di.Name);
                                     else
                                         return;
@@ -464,15 +463,13 @@ namespace MobileEconomist
         private void MenuForm_KeyUp(object sender, KeyEventArgs e)
         {
             string key = e.KeyCode.ToString();
-            ScreenClass sc;
             if (key == "F4")
             {
                 if ((ActiveScreen != null && ActiveScreen.Name != "MainMenuScreen")
                     && ActiveScreen.Name != "FirstPasswordScreen")
                 {
                     ScreenPath.Clear();
-                    sc = this.LoadScreen("MainMenuScreen");
-                    NextScreen = sc;
+                    NextScreen = this.LoadScreen("MainMenuScreen");
                     NextBitmap = NextScreen.GetScreen();
                     this.MakeContentScreen(NextBitmap, NextScreen);
                     this.OpenScreen(-1);
@@ -632,7 +629,7 @@ namespace MobileEconomist
             // When using ShowWindow(handle2, 0) to hide the app, the IP menu does not appear.
             // The form must be displayed and minimized for the IP menu to appear.
 
-            ShowWindow(this.Handle, /* SW_MINIMIZE */ 6);
+            ShowWindow(this.Handle, /* SW_MINIMIZE */ SW_MINIMIZED);
 
             #endregion
 
@@ -674,18 +671,18 @@ namespace MobileEconomist
                 item = IncomeRootArticles;
             if (item.Items.Count != 0)
             {
-                int v = index.IndexOf("-");
-                string vv = "";
+                int dashIndex = index.IndexOf("-");
+                string firstPart = "";
                 // With no dash, or a dash in the first position, the whole index is used.
                 // Otherwise "3-1-4" gives "3", and index becomes "1-4".
-                if (v <= 0)
+                if (dashIndex <= 0)
                 {
-                    vv = index;
+                    firstPart = index;
                 }
                 else
                 {
-                    vv = index.Substring(0, v);
-                    index = index.Substring(v + 1);
+                    firstPart = index.Substring(0, dashIndex);
+                    index = index.Substring(dashIndex + 1);
                 }
             }
             return retItem;
