@@ -349,11 +349,11 @@ namespace MobileEconomist
             }
         static private string GetDateTimePeriodString(int Year, int Month, string Language)
             {
-            string s;
+            string monthName;
             if (Month != 0)
                 {
-                s = GetWord("_Month" + Month.ToString());
-                return s[0].ToString().ToUpper() + s.Substring(1, s.Length - 1) + " " + Year.ToString();
+                monthName = GetWord("_Month" + Month.ToString());
+                return monthName[0].ToString().ToUpper() + monthName.Substring(1, monthName.Length - 1) + " " + Year.ToString();
                 }
             else return Year.ToString();
             }
@@ -362,77 +362,77 @@ namespace MobileEconomist
             }
         private string GetAccountCurrency(string ID)
             {
-            string s = "";
+            string currency = "";
             for (int i = 0; i < AccountsRootItem.Items.Count; i++)
                 {
                 if (AccountsRootItem.Items[i].ID.ToString() == ID)
                     {
-                    s = AccountsRootItem.Items[i].Tag;
+                    currency = AccountsRootItem.Items[i].Tag;
                     break;
                     }
                 }
-            return s;
+            return currency;
             }
         private string GetAccountName(string ID)
             {
-            string s = GetWord("_Not_defined");
+            string accountName = GetWord("_Not_defined");
 
             for (int i = 0; i < AccountsRootItem.Items.Count; i++)
                 {
                 if (AccountsRootItem.Items[i].ID.ToString() == ID)
                     {
-                    s = AccountsRootItem.Items[i].Text;
+                    accountName = AccountsRootItem.Items[i].Text;
                     break;
                     }
                 }
-            return s;
+            return accountName;
             }
         private string GetCategoryName(string ID, string Type)
             {
-            string s;
+            string categoryName;
             if (ID == "0")
                 {
                 return GetWord("_All_categories");
                 }
             else
                 {
-                s = "";
-                int n = ID.IndexOf("-");
-                if (n != -1)
+                categoryName = "";
+                int dashIndex = ID.IndexOf("-");
+                if (dashIndex != -1)
                     {
                     if (Type == "Expense")
                         {
-                        s = GetExpenseArticleName(ID.Substring(0, n));
-                        if (ID.IndexOf("-0") == -1) s = s + "-" + GetExpenseArticleName(ID);
+                        categoryName = GetExpenseArticleName(ID.Substring(0, dashIndex));
+                        if (ID.IndexOf("-0") == -1) categoryName = categoryName + "-" + GetExpenseArticleName(ID);
                         }
                     if (Type == "Income")
                         {
-                        s = GetIncomeArticleName(ID.Substring(0, n));
-                        if (ID.IndexOf("-0") == -1) s = s + "-" + GetIncomeArticleName(ID);
+                        categoryName = GetIncomeArticleName(ID.Substring(0, dashIndex));
+                        if (ID.IndexOf("-0") == -1) categoryName = categoryName + "-" + GetIncomeArticleName(ID);
                         }
                     if (Type == "Deposite")
                         {
-                        s = GetDepositeArticleName(ID.Substring(0, n));
-                        if (ID.IndexOf("-0") == -1) s = s + "-" + GetDepositeArticleName(ID);
+                        categoryName = GetDepositeArticleName(ID.Substring(0, dashIndex));
+                        if (ID.IndexOf("-0") == -1) categoryName = categoryName + "-" + GetDepositeArticleName(ID);
                         }
                     }
                 else
                     {
                     if (Type == "Expense")
                         {
-                        s = GetExpenseArticleName(ID);
+                        categoryName = GetExpenseArticleName(ID);
                         }
                     if (Type == "Income")
                         {
-                        s = GetIncomeArticleName(ID);
+                        categoryName = GetIncomeArticleName(ID);
                         }
                     if (Type == "Deposite")
                         {
-                        s = GetDepositeArticleName(ID);
+                        categoryName = GetDepositeArticleName(ID);
                         }
                     }
                 }
-            return s;
+            return categoryName;
             }
         private string GetPassword()
             {
@@ -481,23 +481,23 @@ namespace MobileEconomist
             }
         private string GetDateTimeFilterStringForExport()
             {
-            string s = "";
-            string d1;
-            string d2;
+            string filter = "";
+            string beginDT;
+            string endDT;
             if (ExportDate1 != ExportDate2)
                 {
-                d1 = ExportDate1.Year + "-" +
+                beginDT = ExportDate1.Year + "-" +
                      ExportDate1.Month.ToString().PadLeft(2, '0')
                      + "-" + ExportDate1.Day.ToString().PadLeft(2, '0') + " " +
                      ExportDate1.Hour.ToString().PadLeft(2, '0') + ":" + ExportDate1.Minute.ToString().PadLeft(2, '0') + ":" + ExportDate1.Second.ToString().PadLeft(2, '0');
-                d2 = ExportDate2.Year + "-" +
+                endDT = ExportDate2.Year + "-" +
                      ExportDate2.Month.ToString().PadLeft(2, '0')
                      + "-" + ExportDate2.Day.ToString().PadLeft(2, '0') + " " +
                      ExportDate2.Hour.ToString().PadLeft(2, '0') + ":" + ExportDate2.Minute.ToString().PadLeft(2, '0') + ":" + ExportDate2.Second.ToString().PadLeft(2, '0');
-                s = " and DT>='" + d1 + "' and DT<='" + d2 + "'";
+                filter = " and DT>='" + beginDT + "' and DT<='" + endDT + "'";
                 }
-            else s = "";
-            return s;
+            else filter = "";
+            return filter;
             }
         #endregion
 
