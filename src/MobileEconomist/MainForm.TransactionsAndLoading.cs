@@ -826,7 +826,7 @@ namespace MobileEconomist
 
         /// <summary>
         /// Predicate used with List.Find. It takes only one argument, so the key being searched for
-        /// is passed through the static CryptoKey set by GetWord.
+        /// is passed through the static LookupKey set by GetWord.
         /// </summary>
         private static bool MatchesKey(string entry)
         {
@@ -834,7 +834,7 @@ namespace MobileEconomist
             int separatorIndex = entry.IndexOf('=');
             if (separatorIndex != -1)
             {
-                return entry.Substring(0, separatorIndex).Trim(' ') == CryptoKey;
+                return entry.Substring(0, separatorIndex).Trim(' ') == LookupKey;
             }
             return false;
             }catch{return false;}
@@ -849,7 +849,7 @@ namespace MobileEconomist
                 if (Key.StartsWith("_"))
                 {
                     // look up s in tables
-                    CryptoKey = Key;
+                    LookupKey = Key;
                     string entry = LanguageTable.Find(MatchesKey);
                     if (null != entry && "" != entry) 
                     {

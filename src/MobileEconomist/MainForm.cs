@@ -205,7 +205,7 @@ namespace MobileEconomist
         private string Language = "en";
         static private System.Collections.Generic.List<string> LanguageTable = new System.Collections.Generic.List<string>();
         static private System.Collections.Generic.List<string> CurrencyTable = new System.Collections.Generic.List<string>();
-        static private string CryptoKey = "";
+        static private string LookupKey = "";
 
         // Custom classes
         OpenNETCF.Media.SoundPlayer SoundOutput = new OpenNETCF.Media.SoundPlayer();
