@@ -333,14 +333,13 @@ namespace MobileEconomist
                                 // stays 2.
                                 if (ActiveScreen.Name == "AccountEditScreen")
                                 {
-                                    DeleteResult = DeleteCategory((Item)CurrentItem, "Account");
+                                    DeleteResult = DeleteCategory(CurrentItem, "Account");
                                     if (DeleteResult == true)
                                     {
-                                        int CategoryID = CurrentItem.ID;
                                         // After an account is deleted, MakeEmpty is called with
                                         // the account's ID and "0". This runs only when
                                         // DeleteCategory reports success.
-                                        MakeEmpty(CategoryID.ToString(), "0");
+                                        MakeEmpty(CurrentItem.ID.ToString(), "0");
                                     }
                                     PathDelta = 2;
                                 }
@@ -349,7 +348,7 @@ namespace MobileEconomist
                                     (ActiveScreen.Name == "IncomeArticleEditScreen")
                                     )
                                 {
-                                    DeleteResult = DeleteCategory((Item)CurrentItem, "Income");
+                                    DeleteResult = DeleteCategory(CurrentItem, "Income");
                                     // Category trees can be nested. Each consecutive
                                     // IncomeArticleAction* screen directly below the active one
                                     // adds one to PathDelta. For example, with path [..., Setup,
@@ -370,7 +369,7 @@ namespace MobileEconomist
                                     (ActiveScreen.Name == "ExpenseArticleEditScreen")
                                     )
                                 {
-                                    DeleteResult = DeleteCategory((Item)CurrentItem, "Expense");
+                                    DeleteResult = DeleteCategory(CurrentItem, "Expense");
                                     for (int i = ScreenPath.Count - 2; i > -1; i--)
                                     {
                                         ScreenPathItem SPI = (ScreenPathItem)ScreenPath[i];
@@ -476,30 +475,29 @@ namespace MobileEconomist
                                 // missing, the tap does nothing.
                                 if ((NewItemText != GetWord("_Not_defined")) && (NewItemImage != ""))
                                 {
-                                    Item AccountItem = new Item();
-                                    AccountItem.Text = NewItemText;
-                                    AccountItem.Image = NewItemImage;
+                                    Item NewItem = new Item();
+                                    NewItem.Text = NewItemText;
+                                    NewItem.Image = NewItemImage;
                                     if (ActiveScreen.Name == "NewAccountScreen")
                                     {
-                                        AccountItem.Tag = NewCurrency;
+                                        NewItem.Tag = NewCurrency;
                                         // Account IDs come from MaxAccountID + 1, and MaxAccountID
                                         // itself is not advanced in this branch. Category IDs come
                                         // from the parent's MaxID, which is advanced here so that
                                         // two creations under one parent never share an ID.
-                                        AccountItem.ID = MaxAccountID + 1;
+                                        NewItem.ID = MaxAccountID + 1;
                                     }
                                     else
                                     {
-                                        AccountItem.ID = CurrentItem.MaxID + 1;
+                                        NewItem.ID = CurrentItem.MaxID + 1;
                                         CurrentItem.MaxID++;
                                     }
-                                    CurrentItem.Items.Add(AccountItem);
+                                    CurrentItem.Items.Add(NewItem);
                                     if (ActiveScreen.Name == "NewAccountScreen")
                                     {
-                                        int CategoryID = AccountItem.ID;
                                         // A new account gets an initial zero-value transaction
                                         // with article "0".
-                                        AddTransaction(CategoryID.ToString(), "0", "0", "", false);
+                                        AddTransaction(NewItem.ID.ToString(), "0", "0", "", false);
                                     }
                                     string ScreenName = "";
                                     if ((ScreenPath.Count - PathDelta >= 0))
@@ -993,19 +991,19 @@ namespace MobileEconomist
                                 // characters right after the space, and the minute is the two
                                 // characters three positions later, skipping the separator. A DT
                                 // without this layout throws here.
-                                string TempDate = CurrentTransactionDT;
-                                int Pos = TempDate.IndexOf("-");
-                                CurrentTransactionYear = System.Convert.ToInt16(TempDate.Substring(0, Pos));
-                                TempDate = TempDate.Substring(Pos + 1, TempDate.Length - Pos - 1);
-                                Pos = TempDate.IndexOf("-");
-                                CurrentTransactionMonth = System.Convert.ToByte(TempDate.Substring(0, Pos));
-                                TempDate = TempDate.Substring(Pos + 1, TempDate.Length - Pos - 1);
-                                Pos = TempDate.IndexOf(" ");
-                                CurrentTransactionDay = System.Convert.ToByte(TempDate.Substring(0, Pos));
-                                TempDate = CurrentTransactionDT;
-                                Pos = TempDate.IndexOf(" ");
-                                CurrentTransactionHour = System.Convert.ToByte(TempDate.Substring(Pos + 1, 2));
-                                CurrentTransactionMinute = System.Convert.ToByte(TempDate.Substring(Pos + 4, 2));
+                                string DTText = CurrentTransactionDT;
+                                int Pos = DTText.IndexOf("-");
+                                CurrentTransactionYear = System.Convert.ToInt16(DTText.Substring(0, Pos));
+                                DTText = DTText.Substring(Pos + 1, DTText.Length - Pos - 1);
+                                Pos = DTText.IndexOf("-");
+                                CurrentTransactionMonth = System.Convert.ToByte(DTText.Substring(0, Pos));
+                                DTText = DTText.Substring(Pos + 1, DTText.Length - Pos - 1);
+                                Pos = DTText.IndexOf(" ");
+                                CurrentTransactionDay = System.Convert.ToByte(DTText.Substring(0, Pos));
+                                DTText = CurrentTransactionDT;
+                                Pos = DTText.IndexOf(" ");
+                                CurrentTransactionHour = System.Convert.ToByte(DTText.Substring(Pos + 1, 2));
+                                CurrentTransactionMinute = System.Convert.ToByte(DTText.Substring(Pos + 4, 2));
                             }
                             // The year picker starts from the current bound of the period.
                             // ExportYear, ExportMonth and ExportDay are working copies that the
@@ -1074,8 +1072,8 @@ namespace MobileEconomist
                                     // by a recursive call with IsTimeout still true.
                                     if (IsTimeout == true)
                                     {
-                                        ScreenButton SB = Scr.GetButtonByName(Button.DefaultActionButton);
-                                        if (SB != null)
+                                        ScreenButton DefaultScreenButton = Scr.GetButtonByName(Button.DefaultActionButton);
+                                        if (DefaultScreenButton != null)
                                         {
                                             ActiveScreen = Scr;
                                             if (
@@ -1097,7 +1095,7 @@ namespace MobileEconomist
                                             // The synthetic point is one pixel inside the button's
                                             // left edge and 27 pixels below its top. It must fall
                                             // inside the rectangle that IsButtonClicked tests.
-                                            OnScreenClick(new Point(SB.BoundsRect.Left + 1, SB.BoundsRect.Top + 26 + 1), true);
+                                            OnScreenClick(new Point(DefaultScreenButton.BoundsRect.Left + 1, DefaultScreenButton.BoundsRect.Top + 26 + 1), true);
                                             return;
                                         }
                                     }
@@ -1115,13 +1113,13 @@ namespace MobileEconomist
                                         (Button.NextScreen == "HistoryAccountScreen")
                                         )
                                     {
-                                        ScreenButton SB = Scr.GetButtonByName(DefaultAccount);
-                                        if (SB != null)
+                                        ScreenButton AccountButton = Scr.GetButtonByName(DefaultAccount);
+                                        if (AccountButton != null)
                                         {
-                                            Scr = LoadScreen(SB.NextScreen);
+                                            Scr = LoadScreen(AccountButton.NextScreen);
                                             if (Scr != null)
                                             {
-                                                AddScreenToPath(Scr, SB);
+                                                AddScreenToPath(Scr, AccountButton);
                                             }
                                         }
                                     }
@@ -1238,29 +1236,29 @@ namespace MobileEconomist
                             // After closing a deposit, the originating list is reloaded, size
                             // first, because closing can change the number of rows.
                             CloseDepositeTransaction(CurrentTransactionAccount);
-                            string TempAccount = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
+                            string AccountFilter = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
                             switch (HistoryReturnScreen)
                             {
                                 case "IncomeHistoryScreen":
-                                    GetIncomeHistorySize(TempAccount); GetIncomeHistory(TempAccount);
+                                    GetIncomeHistorySize(AccountFilter); GetIncomeHistory(AccountFilter);
                                     break;
                                 case "ExpenseHistoryScreen":
-                                    GetExpenseHistorySize(TempAccount); GetExpenseHistory(TempAccount);
+                                    GetExpenseHistorySize(AccountFilter); GetExpenseHistory(AccountFilter);
                                     break;
                                 case "DepositeHistoryScreen":
-                                    GetDepositeHistorySize(TempAccount); GetDepositeHistory(TempAccount);
+                                    GetDepositeHistorySize(AccountFilter); GetDepositeHistory(AccountFilter);
                                     break;
                                 case "DebtsHistoryScreen":
-                                    GetDebtsHistorySize(TempAccount); GetDebtsHistory(TempAccount);
+                                    GetDebtsHistorySize(AccountFilter); GetDebtsHistory(AccountFilter);
                                     break;
                                 case "TransfersHistoryScreen":
-                                    GetTransferHistorySize(TempAccount); GetTransferHistory(TempAccount);
+                                    GetTransferHistorySize(AccountFilter); GetTransferHistory(AccountFilter);
                                     break;
                                 case "AllHistoryScreen":
-                                    GetAllHistorySize(TempAccount); GetAllHistory(TempAccount);
+                                    GetAllHistorySize(AccountFilter); GetAllHistory(AccountFilter);
                                     break;
                                 case "FindHistoryScreen":
-                                    GetFindHistorySize(TempAccount); GetFindHistory(TempAccount);
+                                    GetFindHistorySize(AccountFilter); GetFindHistory(AccountFilter);
                                     break;
                             }
                             ScreenClass Scr = LoadScreen(Button.NextScreen);
@@ -1277,29 +1275,29 @@ namespace MobileEconomist
                             // Deletion also reloads the size before the rows, because the list
                             // shrinks.
                             DeleteCurrentTransaction(CurrentTransactionAccount);
-                            string TempAccount = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
+                            string AccountFilter = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
                             switch (HistoryReturnScreen)
                             {
                                 case "IncomeHistoryScreen":
-                                    GetIncomeHistorySize(TempAccount); GetIncomeHistory(TempAccount);
+                                    GetIncomeHistorySize(AccountFilter); GetIncomeHistory(AccountFilter);
                                     break;
                                 case "ExpenseHistoryScreen":
-                                    GetExpenseHistorySize(TempAccount); GetExpenseHistory(TempAccount);
+                                    GetExpenseHistorySize(AccountFilter); GetExpenseHistory(AccountFilter);
                                     break;
                                 case "DepositeHistoryScreen":
-                                    GetDepositeHistorySize(TempAccount); GetDepositeHistory(TempAccount);
+                                    GetDepositeHistorySize(AccountFilter); GetDepositeHistory(AccountFilter);
                                     break;
                                 case "TransfersHistoryScreen":
-                                    GetTransferHistorySize(TempAccount); GetTransferHistory(TempAccount);
+                                    GetTransferHistorySize(AccountFilter); GetTransferHistory(AccountFilter);
                                     break;
                                 case "DebtsHistoryScreen":
-                                    GetDebtsHistorySize(TempAccount); GetDebtsHistory(TempAccount);
+                                    GetDebtsHistorySize(AccountFilter); GetDebtsHistory(AccountFilter);
                                     break;
                                 case "AllHistoryScreen":
-                                    GetAllHistorySize(TempAccount); GetAllHistory(TempAccount);
+                                    GetAllHistorySize(AccountFilter); GetAllHistory(AccountFilter);
                                     break;
                                 case "FindHistoryScreen":
-                                    GetFindHistorySize(TempAccount); GetFindHistory(TempAccount);
+                                    GetFindHistorySize(AccountFilter); GetFindHistory(AccountFilter);
                                     break;
                             }
                             ScreenClass Scr = LoadScreen(Button.NextScreen);
@@ -1349,31 +1347,31 @@ namespace MobileEconomist
                             // input above and re-added here, so an entered "-" never produces a
                             // double sign.
                             EditCurrentTransaction(CurrentTransactionAccount, "-" + Value, Comment, Article, DT);
-                            string TempAccount = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
+                            string AccountFilter = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
                             // Editing does not change the number of rows, so only the visible page
                             // is reloaded, without the size query.
                             switch (HistoryReturnScreen)
                             {
                                 case "IncomeHistoryScreen":
-                                    GetIncomeHistory(TempAccount);
+                                    GetIncomeHistory(AccountFilter);
                                     break;
                                 case "ExpenseHistoryScreen":
-                                    GetExpenseHistory(TempAccount);
+                                    GetExpenseHistory(AccountFilter);
                                     break;
                                 case "DepositeHistoryScreen":
-                                    GetDepositeHistory(TempAccount);
+                                    GetDepositeHistory(AccountFilter);
                                     break;
                                 case "TransfersHistoryScreen":
-                                    GetTransferHistory(TempAccount);
+                                    GetTransferHistory(AccountFilter);
                                     break;
                                 case "DebtsHistoryScreen":
-                                    GetDebtsHistory(TempAccount);
+                                    GetDebtsHistory(AccountFilter);
                                     break;
                                 case "AllHistoryScreen":
-                                    GetAllHistory(TempAccount);
+                                    GetAllHistory(AccountFilter);
                                     break;
                                 case "FindHistoryScreen":
-                                    GetFindHistory(TempAccount);
+                                    GetFindHistory(AccountFilter);
                                     break;
                             }
                             ScreenClass Scr = LoadScreen(Button.NextScreen);
@@ -1414,29 +1412,29 @@ namespace MobileEconomist
                             // Transfers pass the unsigned value. The sign of each leg is left to
                             // EditTransferTransaction.
                             EditTransferTransaction(CurrentTransactionAccount, Value, Comment, Rate, DT);
-                            string TempAccount = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
+                            string AccountFilter = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
                             switch (HistoryReturnScreen)
                             {
                                 case "IncomeHistoryScreen":
-                                    GetIncomeHistory(TempAccount);
+                                    GetIncomeHistory(AccountFilter);
                                     break;
                                 case "ExpenseHistoryScreen":
-                                    GetExpenseHistory(TempAccount);
+                                    GetExpenseHistory(AccountFilter);
                                     break;
                                 case "DepositeHistoryScreen":
-                                    GetDepositeHistory(TempAccount);
+                                    GetDepositeHistory(AccountFilter);
                                     break;
                                 case "DebtsHistoryScreen":
-                                    GetDebtsHistory(TempAccount);
+                                    GetDebtsHistory(AccountFilter);
                                     break;
                                 case "TransfersHistoryScreen":
-                                    GetTransferHistory(TempAccount);
+                                    GetTransferHistory(AccountFilter);
                                     break;
                                 case "AllHistoryScreen":
-                                    GetAllHistory(TempAccount);
+                                    GetAllHistory(AccountFilter);
                                     break;
                                 case "FindHistoryScreen":
-                                    GetFindHistory(TempAccount);
+                                    GetFindHistory(AccountFilter);
                                     break;
                             }
                             ScreenClass Scr = LoadScreen(Button.NextScreen);
@@ -1475,29 +1473,29 @@ namespace MobileEconomist
                             }
 
                             EditCurrentTransaction(CurrentTransactionAccount, Value, Comment, "", DT);
-                            string TempAccount = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
+                            string AccountFilter = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
                             switch (HistoryReturnScreen)
                             {
                                 case "IncomeHistoryScreen":
-                                    GetIncomeHistory(TempAccount);
+                                    GetIncomeHistory(AccountFilter);
                                     break;
                                 case "ExpenseHistoryScreen":
-                                    GetExpenseHistory(TempAccount);
+                                    GetExpenseHistory(AccountFilter);
                                     break;
                                 case "DepositeHistoryScreen":
-                                    GetDepositeHistory(TempAccount);
+                                    GetDepositeHistory(AccountFilter);
                                     break;
                                 case "DebtsHistoryScreen":
-                                    GetDebtsHistory(TempAccount);
+                                    GetDebtsHistory(AccountFilter);
                                     break;
                                 case "TransfersHistoryScreen":
-                                    GetTransferHistory(TempAccount);
+                                    GetTransferHistory(AccountFilter);
                                     break;
                                 case "AllHistoryScreen":
-                                    GetAllHistory(TempAccount);
+                                    GetAllHistory(AccountFilter);
                                     break;
                                 case "FindHistoryScreen":
-                                    GetFindHistory(TempAccount);
+                                    GetFindHistory(AccountFilter);
                                     break;
                             }
                             ScreenClass Scr = LoadScreen(Button.NextScreen);
@@ -1532,29 +1530,29 @@ namespace MobileEconomist
                             // Deposits are stored negative, the same sign AddDepositeTransaction
                             // applies.
                             EditCurrentTransaction(CurrentTransactionAccount, "-" + Value, Comment, "", DT);
-                            string TempAccount = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
+                            string AccountFilter = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
                             switch (HistoryReturnScreen)
                             {
                                 case "IncomeHistoryScreen":
-                                    GetIncomeHistory(TempAccount);
+                                    GetIncomeHistory(AccountFilter);
                                     break;
                                 case "ExpenseHistoryScreen":
-                                    GetExpenseHistory(TempAccount);
+                                    GetExpenseHistory(AccountFilter);
                                     break;
                                 case "DepositeHistoryScreen":
-                                    GetDepositeHistory(TempAccount);
+                                    GetDepositeHistory(AccountFilter);
                                     break;
                                 case "DebtsHistoryScreen":
-                                    GetDebtsHistory(TempAccount);
+                                    GetDebtsHistory(AccountFilter);
                                     break;
                                 case "TransfersHistoryScreen":
-                                    GetTransferHistory(TempAccount);
+                                    GetTransferHistory(AccountFilter);
                                     break;
                                 case "AllHistoryScreen":
-                                    GetAllHistory(TempAccount);
+                                    GetAllHistory(AccountFilter);
                                     break;
                                 case "FindHistoryScreen":
-                                    GetFindHistory(TempAccount);
+                                    GetFindHistory(AccountFilter);
                                     break;
                             }
                             ScreenClass Scr = LoadScreen(Button.NextScreen);
@@ -1595,29 +1593,29 @@ namespace MobileEconomist
                             }
 
                             EditCurrentTransaction(CurrentTransactionAccount, Value, Comment, Article, DT);
-                            string TempAccount = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
+                            string AccountFilter = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
                             switch (HistoryReturnScreen)
                             {
                                 case "IncomeHistoryScreen":
-                                    GetIncomeHistory(TempAccount);
+                                    GetIncomeHistory(AccountFilter);
                                     break;
                                 case "ExpenseHistoryScreen":
-                                    GetExpenseHistory(TempAccount);
+                                    GetExpenseHistory(AccountFilter);
                                     break;
                                 case "DepositeHistoryScreen":
-                                    GetDepositeHistory(TempAccount);
+                                    GetDepositeHistory(AccountFilter);
                                     break;
                                 case "DebtsHistoryScreen":
-                                    GetDebtsHistory(TempAccount);
+                                    GetDebtsHistory(AccountFilter);
                                     break;
                                 case "TransfersHistoryScreen":
-                                    GetTransferHistory(TempAccount);
+                                    GetTransferHistory(AccountFilter);
                                     break;
                                 case "AllHistoryScreen":
-                                    GetAllHistory(TempAccount);
+                                    GetAllHistory(AccountFilter);
                                     break;
                                 case "FindHistoryScreen":
-                                    GetFindHistory(TempAccount);
+                                    GetFindHistory(AccountFilter);
                                     break;
                             }
                             ScreenClass Scr = LoadScreen(Button.NextScreen);
@@ -1738,21 +1736,21 @@ namespace MobileEconomist
                             // The button name is the step. A positive name moves one way and a
                             // negative name the other, and on the date screens the magnitude also
                             // selects day or month.
-                            int TempDirection = System.Convert.ToInt32(Button.Name);
+                            int Step = System.Convert.ToInt32(Button.Name);
                             if (ActiveScreen.Name == "DataRestoreScreen")
                             {
                                 // The restore list pages five rows at a time. The index is clamped
                                 // at 0, and a step that passes the last item is undone instead of
                                 // clamped. With fewer than five items the index is always 0,
                                 // because everything fits on one page.
-                                CurrentRestorePointIndex += TempDirection;
+                                CurrentRestorePointIndex += Step;
                                 if (CurrentRestorePointIndex < 0)
                                 {
                                     CurrentRestorePointIndex = 0;
                                 }
                                 if (CurrentRestorePointIndex > CurrentRestorePointsSize - 1)
                                 {
-                                    CurrentRestorePointIndex -= TempDirection;
+                                    CurrentRestorePointIndex -= Step;
                                 }
                                 if (CurrentRestorePointsSize < 5)
                                 {
@@ -1773,14 +1771,14 @@ namespace MobileEconomist
                                 // undo past the end, and stay at 0 for fewer than five rows. For
                                 // example, size 12 at index 11 with step +1 goes to 12, which is
                                 // past 11, and is undone back to 11.
-                                CurrentHistoryIndex += TempDirection;
+                                CurrentHistoryIndex += Step;
                                 if (CurrentHistoryIndex < 0)
                                 {
                                     CurrentHistoryIndex = 0;
                                 }
                                 if (CurrentHistoryIndex > CurrentHistorySize - 1)
                                 {
-                                    CurrentHistoryIndex -= TempDirection;
+                                    CurrentHistoryIndex -= Step;
                                 }
                                 if (CurrentHistorySize < 5)
                                 {
@@ -1789,35 +1787,35 @@ namespace MobileEconomist
 
                                 // Only the page rows are reloaded, because scrolling does not
                                 // change the size.
-                                string TempAccount = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
+                                string AccountFilter = GetHistoryAccountString(System.Convert.ToInt32(CurrentAccount));
 
                                 if (ActiveScreen.Name == "ExpenseHistoryScreen")
                                 {
-                                    GetExpenseHistory(TempAccount);
+                                    GetExpenseHistory(AccountFilter);
                                 }
                                 if (ActiveScreen.Name == "TransfersHistoryScreen")
                                 {
-                                    GetTransferHistory(TempAccount);
+                                    GetTransferHistory(AccountFilter);
                                 }
                                 if (ActiveScreen.Name == "AllHistoryScreen")
                                 {
-                                    GetAllHistory(TempAccount);
+                                    GetAllHistory(AccountFilter);
                                 }
                                 if (ActiveScreen.Name == "FindHistoryScreen")
                                 {
-                                    GetFindHistory(TempAccount);
+                                    GetFindHistory(AccountFilter);
                                 }
                                 if (ActiveScreen.Name == "IncomeHistoryScreen")
                                 {
-                                    GetIncomeHistory(TempAccount);
+                                    GetIncomeHistory(AccountFilter);
                                 }
                                 if (ActiveScreen.Name == "DepositeHistoryScreen")
                                 {
-                                    GetDepositeHistory(TempAccount);
+                                    GetDepositeHistory(AccountFilter);
                                 }
                                 if (ActiveScreen.Name == "DebtsHistoryScreen")
                                 {
-                                    GetDebtsHistory(TempAccount);
+                                    GetDebtsHistory(AccountFilter);
                                 }
                             }
                             // On the category and account editors, UpDown moves the selected item
@@ -1998,14 +1996,14 @@ namespace MobileEconomist
                                             // clamp-and-undo rule as history.
                                             if ((reportType == ReportType.General) || (reportType == ReportType.ByPercent))
                                             {
-                                                CurrentReportIndex += TempDirection;
+                                                CurrentReportIndex += Step;
                                                 if (CurrentReportIndex < 0)
                                                 {
                                                     CurrentReportIndex = 0;
                                                 }
                                                 if (CurrentReportIndex > CurrentReportSize - 1)
                                                 {
-                                                    CurrentReportIndex -= TempDirection;
+                                                    CurrentReportIndex -= Step;
                                                 }
                                                 if (CurrentReportSize < 7)
                                                 {
@@ -2020,18 +2018,18 @@ namespace MobileEconomist
                                                 // ends of ReportList.
                                                 if (IsTimeout == false)
                                                 {
-                                                    if (TempDirection > 0)
+                                                    if (Step > 0)
                                                         ChartAutoRotateValue = 1;
-                                                    if (TempDirection < 0)
+                                                    if (Step < 0)
                                                         ChartAutoRotateValue = -1;
                                                     ChartRotateTimer.Enabled = true;
                                                 }
                                                 else
                                                 {
                                                     int CurrentDirection = 0;
-                                                    if (TempDirection > 0)
+                                                    if (Step > 0)
                                                         CurrentDirection = 1;
-                                                    if (TempDirection < 0)
+                                                    if (Step < 0)
                                                         CurrentDirection = -1;
                                                     CurrentChartIndex += CurrentDirection;
                                                     if (CurrentChartIndex < 0)
@@ -2052,14 +2050,14 @@ namespace MobileEconomist
                                         {
                                             // The comparison reports page by 8 rows and reload
                                             // their data on every step.
-                                            CurrentReportIndex += TempDirection;
+                                            CurrentReportIndex += Step;
                                             if (CurrentReportIndex < 0)
                                             {
                                                 CurrentReportIndex = 0;
                                             }
                                             if (CurrentReportIndex > CurrentReportSize - 1)
                                             {
-                                                CurrentReportIndex -= TempDirection;
+                                                CurrentReportIndex -= Step;
                                             }
                                             if (CurrentReportSize < 8)
                                             {
@@ -2067,13 +2065,11 @@ namespace MobileEconomist
                                             }
                                             if (ActiveScreen.Name == "Report2ExpenseScreen")
                                             {
-                                                string TempAccount = GetReportAccountString();
-                                                GetExpenseReport2(TempAccount);
+                                                GetExpenseReport2(GetReportAccountString());
                                             }
                                             if (ActiveScreen.Name == "Report2IncomeScreen")
                                             {
-                                                string TempAccount = GetReportAccountString();
-                                                GetIncomeReport2(TempAccount);
+                                                GetIncomeReport2(GetReportAccountString());
                                             }
                                         }
                                         if ((ActiveScreen.Name == "ExportDate1YearSelectScreen") ||
@@ -2082,7 +2078,7 @@ namespace MobileEconomist
                                         {
                                             // The export and report years are held within
                                             // 2000–3000.
-                                            ExportYear += TempDirection;
+                                            ExportYear += Step;
                                             if (ExportYear < 2000)
                                             {
                                                 ExportYear = 2000;
@@ -2102,7 +2098,7 @@ namespace MobileEconomist
                                             (ActiveScreen.Name == "HistoryIncomeDate2YearSelectScreen")
                                            )
                                         {
-                                            ReportYear += TempDirection;
+                                            ReportYear += Step;
                                             if (ReportYear < 2000)
                                             {
                                                 ReportYear = 2000;
@@ -2125,7 +2121,7 @@ namespace MobileEconomist
                                             // The day is clamped to 1 through the length of the
                                             // chosen month. For example, day 30 in a 28-day month
                                             // becomes 28.
-                                            ReportDay += TempDirection;
+                                            ReportDay += Step;
                                             if (ReportDay < 1)
                                             {
                                                 ReportDay = 1;
@@ -2140,7 +2136,7 @@ namespace MobileEconomist
                                             (ActiveScreen.Name == "ExportDate2DaySelectScreen")
                                            )
                                         {
-                                            ExportDay += TempDirection;
+                                            ExportDay += Step;
                                             if (ExportDay < 1)
                                             {
                                                 ExportDay = 1;
@@ -2158,7 +2154,7 @@ namespace MobileEconomist
                                             (ActiveScreen.Name == "HistoryIncomeYearSelectScreen")
                                            )
                                         {
-                                            ReportYear += TempDirection;
+                                            ReportYear += Step;
                                             if (ReportYear < 2000)
                                             {
                                                 ReportYear = 2000;
@@ -2323,15 +2319,15 @@ namespace MobileEconomist
 
                             if (ActiveScreen.Name == "Report2ExpenseScreen")
                             {
-                                string TempAccount = GetReportAccountString();
-                                GetExpenseReport2Size(TempAccount);
-                                GetExpenseReport2(TempAccount);
+                                string AccountFilter = GetReportAccountString();
+                                GetExpenseReport2Size(AccountFilter);
+                                GetExpenseReport2(AccountFilter);
                             }
                             if (ActiveScreen.Name == "Report2IncomeScreen")
                             {
-                                string TempAccount = GetReportAccountString();
-                                GetIncomeReport2Size(TempAccount);
-                                GetIncomeReport2(TempAccount);
+                                string AccountFilter = GetReportAccountString();
+                                GetIncomeReport2Size(AccountFilter);
+                                GetIncomeReport2(AccountFilter);
                             }
 
                             InvalidateScreen();
@@ -3029,8 +3025,7 @@ namespace MobileEconomist
                         if (IsTimeout == false)
                         {
                             ScreenPath.Clear();
-                            ScreenClass Scr = LoadScreen("MainMenuScreen");
-                            NextScreen = Scr;
+                            NextScreen = LoadScreen("MainMenuScreen");
                             NextBitmap = NextScreen.GetScreen(); MakeContentScreen(NextBitmap, NextScreen);
                             OpenScreen(-1);
                         }
