@@ -10,13 +10,14 @@ namespace MobileEconomist
     internal partial class MainForm : Form
     {
         /// <summary>
-        /// Handles one tap at point e on the active screen. IsTimeout selects the alternate
-        /// branches below: with it false, several back actions return to MainMenuScreen, "=" on the
-        /// calculator applies the result, and Cancel on the root screens minimizes. With it true,
+        /// Handles one tap at point e on the active screen. IsShortTap is false for a held press,
+        /// and selects the alternate branches below: with it false, several back actions return to
+        /// MainMenuScreen, "=" on the calculator applies the result, and Cancel on the root screens
+        /// minimizes. With it true,
         /// those same actions use the screen path, chain into a default button, or close the form.
         /// When the tap hits no button, the balance strip below the screen may cycle accounts.
         /// </summary>
-        private void OnScreenClick(Point e, bool IsTimeout)
+        private void OnScreenClick(Point e, bool IsShortTap)
         {
             // A tap always stops chart auto-rotation first. Only the Pie/Hystogramm branch of
             // UpDown turns it back on, so every other button press leaves the chart still.
@@ -233,10 +234,10 @@ namespace MobileEconomist
                             // value is lost if the user leaves by another route.
                             CurrentSerial = ActiveScreen.ScreenValue;
                             string ScreenName = "";
-                            // With IsTimeout false, or with fewer than two path entries, this goes
+                            // With IsShortTap false, or with fewer than two path entries, this goes
                             // to MainMenuScreen. Otherwise it goes to the screen just below the
                             // current one on the path.
-                            if ((ScreenPath.Count - 2 < 0) || (IsTimeout == false))
+                            if ((ScreenPath.Count - 2 < 0) || (IsShortTap == false))
                                 ScreenName = "MainMenuScreen";
                             else
                                 ScreenName = ((ScreenPathItem)ScreenPath[ScreenPath.Count - 2]).ScreenName;
@@ -693,9 +694,9 @@ namespace MobileEconomist
                                 CurrentItemText = ActiveScreen.ScreenValue;
                             }
                             string ScreenName = "";
-                            // This uses the same IsTimeout rule as EnterExpenseValue: false goes
+                            // This uses the same IsShortTap rule as EnterExpenseValue: false goes
                             // to MainMenuScreen, true goes one step back on the path.
-                            if ((ScreenPath.Count - 2 < 0) || (IsTimeout == false))
+                            if ((ScreenPath.Count - 2 < 0) || (IsShortTap == false))
                                 ScreenName = "MainMenuScreen";
                             else
                                 ScreenName = ((ScreenPathItem)ScreenPath[ScreenPath.Count - 2]).ScreenName;
@@ -801,10 +802,10 @@ namespace MobileEconomist
                     case ActionTypes.PreviousScreen:
                         {
                             string ScreenName = "";
-                            // With IsTimeout false, or with a path shorter than two entries, this
+                            // With IsShortTap false, or with a path shorter than two entries, this
                             // goes to MainMenuScreen. Otherwise it goes to the previous screen on
                             // the path.
-                            if ((ScreenPath.Count - 2 < 0) || (IsTimeout == false))
+                            if ((ScreenPath.Count - 2 < 0) || (IsShortTap == false))
                                 ScreenName = "MainMenuScreen";
                             else
                                 ScreenName = ((ScreenPathItem)ScreenPath[ScreenPath.Count - 2]).ScreenName;
@@ -835,7 +836,7 @@ namespace MobileEconomist
                         {
                             // A back navigation that also skips the run of nested *ArticleAction
                             // screens below a category editor. It otherwise follows the
-                            // PreviousScreen rules, including the IsTimeout check.
+                            // PreviousScreen rules, including the IsShortTap check.
                             int PathDelta = 2;
 
                             if ((ActiveScreen.Name == "ExpenseArticleEditScreen") || (ActiveScreen.Name == "NewExpenseArticleScreen"))
@@ -862,7 +863,7 @@ namespace MobileEconomist
                             }
 
                             string ScreenName = "";
-                            if ((ScreenPath.Count - PathDelta < 0) || (IsTimeout == false))
+                            if ((ScreenPath.Count - PathDelta < 0) || (IsShortTap == false))
                                 ScreenName = "MainMenuScreen";
                             else
                                 ScreenName = ((ScreenPathItem)ScreenPath[ScreenPath.Count - PathDelta]).ScreenName;
@@ -1067,10 +1068,10 @@ namespace MobileEconomist
                                 AddScreenToPath(Scr, Button);
                                 if (Button.DefaultActionButton != "")
                                 {
-                                    // With IsTimeout true and a DefaultActionButton present, this
+                                    // With IsShortTap true and a DefaultActionButton present, this
                                     // screen is not shown. Its default button is pressed at once
-                                    // by a recursive call with IsTimeout still true.
-                                    if (IsTimeout == true)
+                                    // by a recursive call with IsShortTap still true.
+                                    if (IsShortTap == true)
                                     {
                                         ScreenButton DefaultScreenButton = Scr.GetButtonByName(Button.DefaultActionButton);
                                         if (DefaultScreenButton != null)
@@ -1206,11 +1207,11 @@ namespace MobileEconomist
                     case ActionTypes.Cancel:
                         {
                             // Cancel on the main menu or on the PIN screen has no previous screen.
-                            // With IsTimeout false the form minimizes, and with IsTimeout true it
+                            // With IsShortTap false the form minimizes, and with IsShortTap true it
                             // closes.
                             if ((ActiveScreen.Name == "MainMenuScreen") || (ActiveScreen.Name == "FirstPasswordScreen"))
                             {
-                                if (IsTimeout == false)
+                                if (IsShortTap == false)
                                 {
                                     UpdateButtonOnScreen(Button, false);
                                     Minimize();
@@ -1632,9 +1633,9 @@ namespace MobileEconomist
                             // The character is appended before the checks below, so the PIN length
                             // test sees the new digit.
                             AddCharToValue(ActiveScreen, Button, Button.Name);
-                            // With IsTimeout false, "=" applies the calculator result and leaves.
-                            // With IsTimeout true, "=" is treated as an ordinary key.
-                            if ((IsTimeout == false) && (Button.Name == "="))
+                            // With IsShortTap false, "=" applies the calculator result and leaves.
+                            // With IsShortTap true, "=" is treated as an ordinary key.
+                            if ((IsShortTap == false) && (Button.Name == "="))
                             {
                                 UseCalcResult();
                                 return;
@@ -2012,11 +2013,11 @@ namespace MobileEconomist
                                             }
                                             if ((reportType == ReportType.Pie) || (reportType == ReportType.Hystogramm))
                                             {
-                                                // For charts, a step with IsTimeout false starts
+                                                // For charts, a step with IsShortTap false starts
                                                 // auto-rotation in the step's direction. A step with
-                                                // IsTimeout true moves one slice, wrapping at both
+                                                // IsShortTap true moves one slice, wrapping at both
                                                 // ends of ReportList.
-                                                if (IsTimeout == false)
+                                                if (IsShortTap == false)
                                                 {
                                                     if (Step > 0)
                                                         ChartAutoRotateValue = 1;
@@ -2335,11 +2336,11 @@ namespace MobileEconomist
                         break;
                     case ActionTypes.ChangeReportView:
                         {
-                            // With IsTimeout false, the same button expands or collapses the
-                            // report list. With IsTimeout true, it cycles the view: General, then
+                            // With IsShortTap false, the same button expands or collapses the
+                            // report list. With IsShortTap true, it cycles the view: General, then
                             // ByPercent, then Pie, then Hystogramm, then General again. Scroll or
                             // chart indexes are reset on the way.
-                            if (IsTimeout == false)
+                            if (IsShortTap == false)
                             {
                                 switch (reportMode)
                                 {
@@ -3016,13 +3017,13 @@ namespace MobileEconomist
                         }
                         break;
                 }
-                // Runs after the switch for every button on the calculator. With IsTimeout false,
+                // Runs after the switch for every button on the calculator. With IsShortTap false,
                 // "c" or "x" also clears the path and opens the main menu.
                 if (ActiveScreen.Name == "CalcScreen")
                 {
                     if ((Button.Name == "c") || (Button.Name == "x"))
                     {
-                        if (IsTimeout == false)
+                        if (IsShortTap == false)
                         {
                             ScreenPath.Clear();
                             NextScreen = LoadScreen("MainMenuScreen");
