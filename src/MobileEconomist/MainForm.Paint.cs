@@ -20,7 +20,7 @@ namespace MobileEconomist
 		/// </summary>
 		private void MenuForm_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
-      string tempMsg = "";
+      string imageFolder = "";
 			profiler.AddItem("MainForm Paint - Start");
 			int yPos;
 
@@ -58,12 +58,12 @@ namespace MobileEconomist
 				return;
 			}
 			Bitmap destBitmap;
-			string databaseFile;
+			string connectionString;
       Graphics gMain;
 			StringFormat sf = new StringFormat();
 			OpenNETCF.Drawing.Imaging.IImage image;
 			OpenNETCF.Drawing.Imaging.RECT destRect;
-			IntPtr h;
+			IntPtr hdc;
 			string fileName;
 
 			// The closing splash takes over the whole paint and skips all screen drawing.
@@ -74,10 +74,10 @@ namespace MobileEconomist
 				// The logo is placed in a square 48 units wide (scaled) in the bottom-right corner
 				// of the form.
 				destRect = new OpenNETCF.Drawing.Imaging.RECT(this.Width - (int)(48 * ScaleKoeff), this.Height - (int)(48 * ScaleKoeff), this.Width, this.Height);
-				h = e.Graphics.GetHdc();
-				image.Draw(h, destRect, null);
-				e.Graphics.ReleaseHdc(h);
-				h = IntPtr.Zero;
+				hdc = e.Graphics.GetHdc();
+				image.Draw(hdc, destRect, null);
+				e.Graphics.ReleaseHdc(hdc);
+				hdc = IntPtr.Zero;
 				image = null;
         
 				sf.Alignment = StringAlignment.Center;
@@ -110,10 +110,10 @@ namespace MobileEconomist
 				int aboutLeft = (int)(16 * ScaleKoeff);
 				int aboutTop = (int)(91 * ScaleKoeff);
 				destRect = new OpenNETCF.Drawing.Imaging.RECT(aboutLeft, aboutTop, aboutLeft + (int)(208 * ScaleKoeff), aboutTop + (int)(138 * ScaleKoeff));
-				h = e.Graphics.GetHdc();
-				image.Draw(h, destRect, null);
-				e.Graphics.ReleaseHdc(h);
-				h = IntPtr.Zero;
+				hdc = e.Graphics.GetHdc();
+				image.Draw(hdc, destRect, null);
+				e.Graphics.ReleaseHdc(hdc);
+				hdc = IntPtr.Zero;
 				image = null;
         
 				sf.Alignment = StringAlignment.Center;
@@ -131,11 +131,11 @@ namespace MobileEconomist
 				LoadMainConfig();
 				profiler.AddItem("MainForm Paint - LoadMainConfig - End");
         
-				databaseFile = "Data Source = " + ExePath + "MobileEconomist.db";
+				connectionString = "Data Source = " + ExePath + "MobileEconomist.db";
 				// The automatic backup runs before the database is opened, so the backup copies
 				// the file while it is not in use.
 				MakeAutoBackup();
-				ConnectToDatabase(databaseFile);
+				ConnectToDatabase(connectionString);
 				
 				// The bottom panel needs data from the database that was just opened, so it is
 				// flagged for a redraw and the whole form is invalidated.
@@ -203,10 +203,10 @@ namespace MobileEconomist
 
 			string tempString = "";
 			int i;
-			SolidBrush tempBrush;
+			SolidBrush valueBrush;
 			int j;
-			ScreenButton tempButton;
-			Font tempFont;
+			ScreenButton button;
+			Font textFont;
 			Rectangle tempRect;
 			Rectangle tempRect2;
 			ArrayList valueRectangles;
@@ -226,15 +226,15 @@ namespace MobileEconomist
 
 					if(ActiveScreen.ScreenValue == "")
 					{
-						tempFont = Font10;
+						textFont = Font10;
 						tempString = GetWord("_EnterPIN");
 						Rectangle pinRect = new Rectangle(tempRect.Left + (int)(16 * ScaleKoeff), tempRect.Top, tempRect.Width - (int)(19 * ScaleKoeff), tempRect.Height);
 						// A smaller font is used when the translated prompt does not fit the box.
 						if(gMain.MeasureString(tempString, Font10).Width > pinRect.Width)
 						{
-							tempFont = Font8;
+							textFont = Font8;
 						}
-						gMain.DrawString(tempString, tempFont, GrayBrush, pinRect, sf);
+						gMain.DrawString(tempString, textFont, GrayBrush, pinRect, sf);
 					}
 					else
 					{
@@ -253,21 +253,21 @@ namespace MobileEconomist
 						gMain.DrawString(tempString.TrimEnd(' '), Font14, BlackBrush, new Rectangle(tempRect.Left, tempRect.Top, tempRect.Width - (int)(3 * ScaleKoeff), tempRect.Height), sf);
 					}
 
-					Pen p = new Pen(Color.Green, 1);
+					Pen attemptPen = new Pen(Color.Green, 1);
 					for(j = 0; j < PasswordAttempCount; j++)
 					{
 						// Each bar is two pixel rows thick, and the bars are spaced 5 scaled units
 						// apart vertically.
-						gMain.DrawLine(p, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
-						gMain.DrawLine(p, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
+						gMain.DrawLine(attemptPen, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
+						gMain.DrawLine(attemptPen, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
 					}
-					p.Color = Color.Red;
+					attemptPen.Color = Color.Red;
 					for(j = PasswordAttempCount; j < 3; j++)
 					{
-						gMain.DrawLine(p, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
-						gMain.DrawLine(p, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
+						gMain.DrawLine(attemptPen, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
+						gMain.DrawLine(attemptPen, tempRect.Left + (int)(6 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff), tempRect.Left + (int)(6 * ScaleKoeff + 8 * ScaleKoeff), tempRect.Top + 1 + (int)(11 * ScaleKoeff + j * 5 * ScaleKoeff));
 					}
-					p.Dispose();
+					attemptPen.Dispose();
 				}
 			}
 
@@ -353,31 +353,31 @@ namespace MobileEconomist
 					}
 					else
 					{
-						h = gMain.GetHdc();
+						hdc = gMain.GetHdc();
 						try
 						{
-              tempMsg = ExePath;
+              imageFolder = ExePath;
               // Images whose name starts with this prefix live in a sibling folder of the program
               // directory. The trailing separator of ExePath is dropped and the path is cut back
               // to the parent directory. Other images are taken from the program's Images folder.
               if(NewItemImage.StartsWith("MobileEconomistImagesPack"))
               {
-                tempMsg = tempMsg.Substring(0, ExePath.Length - 1);
-                tempMsg = tempMsg.Substring(0, tempMsg.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+                imageFolder = imageFolder.Substring(0, ExePath.Length - 1);
+                imageFolder = imageFolder.Substring(0, imageFolder.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
               }
               else
               {
-                tempMsg = ExePath + "Images\\";
+                imageFolder = ExePath + "Images\\";
               }
 							
-							PNGImageFactory.CreateImageFromFile(tempMsg + NewItemImage, out image);
+							PNGImageFactory.CreateImageFromFile(imageFolder + NewItemImage, out image);
 							destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(110 * ScaleKoeff), (int)(147 * ScaleKoeff), (int)(158 * ScaleKoeff), (int)(195 * ScaleKoeff));
-							image.Draw(h, destRect, null);
+							image.Draw(hdc, destRect, null);
 						}
 						catch{}
 						finally
 						{
-							gMain.ReleaseHdc(h);
+							gMain.ReleaseHdc(hdc);
 						}
 					}
 				}
@@ -389,13 +389,13 @@ namespace MobileEconomist
 				sf.LineAlignment = StringAlignment.Center;
 				for(i = 0; i < ActiveScreen.Buttons.Count; i++)
 				{
-					tempButton = (ScreenButton)ActiveScreen.Buttons[i];
-					if(tempButton.ActionType == ActionTypes.SetCurrency)
+					button = (ScreenButton)ActiveScreen.Buttons[i];
+					if(button.ActionType == ActionTypes.SetCurrency)
 					{
 						// Currency names are drawn beside their buttons. The 26-unit offset lines
 						// the text up with the button rows.
-						tempRect = ScaleRect(new Rectangle(12, 26 + tempButton.BoundsRect.Y, 143, tempButton.BoundsRect.Height));
-						gMain.DrawString(tempButton.Name, Font10, BlackBrush, tempRect, sf);
+						tempRect = ScaleRect(new Rectangle(12, 26 + button.BoundsRect.Y, 143, button.BoundsRect.Height));
+						gMain.DrawString(button.Name, Font10, BlackBrush, tempRect, sf);
 					}
 				}
 			}
@@ -406,13 +406,13 @@ namespace MobileEconomist
 				sf.LineAlignment = StringAlignment.Center;
 				// The message lines are separated by backslashes and share a 60-unit-high band
 				// evenly. For example, 3 lines get 20 units each.
-				string[] items = MiscScreenText.Split('\\');
-				int kk = 60 / items.Length;
+				string[] lines = MiscScreenText.Split('\\');
+				int lineHeight = 60 / lines.Length;
         
-				for(j = 0; j < items.Length; j++)
+				for(j = 0; j < lines.Length; j++)
 				{
-					tempRect = ScaleRect(new Rectangle(12, 112 + j * kk, 216, kk));
-					gMain.DrawString(items[j], Font10, BlackBrush, tempRect, sf);
+					tempRect = ScaleRect(new Rectangle(12, 112 + j * lineHeight, 216, lineHeight));
+					gMain.DrawString(lines[j], Font10, BlackBrush, tempRect, sf);
 				}
 
 				ImageAttributes imgAttributes = new ImageAttributes();
@@ -554,7 +554,7 @@ namespace MobileEconomist
 							{
 								tempString = ActiveScreen.ScreenValue;
 
-								tempBrush = BlackBrush;
+								valueBrush = BlackBrush;
 								if(ActiveScreen.Name == "EnterAccountNameScreen" || ActiveScreen.Name == "EnterNewAccountNameScreen" ||
                   ActiveScreen.Name == "EnterIncomeArticleNameScreen" || ActiveScreen.Name == "EnterExpenseArticleNameScreen" || 
                   ActiveScreen.Name == "EnterNewExpenseArticleNameScreen" || ActiveScreen.Name == "EnterNewIncomeArticleNameScreen")
@@ -563,7 +563,7 @@ namespace MobileEconomist
 									// wide, which marks them as long.
 									if(gMain.MeasureString(tempString, Font10).Width >= 70 * ScaleKoeff)
 									{
-										tempBrush = OrangeBrush;
+										valueBrush = OrangeBrush;
 									}
 								}
 
@@ -579,31 +579,31 @@ namespace MobileEconomist
 										gMain.DrawString(tempString, Font19, RedBrush, new Rectangle(tempRect.Left + 3, tempRect.Top + 3, tempRect.Width - 4, tempRect.Height - 3), sf);
 										// This assumes ScreenValue is not empty, which the check
 										// above guarantees.
-										gMain.DrawString(tempString.Substring(0, tempString.Length - 1), Font19, tempBrush, new Rectangle(tempRect.Left + 3, tempRect.Top + 3, tempRect.Width - 4, tempRect.Height - 3), sf);
+										gMain.DrawString(tempString.Substring(0, tempString.Length - 1), Font19, valueBrush, new Rectangle(tempRect.Left + 3, tempRect.Top + 3, tempRect.Width - 4, tempRect.Height - 3), sf);
 									}
 									else
 									{
-										gMain.DrawString(tempString, Font19, tempBrush, new Rectangle(tempRect.Left + 3, tempRect.Top + 3, tempRect.Width - 4, tempRect.Height - 3), sf);
+										gMain.DrawString(tempString, Font19, valueBrush, new Rectangle(tempRect.Left + 3, tempRect.Top + 3, tempRect.Width - 4, tempRect.Height - 3), sf);
 									}
 								}
 								else
 								{
 									sf.Alignment = StringAlignment.Near;
 									
-									tempFont = Font19;
+									textFont = Font19;
 									tempRect = new Rectangle(tempRect.Left + 5, tempRect.Top + 1, tempRect.Width - 10, tempRect.Height - 2);
 									// The font steps down 19, 16, 14, 12 until the text fits on
 									// one line. At 12 it can still overflow and then wraps across
 									// lines.
 									if(gMain.MeasureString(tempString, Font19).Width > tempRect.Width)
 									{
-										tempFont = Font16;
+										textFont = Font16;
 										if(gMain.MeasureString(tempString, Font16).Width > tempRect.Width)
 										{
-											tempFont = Font14;
+											textFont = Font14;
 											if(gMain.MeasureString(tempString, Font14).Width > tempRect.Width)
 											{
-												tempFont = Font12;
+												textFont = Font12;
 											}
 										}
 									}
@@ -613,12 +613,12 @@ namespace MobileEconomist
 										// The highlight is drawn in two passes: red for the whole
 										// text, then the normal brush with the last-character flag
 										// set to false, so only the last character keeps its red.
-										DrawMultiLineString(gMain, tempString, tempRect, RedBrush, tempFont, ' ', StringAlignment.Near, true);
-										DrawMultiLineString(gMain, tempString, tempRect, tempBrush, tempFont, ' ', StringAlignment.Near, false);
+										DrawMultiLineString(gMain, tempString, tempRect, RedBrush, textFont, ' ', StringAlignment.Near, true);
+										DrawMultiLineString(gMain, tempString, tempRect, valueBrush, textFont, ' ', StringAlignment.Near, false);
 									}
 									else
 									{
-										DrawMultiLineString(gMain, tempString, tempRect, tempBrush, tempFont, ' ', StringAlignment.Near, true);
+										DrawMultiLineString(gMain, tempString, tempRect, valueBrush, textFont, ' ', StringAlignment.Near, true);
 									}
 								}
 							}
@@ -738,21 +738,21 @@ namespace MobileEconomist
 						int currentTablePos = 0;
 						currentTableAccount = "";
 						int realTableItems = 0;
-						SolidBrush ssss = new SolidBrush(Color.FromArgb(70, 174, 252));
+						SolidBrush headerBrush = new SolidBrush(Color.FromArgb(70, 174, 252));
 						for(j = 0; j < ReportTable.Rows.Count; j++)
 						{
 							// A row's position in content coordinates is (data rows so far +
 							// headers so far) times the row height. StartItem is subtracted only
 							// for rows that are drawn.
 							tempRect2 = new Rectangle(clipRect.Left,
-								clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * (float)ScaleKoeff)), clipRect.Width, (int)((float)ItemSize * (float)ScaleKoeff));
+								clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * ScaleKoeff)), clipRect.Width, (int)((float)ItemSize * ScaleKoeff));
 							if(currentTableAccount != ReportTable.Rows[j]["ACCOUNT"].ToString())
 							{
 							currentTableAccount = ReportTable.Rows[j]["ACCOUNT"].ToString();
 							if(totalRect.IntersectsWith(tempRect2))
 							{
 								tempRect2 = new Rectangle(clipRect.Left,
-								clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * (float)ScaleKoeff) - (float)StartItem), clipRect.Width - ScrolDX, (int)((float)ItemSize * (float)ScaleKoeff));
+								clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * ScaleKoeff) - (float)StartItem), clipRect.Width - ScrolDX, (int)((float)ItemSize * ScaleKoeff));
                 
                 sf.LineAlignment = StringAlignment.Center;
 								// Header text sits on the side away from the row labels: left for
@@ -765,7 +765,7 @@ namespace MobileEconomist
 								{
 									sf.Alignment = StringAlignment.Far;
 								}
-								gMain.DrawString(ReportTable.Rows[j]["ACCOUNT_NAME"].ToString(), Font8, ssss, 
+								gMain.DrawString(ReportTable.Rows[j]["ACCOUNT_NAME"].ToString(), Font8, headerBrush, 
 									new Rectangle((int)(tempRect2.Left + 4 * ScaleKoeff), tempRect2.Top, (int)(tempRect2.Width - 12 * ScaleKoeff), tempRect2.Height), sf);
 								Pen linePen = new Pen(Color.FromArgb(70, 174, 252));
 								gMain.DrawLine(linePen, (int)(tempRect2.Left + 4 * ScaleKoeff), tempRect2.Bottom, (int)(tempRect2.Right - 8 * ScaleKoeff), tempRect2.Bottom);
@@ -774,11 +774,11 @@ namespace MobileEconomist
 							realTableItems++;
 							}
 							tempRect2 = new Rectangle(clipRect.Left, 
-								clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * (float)ScaleKoeff)), clipRect.Width, (int)((float)ItemSize * (float)ScaleKoeff));
+								clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * ScaleKoeff)), clipRect.Width, (int)((float)ItemSize * ScaleKoeff));
 							if(totalRect.IntersectsWith(tempRect2))
 							{
 								tempRect2 = new Rectangle(clipRect.Left,
-									clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * (float)ScaleKoeff) - (float)StartItem), clipRect.Width - ScrolDX, (int)((float)ItemSize * (float)ScaleKoeff));
+									clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * ScaleKoeff) - (float)StartItem), clipRect.Width - ScrolDX, (int)((float)ItemSize * ScaleKoeff));
 								
 								sf.LineAlignment = StringAlignment.Center;
 								if(Language == "he")
@@ -810,7 +810,7 @@ namespace MobileEconomist
 
 							currentTablePos++;
 						}
-						ssss.Dispose();
+						headerBrush.Dispose();
 						if(ScrolDX > 0)
 						{
 							// The scrollbar is drawn in the right margin kept free by ScrolDX. The
@@ -821,7 +821,7 @@ namespace MobileEconomist
 							tablePen.Color = Color.FromArgb(70, 174, 252);
 							gMain.DrawLine(tablePen, clipRect.Left + clipRect.Width - 4, clipRect.Top, clipRect.Left + clipRect.Width - 4, clipRect.Top + clipRect.Height);
 							
-							int startY = (int)(((float)clipRect.Height-4) * (float)StartItem / ((float)maxTableItems * ItemSize * (float)ScaleKoeff - (float)clipRect.Height));
+							int startY = (int)(((float)clipRect.Height-4) * (float)StartItem / ((float)maxTableItems * ItemSize * ScaleKoeff - (float)clipRect.Height));
 							tablePen.Color = Color.FromArgb(246, 204, 38);
 							// Each vertical line draws one column of a 7-unit-high rounded thumb.
 							// A 2-pixel white notch goes in the middle column.
@@ -866,14 +866,14 @@ namespace MobileEconomist
 				}
 				// The section headings (current month, balance, total) are in blue on the value
 				// side. The rows below put the label on one side and the amount on the other.
-				SolidBrush s = new SolidBrush(Color.FromArgb(70, 174, 252));
+				SolidBrush headingBrush = new SolidBrush(Color.FromArgb(70, 174, 252));
 				tempRect = ScaleRect(new Rectangle(24, 26, 192, 28));
-				gMain.DrawString(GetWord("_Current_month"), Font8, s, tempRect, sf);
+				gMain.DrawString(GetWord("_Current_month"), Font8, headingBrush, tempRect, sf);
 				tempRect = ScaleRect(new Rectangle(24, 78, 192, 28));
-				gMain.DrawString(GetWord("_Balance2"), Font8, s, tempRect, sf);
+				gMain.DrawString(GetWord("_Balance2"), Font8, headingBrush, tempRect, sf);
 				tempRect = ScaleRect(new Rectangle(24, 164, 192, 28));
-				gMain.DrawString(GetWord("_Total"), Font8, s, tempRect, sf);
-				s.Dispose();
+				gMain.DrawString(GetWord("_Total"), Font8, headingBrush, tempRect, sf);
+				headingBrush.Dispose();
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
@@ -902,11 +902,11 @@ namespace MobileEconomist
 				// with NumberFormat, so it must be in that format.
 				if(Convert.ToDouble(CurrentBalance, NumberFormat) < 0)
 				{
-					tempBrush = RedBrush;
+					valueBrush = RedBrush;
 				}
 				else
 				{
-					tempBrush = GreenBrush;
+					valueBrush = GreenBrush;
 				}
 				if(Language == "he")
 				{
@@ -919,14 +919,14 @@ namespace MobileEconomist
 					tempString = Support.SupportUtilities.GetMoneyString(CurrentBalance, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 98, 192, 28));
-				gMain.DrawString(tempString, Font8, tempBrush, tempRect, sf);
+				gMain.DrawString(tempString, Font8, valueBrush, tempRect, sf);
 				if(Convert.ToDouble(LastBalance, NumberFormat) < 0)
 				{
-					tempBrush = RedBrush;
+					valueBrush = RedBrush;
 				}
 				else
 				{
-					tempBrush = GreenBrush;
+					valueBrush = GreenBrush;
 				}
 				if(Language == "he")
 				{
@@ -939,14 +939,14 @@ namespace MobileEconomist
 					tempString = Support.SupportUtilities.GetMoneyString(LastBalance, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 114, 192, 28));
-				gMain.DrawString(tempString, Font8, tempBrush, tempRect, sf);
+				gMain.DrawString(tempString, Font8, valueBrush, tempRect, sf);
 				if(Convert.ToDouble(BalanceNew, NumberFormat) < 0)
 				{
-					tempBrush = RedBrush;
+					valueBrush = RedBrush;
 				}
 				else
 				{
-					tempBrush = GreenBrush;
+					valueBrush = GreenBrush;
 				}
 				if(Language == "he")
 				{
@@ -959,14 +959,14 @@ namespace MobileEconomist
 					tempString = Support.SupportUtilities.GetMoneyString(BalanceNew, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 130, 192, 28));
-				gMain.DrawString(tempString, Font8, tempBrush, tempRect, sf);
+				gMain.DrawString(tempString, Font8, valueBrush, tempRect, sf);
 				if(Convert.ToDouble(BalanceOld, NumberFormat) < 0)
 				{
-					tempBrush = RedBrush;
+					valueBrush = RedBrush;
 				}
 				else
 				{
-					tempBrush = GreenBrush;
+					valueBrush = GreenBrush;
 				}
 				if(Language == "he")
 				{
@@ -979,7 +979,7 @@ namespace MobileEconomist
 					tempString = Support.SupportUtilities.GetMoneyString(BalanceOld, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 146, 192, 28));
-				gMain.DrawString(tempString, Font8, tempBrush, tempRect, sf);
+				gMain.DrawString(tempString, Font8, valueBrush, tempRect, sf);
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
@@ -1089,13 +1089,13 @@ namespace MobileEconomist
 				// screen, because there is no space for the panel.
 				if(this.Height > ScreenHeight)
 				{
-					tempBrush = BlackBrush;
+					valueBrush = BlackBrush;
 				}
 				else
 				{
-					tempBrush = GrayBrush;
+					valueBrush = GrayBrush;
 				}
-				gMain.DrawString(tempString, Font10, tempBrush, tempRect, sf);
+				gMain.DrawString(tempString, Font10, valueBrush, tempRect, sf);
 				tempRect = ScaleRect(new Rectangle(110, 136, 108, 64));
 				if(Password != "")
 				{
@@ -1163,25 +1163,25 @@ namespace MobileEconomist
 					sf.Alignment = StringAlignment.Center;
 					tempRect = ScaleRect(new Rectangle(164, 100, 70, 70));
 					gMain.DrawString(pos.ToString(), Font14, BlackBrush, tempRect, sf);
-					h = gMain.GetHdc();
+					hdc = gMain.GetHdc();
 					try
 					{
-						tempMsg = ExePath;
+						imageFolder = ExePath;
 						if(CurrentItemImage.StartsWith("MobileEconomistImagesPack"))
 						{
-							tempMsg = tempMsg.Substring(0, ExePath.Length - 1);
-							tempMsg = tempMsg.Substring(0, tempMsg.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+							imageFolder = imageFolder.Substring(0, ExePath.Length - 1);
+							imageFolder = imageFolder.Substring(0, imageFolder.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 						}
 						else
 						{
-							tempMsg = ExePath + "Images\\";
+							imageFolder = ExePath + "Images\\";
 						}
             
 						// When the category image cannot be loaded, the generic category icon is
 						// used instead.
 						try
 						{
-							PNGImageFactory.CreateImageFromFile(tempMsg + CurrentItemImage, out image);
+							PNGImageFactory.CreateImageFromFile(imageFolder + CurrentItemImage, out image);
 						}
 						catch
 						{
@@ -1189,12 +1189,12 @@ namespace MobileEconomist
 						}
 						
 						destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(100 * ScaleKoeff), (int)(147 * ScaleKoeff), (int)(148 * ScaleKoeff), (int)(195 * ScaleKoeff));
-						image.Draw(h, destRect, null);
+						image.Draw(hdc, destRect, null);
 					}
 					catch{}
 					finally
 					{
-						gMain.ReleaseHdc(h);
+						gMain.ReleaseHdc(hdc);
 					}
 				}
 			}
@@ -1211,17 +1211,17 @@ namespace MobileEconomist
 					sf.Alignment = StringAlignment.Center;
 					tempRect = ScaleRect(new Rectangle(164, 100, 70, 70));
 					gMain.DrawString(pos.ToString(), Font14, BlackBrush, tempRect, sf);
-					h = gMain.GetHdc();
+					hdc = gMain.GetHdc();
 					try
 					{
 						PNGImageFactory.CreateImageFromFile(ExePath + "Images\\" + CurrentItemImage, out image);
 						destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(110 * ScaleKoeff), (int)(147 * ScaleKoeff), (int)(158 * ScaleKoeff), (int)(195 * ScaleKoeff));
-						image.Draw(h, destRect, null);
+						image.Draw(hdc, destRect, null);
 					}
 					catch{}
 					finally
 					{
-						gMain.ReleaseHdc(h);
+						gMain.ReleaseHdc(hdc);
 					}
 					// The currency is drawn after the image, whether or not the image loaded.
 					tempRect = ScaleRect(new Rectangle(164, 136, 228, 64));
@@ -1245,17 +1245,17 @@ namespace MobileEconomist
 					}
 					else
 					{
-						h = gMain.GetHdc();
+						hdc = gMain.GetHdc();
 						try
 						{
 							PNGImageFactory.CreateImageFromFile(ExePath + "Images\\" + NewItemImage, out image);
 							destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(110 * ScaleKoeff), (int)(147 * ScaleKoeff), (int)(158 * ScaleKoeff), (int)(195 * ScaleKoeff));
-							image.Draw(h, destRect, null);
+							image.Draw(hdc, destRect, null);
 						}
 						catch{}
 						finally
 						{
-							gMain.ReleaseHdc(h);
+							gMain.ReleaseHdc(hdc);
 						}
 						tempRect = ScaleRect(new Rectangle(164, 136, 228, 64));
 						gMain.DrawString(NewCurrency, Font10, BlackBrush, tempRect, sf);
@@ -1549,7 +1549,7 @@ namespace MobileEconomist
 							{
 								break;
 							}
-							RestorePoint rp = (RestorePoint)RestorePoints[j];
+							RestorePoint restorePoint = (RestorePoint)RestorePoints[j];
 							tempRect2 = new Rectangle((int)(tempRect.Left + 1 * ScaleKoeff), Convert.ToInt32(tempRect.Top + 1 * ScaleKoeff + j * dy * ScaleKoeff), tempRect.Width - 1, Convert.ToInt32(dy * ScaleKoeff));
 							// A row being pressed is filled with the highlight colour. The other
 							// rows alternate their background on odd indexes.
@@ -1569,7 +1569,7 @@ namespace MobileEconomist
 							sf.Alignment = StringAlignment.Near;
 							sf.LineAlignment = StringAlignment.Near;
 							
-							string[] timeItems = rp.TimeText.Split(':');
+							string[] timeItems = restorePoint.TimeText.Split(':');
 							// The time is padded to hh:mm:ss and must contain three parts
 							// separated by colons.
 							tempString = timeItems[0].PadLeft(2, '0') + ":" + timeItems[1].PadLeft(2, '0') + ":" + timeItems[2].PadLeft(2, '0');
@@ -1584,15 +1584,15 @@ namespace MobileEconomist
 							}
 							sf.LineAlignment = StringAlignment.Center;
 							
-							string kind = rp.DateText;
-							Brush kindBrush = BlackBrush;
-							if(rp.Auto)
+							string dateText = restorePoint.DateText;
+							Brush dateBrush = BlackBrush;
+							if(restorePoint.Auto)
 							{
-								kind = kind + " (auto)";
-								kindBrush = RedBrush;
+								dateText = dateText + " (auto)";
+								dateBrush = RedBrush;
 							}
 							
-							gMain.DrawString(kind, Font10, kindBrush, new Rectangle((int)(tempRect2.X + 3 * ScaleKoeff), tempRect2.Y, (int)(tempRect2.Width - 6 * ScaleKoeff), tempRect2.Height), sf);
+							gMain.DrawString(dateText, Font10, dateBrush, new Rectangle((int)(tempRect2.X + 3 * ScaleKoeff), tempRect2.Y, (int)(tempRect2.Width - 6 * ScaleKoeff), tempRect2.Height), sf);
 							if(Language == "he")
 							{
 								sf.Alignment = StringAlignment.Near;
@@ -1602,7 +1602,7 @@ namespace MobileEconomist
 								sf.Alignment = StringAlignment.Far;
 							}
 							sf.LineAlignment = StringAlignment.Center;
-							gMain.DrawString(rp.FileSize, Font10, BlackBrush, new Rectangle((int)(tempRect2.Left + 3 * ScaleKoeff), tempRect2.Top, (int)(tempRect2.Width - 6 * ScaleKoeff), tempRect2.Height), sf);
+							gMain.DrawString(restorePoint.FileSize, Font10, BlackBrush, new Rectangle((int)(tempRect2.Left + 3 * ScaleKoeff), tempRect2.Top, (int)(tempRect2.Width - 6 * ScaleKoeff), tempRect2.Height), sf);
 						}
 						// Page count rounds up over 5 rows per page. For example, 12 points give 3
 						// pages, and index 7 is on page 2.
@@ -1722,23 +1722,23 @@ namespace MobileEconomist
 								gMain.DrawString(HistoryTable.Rows[j]["COMMENT"].ToString(), Font8, GrayBrush, new Rectangle((int)(tempRect2.X + 3 * ScaleKoeff), tempRect2.Y, (int)(tempRect2.Width - 6 * ScaleKoeff), tempRect2.Height), sf);
 							}
 
-							string kind = HistoryTable.Rows[j]["ARTICLE_NAME"].ToString();
-							string kval = Support.SupportUtilities.GetMoneyString(HistoryTable.Rows[j]["VALUE"].ToString(), false, NumberFormat);
-							Brush kindBrush = BlackBrush;
+							string articleText = HistoryTable.Rows[j]["ARTICLE_NAME"].ToString();
+							string valueText = Support.SupportUtilities.GetMoneyString(HistoryTable.Rows[j]["VALUE"].ToString(), false, NumberFormat);
+							Brush itemBrush = BlackBrush;
 							if(ActiveScreen.Name == "DepositeHistoryScreen" || ActiveScreen.Name == "DebtsHistoryScreen" ||
 								ActiveScreen.Name == "AllHistoryScreen" || ActiveScreen.Name == "FindHistoryScreen")
 							{
 								if(HistoryTable.Rows[j]["STATE"].ToString() == "1")
 								{
-									kind = kind + "(" + GetWord("_Closed") + ")";
-									kindBrush = GrayBrush;
+									articleText = articleText + "(" + GetWord("_Closed") + ")";
+									itemBrush = GrayBrush;
 								}
 							}
 							// A TR_TYPE 10 row with a non-negative amount is grayed. The formatted
-							// amount must not be empty for kval[0] to work.
-							if(HistoryTable.Rows[j]["TR_TYPE"].ToString() == "10" && kval[0] != '-')
+							// amount must not be empty for valueText[0] to work.
+							if(HistoryTable.Rows[j]["TR_TYPE"].ToString() == "10" && valueText[0] != '-')
 							{
-								kindBrush = GrayBrush;
+								itemBrush = GrayBrush;
 							}
 							
 							sf.LineAlignment = StringAlignment.Center;
@@ -1756,13 +1756,13 @@ namespace MobileEconomist
 							{
 								// This is a fixed 10-point bold font, not scaled by ScaleKoeff. It
 								// is disposed right after use.
-								Font f = new Font(Font10.Name, 10, FontStyle.Bold);
-								gMain.DrawString(kind, f, kindBrush, new Rectangle((int)(tempRect2.X + 3 * ScaleKoeff), (int)(tempRect2.Y + 3 * ScaleKoeff), (int)(tempRect2.Width - 6 * ScaleKoeff), (int)(tempRect2.Height - 6 * ScaleKoeff)), sf);
-								f.Dispose();
+								Font boldFont = new Font(Font10.Name, 10, FontStyle.Bold);
+								gMain.DrawString(articleText, boldFont, itemBrush, new Rectangle((int)(tempRect2.X + 3 * ScaleKoeff), (int)(tempRect2.Y + 3 * ScaleKoeff), (int)(tempRect2.Width - 6 * ScaleKoeff), (int)(tempRect2.Height - 6 * ScaleKoeff)), sf);
+								boldFont.Dispose();
 							}
 							else
 							{
-								gMain.DrawString(kind, Font10, kindBrush, new Rectangle((int)(tempRect2.X + 3 * ScaleKoeff), (int)(tempRect2.Y + 3 * ScaleKoeff), (int)(tempRect2.Width - 6 * ScaleKoeff), (int)(tempRect2.Height - 6 * ScaleKoeff)), sf);
+								gMain.DrawString(articleText, Font10, itemBrush, new Rectangle((int)(tempRect2.X + 3 * ScaleKoeff), (int)(tempRect2.Y + 3 * ScaleKoeff), (int)(tempRect2.Width - 6 * ScaleKoeff), (int)(tempRect2.Height - 6 * ScaleKoeff)), sf);
 							}
 							
 							if(Language == "he")
@@ -1778,16 +1778,16 @@ namespace MobileEconomist
 							// otherwise.
 							if(ActiveScreen.Name == "AllHistoryScreen" || ActiveScreen.Name == "FindHistoryScreen" || ActiveScreen.Name == "TransfersHistoryScreen")
 							{
-								if(kval[0] == '-')
+								if(valueText[0] == '-')
 								{
-									kindBrush = RedBrush;
+									itemBrush = RedBrush;
 								}
 								else
 								{
-									kindBrush = GreenBrush;
+									itemBrush = GreenBrush;
 								}
 							}
-							gMain.DrawString(kval, Font10, kindBrush, new Rectangle(tempRect2.Left + (int)(3 * ScaleKoeff), tempRect2.Top, tempRect2.Width - (int)(6 * ScaleKoeff), tempRect2.Height), sf);
+							gMain.DrawString(valueText, Font10, itemBrush, new Rectangle(tempRect2.Left + (int)(3 * ScaleKoeff), tempRect2.Top, tempRect2.Width - (int)(6 * ScaleKoeff), tempRect2.Height), sf);
 						}
 						int maxPage = CurrentHistorySize / 5;
 						if(CurrentHistorySize % 5 > 0)
@@ -1876,7 +1876,7 @@ namespace MobileEconomist
 						if(reportType == ReportType.Hystogramm)
 						{
 							int cx = (int)(tempRect.Width - 2 * ScaleKoeff);
-							int cy = (int)(tempRect.Height);
+							int cy = tempRect.Height;
 							XrossOne.Drawing.GraphicsX gx = new XrossOne.Drawing.GraphicsX(cx, cy);
 							gx.Clear(Color.White);
 							gx.ResetTransform();
@@ -1889,7 +1889,7 @@ namespace MobileEconomist
 							// reduces to CurrentReportSum / value0, so each bar is value_i /
 							// value0 * fSize.
 							float fMaxValue = (float)((ReportList[0].value * fSize) / CurrentReportSum);
-							float k = (float)fSize / (float)fMaxValue;
+							float k = fSize / fMaxValue;
 							for(i = 0; i < ReportList.Count; i++)
 							{
 								float fValue = k * (float)((ReportList[i].value * fSize) / CurrentReportSum);
@@ -1909,7 +1909,7 @@ namespace MobileEconomist
 							
 							gx.Flush(gMain, tempRect.Left + (int)(1 * ScaleKoeff), tempRect.Top + (int)(1 * ScaleKoeff));
 							
-							Rectangle tempRect3 = new Rectangle((int)(8 * ScaleKoeff) + tempRect.Left, tempRect.Bottom - (int)(30 * ScaleKoeff), tempRect.Width - (int)(16 * ScaleKoeff), (int)(30 * ScaleKoeff));
+							Rectangle labelRect = new Rectangle((int)(8 * ScaleKoeff) + tempRect.Left, tempRect.Bottom - (int)(30 * ScaleKoeff), tempRect.Width - (int)(16 * ScaleKoeff), (int)(30 * ScaleKoeff));
 							
 							sf.LineAlignment = StringAlignment.Center;
 							if(Language == "he")
@@ -1921,7 +1921,7 @@ namespace MobileEconomist
 								sf.Alignment = StringAlignment.Near;
 							}
 							sf.LineAlignment = StringAlignment.Center;
-							gMain.DrawString(ReportList[CurrentChartIndex].category_name, Font10, BlackBrush, tempRect3, sf);
+							gMain.DrawString(ReportList[CurrentChartIndex].category_name, Font10, BlackBrush, labelRect, sf);
 							if(Language == "he")
 							{
 								sf.Alignment = StringAlignment.Near;
@@ -1930,12 +1930,12 @@ namespace MobileEconomist
 							{
 								sf.Alignment = StringAlignment.Far;
 							}
-							gMain.DrawString(Support.SupportUtilities.GetMoneyString(ReportList[CurrentChartIndex].value.ToString(), false, NumberFormat), Font10, BlackBrush, tempRect3, sf);
+							gMain.DrawString(Support.SupportUtilities.GetMoneyString(ReportList[CurrentChartIndex].value.ToString(), false, NumberFormat), Font10, BlackBrush, labelRect, sf);
 						}
 						if(reportType == ReportType.Pie)
 						{
 							int cx = (int)(tempRect.Width - 2 * ScaleKoeff);
-							int cy = (int)(tempRect.Height);
+							int cy = tempRect.Height;
 							XrossOne.Drawing.GraphicsX gx = new XrossOne.Drawing.GraphicsX(cx, cy);
 							gx.Clear(Color.White);
 							gx.ResetTransform();
@@ -1977,7 +1977,7 @@ namespace MobileEconomist
 							
 							gx.Flush(gMain, tempRect.Left + (int)(1 * ScaleKoeff), tempRect.Top + (int)(1 * ScaleKoeff));
 							
-							Rectangle tempRect3 = new Rectangle((int)(8 * ScaleKoeff) + tempRect.Left, tempRect.Bottom - (int)(30 * ScaleKoeff), tempRect.Width - (int)(16 * ScaleKoeff), (int)(30 * ScaleKoeff));
+							Rectangle labelRect = new Rectangle((int)(8 * ScaleKoeff) + tempRect.Left, tempRect.Bottom - (int)(30 * ScaleKoeff), tempRect.Width - (int)(16 * ScaleKoeff), (int)(30 * ScaleKoeff));
 							
 							if(Language == "he")
 							{
@@ -1988,7 +1988,7 @@ namespace MobileEconomist
 								sf.Alignment = StringAlignment.Near;
 							}
 							sf.LineAlignment = StringAlignment.Center;
-							gMain.DrawString(ReportList[CurrentChartIndex].category_name, Font10, BlackBrush, tempRect3, sf);
+							gMain.DrawString(ReportList[CurrentChartIndex].category_name, Font10, BlackBrush, labelRect, sf);
 							if(Language == "he")
 							{
 								sf.Alignment = StringAlignment.Near;
@@ -1997,7 +1997,7 @@ namespace MobileEconomist
 							{
 								sf.Alignment = StringAlignment.Far;
 							}
-							gMain.DrawString(Support.SupportUtilities.GetMoneyString(ReportList[CurrentChartIndex].value.ToString(), false, NumberFormat), Font10, BlackBrush, tempRect3, sf);
+							gMain.DrawString(Support.SupportUtilities.GetMoneyString(ReportList[CurrentChartIndex].value.ToString(), false, NumberFormat), Font10, BlackBrush, labelRect, sf);
 						}
 						if(reportType == ReportType.General || reportType == ReportType.ByPercent)
 						{
@@ -2042,8 +2042,8 @@ namespace MobileEconomist
 								{
 									// The share is a percentage of the report total with one
 									// decimal. A comma decimal separator is changed to a point.
-									double pp = ((ReportList[i].value * 100) / (double)CurrentReportSum);
-									gMain.DrawString(pp.ToString("F1").Replace(',', '.') + "%", Font10, BlackBrush, new Rectangle(tempRect2.Left + (int)(3 * ScaleKoeff), tempRect2.Top, tempRect2.Width - (int)(6 * ScaleKoeff), tempRect2.Height), sf);
+									double percent = ((ReportList[i].value * 100) / CurrentReportSum);
+									gMain.DrawString(percent.ToString("F1").Replace(',', '.') + "%", Font10, BlackBrush, new Rectangle(tempRect2.Left + (int)(3 * ScaleKoeff), tempRect2.Top, tempRect2.Width - (int)(6 * ScaleKoeff), tempRect2.Height), sf);
 								}
 							}
 						}
@@ -2260,25 +2260,25 @@ namespace MobileEconomist
         if(yPos > 0 && e.ClipRectangle == this.ClientRectangle && RowUpdateRect.Width == 0)
 				{
             Bitmap bottomPanelBitmap = new Bitmap(this.Width, yPos * 2);
-            Graphics pg = Graphics.FromImage(bottomPanelBitmap);
+            Graphics panelGraphics = Graphics.FromImage(bottomPanelBitmap);
 
-            int gy1 = 6;
+            int gradientHeight = 6;
             // yPos 27 marks a specific tall layout, drawn at fixed pixel positions with a thinner
             // 3-unit gradient. Other heights use scaled positions.
             if(yPos == 27)
             {
-              gy1 = 3;
+              gradientHeight = 3;
             }
 					
-            XrossOne.Drawing.GraphicsX topGraphicsBuffer = new XrossOne.Drawing.GraphicsX(this.Width, (int)(gy1 * ScaleKoeff));
+            XrossOne.Drawing.GraphicsX topGraphicsBuffer = new XrossOne.Drawing.GraphicsX(this.Width, (int)(gradientHeight * ScaleKoeff));
             topGraphicsBuffer.ResetTransform();
-            XrossOne.Drawing.LinearGradientBrushX backBrush = new XrossOne.Drawing.LinearGradientBrushX(new Rectangle(0, 0, this.Width, (int)(gy1 * ScaleKoeff)), Color.FromArgb(180, 180, 180), Color.FromArgb(230, 230, 230), 90);
-            topGraphicsBuffer.FillRectangle(backBrush, new Rectangle(0, 0, this.Width, (int)(gy1 * ScaleKoeff)));
-            topGraphicsBuffer.Flush(pg, 0, 0);
+            XrossOne.Drawing.LinearGradientBrushX backBrush = new XrossOne.Drawing.LinearGradientBrushX(new Rectangle(0, 0, this.Width, (int)(gradientHeight * ScaleKoeff)), Color.FromArgb(180, 180, 180), Color.FromArgb(230, 230, 230), 90);
+            topGraphicsBuffer.FillRectangle(backBrush, new Rectangle(0, 0, this.Width, (int)(gradientHeight * ScaleKoeff)));
+            topGraphicsBuffer.Flush(panelGraphics, 0, 0);
             topGraphicsBuffer = null;
 
             SolidBrush currentBackBrush = new SolidBrush(Color.FromArgb(230, 230, 230));
-            pg.FillRectangle(currentBackBrush,0, (int)(gy1 * ScaleKoeff), this.Width, yPos * 2 - (int)(gy1 * ScaleKoeff));
+            panelGraphics.FillRectangle(currentBackBrush,0, (int)(gradientHeight * ScaleKoeff), this.Width, yPos * 2 - (int)(gradientHeight * ScaleKoeff));
             currentBackBrush.Dispose();
 
             SolidBrush textBrush = new SolidBrush(Color.FromArgb(50, 50, 50));
@@ -2293,7 +2293,7 @@ namespace MobileEconomist
               {
                 if(AccountsRootItem.Items[j].ID == CurrentScreenAccountID)
                 {
-                  accountItem = ((Item)AccountsRootItem.Items[j]);
+                  accountItem = AccountsRootItem.Items[j];
                   break;
                 }
               }
@@ -2301,7 +2301,7 @@ namespace MobileEconomist
               {
                 if(AccountsRootItem.Items.Count > 0)
                 {
-                  accountItem = ((Item)AccountsRootItem.Items[0]);
+                  accountItem = AccountsRootItem.Items[0];
                 }
               }
 
@@ -2311,31 +2311,31 @@ namespace MobileEconomist
                 // the account.
                 GetAccountMonthSum(accountItem.ID.ToString(), out BottomIncomeValue, out BottomExpenseValue, out BottomSumValue);
 
-                h = pg.GetHdc();
+                hdc = panelGraphics.GetHdc();
 
                 if(yPos == 27)
                 {
                   PNGImageFactory.CreateImageFromFile(ExePath + "Images\\System\\WideDownPanel.png", out image);
                   destRect = new OpenNETCF.Drawing.Imaging.RECT(8, 10, 8 + 304, 10 + 37);
-                  image.Draw(h, destRect, null);
+                  image.Draw(hdc, destRect, null);
 
                   PNGImageFactory.CreateImageFromFile(ExePath + "Images\\" + accountItem.Image, out image);
                   destRect = new OpenNETCF.Drawing.Imaging.RECT(10, 13, 10 + 29, 13 + 29);
-                  image.Draw(h, destRect, null);
+                  image.Draw(hdc, destRect, null);
                 }
                 else
                 {
                   PNGImageFactory.CreateImageFromFile(ExePath + "Images\\System\\WideDownPanel.png", out image);
                   destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(8 * ScaleKoeff), (int)(22 * ScaleKoeff), (int)((8 + 224) * ScaleKoeff), (int)((22 + 50) * ScaleKoeff));
-                  image.Draw(h, destRect, null);
+                  image.Draw(hdc, destRect, null);
 
                   PNGImageFactory.CreateImageFromFile(ExePath + "Images\\" + accountItem.Image, out image);
                   destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(10 * ScaleKoeff), (int)(25 * ScaleKoeff), (int)(10 * ScaleKoeff + 42 * ScaleKoeff), (int)(25 * ScaleKoeff + 42 * ScaleKoeff));
-                  image.Draw(h, destRect, null);
+                  image.Draw(hdc, destRect, null);
                 }
-                // The HDC must be released before the DrawString calls on pg.
-                pg.ReleaseHdc(h);
-                h = IntPtr.Zero;
+                // The HDC must be released before the DrawString calls on panelGraphics.
+                panelGraphics.ReleaseHdc(hdc);
+                hdc = IntPtr.Zero;
                 image = null;
 
                 sf.LineAlignment = StringAlignment.Center;
@@ -2349,11 +2349,11 @@ namespace MobileEconomist
                 }
                 if(yPos == 27)
                 {
-                  pg.DrawString(accountItem.Text, Font8, textBrush, new Rectangle(43, 10, this.Width - 12 - 48, 20), sf);
+                  panelGraphics.DrawString(accountItem.Text, Font8, textBrush, new Rectangle(43, 10, this.Width - 12 - 48, 20), sf);
                 }
                 else
                 {
-                  pg.DrawString(accountItem.Text, Font8, textBrush, new Rectangle((int)(10 * ScaleKoeff), (int)(3 * ScaleKoeff), this.Width - (int)(20 * ScaleKoeff), (int)(20 * ScaleKoeff)), sf);
+                  panelGraphics.DrawString(accountItem.Text, Font8, textBrush, new Rectangle((int)(10 * ScaleKoeff), (int)(3 * ScaleKoeff), this.Width - (int)(20 * ScaleKoeff), (int)(20 * ScaleKoeff)), sf);
                 }
                 if(Language == "he")
                 {
@@ -2366,11 +2366,11 @@ namespace MobileEconomist
                 tempString = DateTime.Now.Day + " " + GetWord("_Month" + DateTime.Now.Month.ToString()) + ", " + DateTime.Now.Year;
                 if(yPos == 27)
                 {
-                  pg.DrawString(tempString, Font8, textBrush, new Rectangle(45, 10, this.Width - 48 - 12, 20), sf);
+                  panelGraphics.DrawString(tempString, Font8, textBrush, new Rectangle(45, 10, this.Width - 48 - 12, 20), sf);
                 }
                 else
                 {
-                  pg.DrawString(tempString, Font8, textBrush, new Rectangle(Convert.ToInt32(10 * ScaleKoeff), Convert.ToInt32(3 * ScaleKoeff), Convert.ToInt32(this.Width - 20 * ScaleKoeff), Convert.ToInt32(20 * ScaleKoeff)), sf);
+                  panelGraphics.DrawString(tempString, Font8, textBrush, new Rectangle(Convert.ToInt32(10 * ScaleKoeff), Convert.ToInt32(3 * ScaleKoeff), Convert.ToInt32(this.Width - 20 * ScaleKoeff), Convert.ToInt32(20 * ScaleKoeff)), sf);
                 }
 
                 if(Language == "he")
@@ -2381,27 +2381,27 @@ namespace MobileEconomist
                 {
                   sf.Alignment = StringAlignment.Near;
                 }
-                Rectangle t2;
-                Rectangle t3;
-                t2 = new Rectangle((int)(55 * ScaleKoeff), (int)(22 * ScaleKoeff), (int)(this.Width - 70 * ScaleKoeff), (int)(20 * ScaleKoeff));
-                t3 = new Rectangle((int)(55 * ScaleKoeff), (int)(37 * ScaleKoeff), (int)(this.Width - 70 * ScaleKoeff), (int)(20 * ScaleKoeff));
+                Rectangle expenseRect;
+                Rectangle incomeRect;
+                expenseRect = new Rectangle((int)(55 * ScaleKoeff), (int)(22 * ScaleKoeff), (int)(this.Width - 70 * ScaleKoeff), (int)(20 * ScaleKoeff));
+                incomeRect = new Rectangle((int)(55 * ScaleKoeff), (int)(37 * ScaleKoeff), (int)(this.Width - 70 * ScaleKoeff), (int)(20 * ScaleKoeff));
 
-                Rectangle t1;
+                Rectangle balanceRect;
                 if(yPos == 27)
                 {
-                  t1 = new Rectangle(43, 26, this.Width - 12 - 48, 20);
+                  balanceRect = new Rectangle(43, 26, this.Width - 12 - 48, 20);
                 }
                 else
                 {
-                  t1 = new Rectangle((int)(55 * ScaleKoeff), (int)(52 * ScaleKoeff), (int)(this.Width - 70 * ScaleKoeff), (int)(20 * ScaleKoeff));
+                  balanceRect = new Rectangle((int)(55 * ScaleKoeff), (int)(52 * ScaleKoeff), (int)(this.Width - 70 * ScaleKoeff), (int)(20 * ScaleKoeff));
                 }
-                pg.DrawString(GetWord("_Balance"), Font8, textBrush, t1, sf);
+                panelGraphics.DrawString(GetWord("_Balance"), Font8, textBrush, balanceRect, sf);
                 // Expense and income lines appear only in the taller panel. The yPos 27 layout
                 // shows just the balance.
                 if(yPos != 27)
                 {
-                  pg.DrawString(GetWord("_Expense"), Font8, textBrush, t2, sf);
-                  pg.DrawString(GetWord("_Income"), Font8, textBrush, t3, sf);
+                  panelGraphics.DrawString(GetWord("_Expense"), Font8, textBrush, expenseRect, sf);
+                  panelGraphics.DrawString(GetWord("_Income"), Font8, textBrush, incomeRect, sf);
                   if(Language == "he")
                   {
                     sf.Alignment = StringAlignment.Near;
@@ -2418,7 +2418,7 @@ namespace MobileEconomist
                   {
                     tempString = Support.SupportUtilities.GetMoneyString(BottomExpenseValue, false, NumberFormat) + " " + accountItem.Tag;
                   }
-                  pg.DrawString(tempString, Font8, RedBrush, t2, sf);
+                  panelGraphics.DrawString(tempString, Font8, RedBrush, expenseRect, sf);
                   if(Language == "he")
                   {
                     tempString = accountItem.Tag + " " + Support.SupportUtilities.GetMoneyString(BottomIncomeValue, false, NumberFormat);
@@ -2427,7 +2427,7 @@ namespace MobileEconomist
                   {
                     tempString = Support.SupportUtilities.GetMoneyString(BottomIncomeValue, false, NumberFormat) + " " + accountItem.Tag;
                   }
-                  pg.DrawString(tempString, Font8, GreenBrush, t3, sf);
+                  panelGraphics.DrawString(tempString, Font8, GreenBrush, incomeRect, sf);
                 }
                 if(Language == "he")
                 {
@@ -2445,13 +2445,13 @@ namespace MobileEconomist
                 {
                   tempString = Support.SupportUtilities.GetMoneyString(BottomSumValue, false, NumberFormat) + " " + accountItem.Tag;
                 }
-                pg.DrawString(tempString, Font8, textBrush, t1, sf);
+                panelGraphics.DrawString(tempString, Font8, textBrush, balanceRect, sf);
               }
               else
               {
                 sf.Alignment = StringAlignment.Center;
                 sf.LineAlignment = StringAlignment.Center;
-                pg.DrawString(GetWord("_No_data"), Font8, textBrush, new Rectangle(0, 0, this.Width, yPos * 2), sf);
+                panelGraphics.DrawString(GetWord("_No_data"), Font8, textBrush, new Rectangle(0, 0, this.Width, yPos * 2), sf);
               }
             }
             else
@@ -2460,14 +2460,14 @@ namespace MobileEconomist
               // paint, so a loading notice is shown.
               sf.Alignment = StringAlignment.Center;
               sf.LineAlignment = StringAlignment.Center;
-              pg.DrawString(GetWord("_Loading") + "...", Font8, textBrush, new Rectangle(0, 0, this.Width, yPos * 2), sf);
+              panelGraphics.DrawString(GetWord("_Loading") + "...", Font8, textBrush, new Rectangle(0, 0, this.Width, yPos * 2), sf);
             }
             // The panel is drawn directly under the screen image, which starts at the top in
             // balance mode.
             e.Graphics.DrawImage(bottomPanelBitmap, 0, ScreenHeight);
 					
             bottomPanelBitmap.Dispose();
-            pg.Dispose();
+            panelGraphics.Dispose();
             textBrush.Dispose();
         }
 
@@ -2493,10 +2493,10 @@ namespace MobileEconomist
 				int barYPos = wideScreenType == WideScreenType.wstNone ? yPos : 0;
 				PNGImageFactory.CreateImageFromFile(ExePath + "Images\\System\\WaitingBar.png", out image);
 				destRect = new OpenNETCF.Drawing.Imaging.RECT((int)(22 * ScaleKoeff), barYPos + (int)(128 * ScaleKoeff), (int)(218 * ScaleKoeff), barYPos + (int)(205 * ScaleKoeff));
-				h = e.Graphics.GetHdc();
-				image.Draw(h, destRect, null);
-				e.Graphics.ReleaseHdc(h);
-				h = IntPtr.Zero;
+				hdc = e.Graphics.GetHdc();
+				image.Draw(hdc, destRect, null);
+				e.Graphics.ReleaseHdc(hdc);
+				hdc = IntPtr.Zero;
 				image = null;
 			}
 
