@@ -900,7 +900,7 @@ namespace MobileEconomist
 				gMain.DrawString(tempString, Font8, RedBrush, tempRect, sf);
 				// A balance is shown red when negative and green otherwise. The string is parsed
 				// with NumberFormat, so it must be in that format.
-				if(Convert.ToDouble(CurrentBalance, NumberFormat) < 0)
+				if(Convert.ToDouble(CurrentMonthBalance, NumberFormat) < 0)
 				{
 					valueBrush = RedBrush;
 				}
@@ -911,16 +911,16 @@ namespace MobileEconomist
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(CurrentBalance, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(CurrentMonthBalance, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.SupportUtilities.GetMoneyString(CurrentBalance, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(CurrentMonthBalance, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 98, 192, 28));
 				gMain.DrawString(tempString, Font8, valueBrush, tempRect, sf);
-				if(Convert.ToDouble(LastBalance, NumberFormat) < 0)
+				if(Convert.ToDouble(LastMonthBalance, NumberFormat) < 0)
 				{
 					valueBrush = RedBrush;
 				}
@@ -931,16 +931,16 @@ namespace MobileEconomist
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(LastBalance, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(LastMonthBalance, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.SupportUtilities.GetMoneyString(LastBalance, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(LastMonthBalance, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 114, 192, 28));
 				gMain.DrawString(tempString, Font8, valueBrush, tempRect, sf);
-				if(Convert.ToDouble(BalanceNew, NumberFormat) < 0)
+				if(Convert.ToDouble(CurrentYearBalance, NumberFormat) < 0)
 				{
 					valueBrush = RedBrush;
 				}
@@ -951,16 +951,16 @@ namespace MobileEconomist
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(BalanceNew, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(CurrentYearBalance, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.SupportUtilities.GetMoneyString(BalanceNew, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(CurrentYearBalance, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 130, 192, 28));
 				gMain.DrawString(tempString, Font8, valueBrush, tempRect, sf);
-				if(Convert.ToDouble(BalanceOld, NumberFormat) < 0)
+				if(Convert.ToDouble(LastYearBalance, NumberFormat) < 0)
 				{
 					valueBrush = RedBrush;
 				}
@@ -971,12 +971,12 @@ namespace MobileEconomist
 				if(Language == "he")
 				{
 					sf.Alignment = StringAlignment.Near;
-					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(BalanceOld, false, NumberFormat);
+					tempString = currency + " " + Support.SupportUtilities.GetMoneyString(LastYearBalance, false, NumberFormat);
 				}
 				else
 				{
 					sf.Alignment = StringAlignment.Far;
-					tempString = Support.SupportUtilities.GetMoneyString(BalanceOld, false, NumberFormat) + " " + currency;
+					tempString = Support.SupportUtilities.GetMoneyString(LastYearBalance, false, NumberFormat) + " " + currency;
 				}
 				tempRect = ScaleRect(new Rectangle(24, 146, 192, 28));
 				gMain.DrawString(tempString, Font8, valueBrush, tempRect, sf);

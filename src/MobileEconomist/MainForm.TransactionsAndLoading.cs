@@ -39,15 +39,15 @@ namespace MobileEconomist
 
 				BeginDate = new DateTime(DateTime.Now.Year, 1, 1, 0, 0, 0);
 				EndDate = new DateTime(DateTime.Now.Year, 12, 31, 23, 59, 59);
-				BalanceNew = GetBalance(command, Account, BeginDate, EndDate);
+				CurrentYearBalance = GetBalance(command, Account, BeginDate, EndDate);
 
 				BeginDate = new DateTime(DateTime.Now.Year - 1, 1, 1, 0, 0, 0);
 				EndDate = new DateTime(DateTime.Now.Year - 1, 12, 31, 23, 59, 59);
-				BalanceOld = GetBalance(command, Account, BeginDate, EndDate);
+				LastYearBalance = GetBalance(command, Account, BeginDate, EndDate);
 
 				BeginDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1, 0, 0, 0);
 				EndDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month), 23, 59, 59);
-				CurrentBalance = GetBalance(command, Account, BeginDate, EndDate);
+				CurrentMonthBalance = GetBalance(command, Account, BeginDate, EndDate);
 
 				// The previous month runs from its first day to one second before this month
 				// starts. Example: from 1 March 00:00:00, it covers 1 February 00:00:00 to 28 or
@@ -55,17 +55,17 @@ namespace MobileEconomist
 				BeginDate = BeginDate.AddMonths(-1);
 				EndDate = BeginDate.AddMonths(1).AddSeconds(-1);
 
-				LastBalance = GetBalance(command, Account, BeginDate, EndDate);
+				LastMonthBalance = GetBalance(command, Account, BeginDate, EndDate);
 
 				command.Dispose();
 			}
 			catch
 			{
 				// Any database failure shows all four totals as "0".
-				BalanceNew = "0";
-				BalanceOld = "0";
-				CurrentBalance = "0";
-				LastBalance = "0";
+				CurrentYearBalance = "0";
+				LastYearBalance = "0";
+				CurrentMonthBalance = "0";
+				LastMonthBalance = "0";
 
 				MakeMiscScreen(MiscScreenType.mstError, GetWord("_Database_error"));
 			}

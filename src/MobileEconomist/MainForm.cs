@@ -144,10 +144,10 @@ namespace MobileEconomist
         string CurrentTransactionArticle = "";
         string IncomeSum = "0";
         string ExpenseSum = "0";
-        string CurrentBalance = "0";
-        string LastBalance = "0";
-        string BalanceOld = "0";
-        string BalanceNew = "0";
+        string CurrentMonthBalance = "0";
+        string LastMonthBalance = "0";
+        string LastYearBalance = "0";
+        string CurrentYearBalance = "0";
         RestorePoint CurrentRestorePoint = null;
         int CurrentRestorePointIndex = 0;
         int CurrentRestorePointsSize = 0;

@@ -102,10 +102,10 @@ namespace MobileEconomist.Tests
                 bool sameYear = lastMonth.Year == Now.Year;
                 Assert.Equal(1000, Number(app.Get("IncomeSum")));
                 Assert.Equal(-40, Number(app.Get("ExpenseSum")));
-                Assert.Equal(960, Number(app.Get("CurrentBalance")));
-                Assert.Equal(-200, Number(app.Get("LastBalance")));
-                Assert.Equal(sameYear ? 760 : 960, Number(app.Get("BalanceNew")));
-                Assert.Equal(sameYear ? -300 : -500, Number(app.Get("BalanceOld")));
+                Assert.Equal(960, Number(app.Get("CurrentMonthBalance")));
+                Assert.Equal(-200, Number(app.Get("LastMonthBalance")));
+                Assert.Equal(sameYear ? 760 : 960, Number(app.Get("CurrentYearBalance")));
+                Assert.Equal(sameYear ? -300 : -500, Number(app.Get("LastYearBalance")));
                 Assert.Equal(460, Number(app.Screen.ScreenValue));
             }
         }
