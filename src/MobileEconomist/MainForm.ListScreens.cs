@@ -19,11 +19,11 @@ namespace MobileEconomist
     {
       try
       {
-        ScreenClass AccountsScreen = new ScreenClass(ExePath);
-        AccountsScreen.Name = ScreenName;
-        AccountsScreen.ScreenValue = "";
+        ScreenClass screen = new ScreenClass(ExePath);
+        screen.Name = ScreenName;
+        screen.ScreenValue = "";
 
-        ScreenButton xButton = new ScreenButton(AccountsScreen);
+        ScreenButton xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p.png";
         xButton.Text = "";
         xButton.Name = "";
@@ -35,9 +35,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 245;
         xButton.ActionType = ActionTypes.None;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p0.png";
         xButton.Text = "";
         xButton.Name = "Value";
@@ -49,9 +49,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.None;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"1";
         xButton.Name = "1";
@@ -65,9 +65,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"2";
         xButton.Name = "2";
@@ -79,9 +79,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"3";
         xButton.Name = "3";
@@ -93,9 +93,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"4";
         xButton.Name = "4";
@@ -107,9 +107,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"5";
         xButton.Name = "5";
@@ -121,9 +121,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"6";
         xButton.Name = "6";
@@ -135,9 +135,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"7";
         xButton.Name = "7";
@@ -149,9 +149,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"8";
         xButton.Name = "8";
@@ -163,9 +163,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"9";
         xButton.Name = "9";
@@ -177,9 +177,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p1.png";
         xButton.Text = @"0";
         xButton.Name = "0";
@@ -191,9 +191,9 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Digit;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
+        screen.Buttons.Add(xButton);
 
-        xButton = new ScreenButton(AccountsScreen);
+        xButton = new ScreenButton(screen);
         xButton.Image = @"Images\System\p3.png";
         xButton.Text = GetWord("_Exit");
         xButton.Name = "";
@@ -206,8 +206,8 @@ namespace MobileEconomist
         xButton.BoundsRect.Height = 37;
         xButton.ActionType = ActionTypes.Cancel;
         xButton.NextScreen = "";
-        AccountsScreen.Buttons.Add(xButton);
-        return AccountsScreen;
+        screen.Buttons.Add(xButton);
+        return screen;
       }
       catch
       {
@@ -219,8 +219,8 @@ namespace MobileEconomist
     {
       try
       {
-        ScreenClass AccountsScreen = new ScreenClass(ExePath);
-        AccountsScreen.Name = ScreenName;
+        ScreenClass screen = new ScreenClass(ExePath);
+        screen.Name = ScreenName;
         ArrayList Currencies = new ArrayList();
         // Collects each distinct currency Tag once, in order of first appearance among the
         // top-level accounts.
@@ -234,15 +234,15 @@ namespace MobileEconomist
         // The page number is whatever follows "CurrencySelectScreen" in the screen name, so
         // "CurrencySelectScreen2" shows page 2. A name without a numeric suffix throws here, and
         // the method returns null.
-        int p = Convert.ToInt32(ScreenName.Replace("CurrencySelectScreen", ""));
+        int page = Convert.ToInt32(ScreenName.Replace("CurrencySelectScreen", ""));
         int j = 0;
         for (int i = 0; i < Currencies.Count; i++)
         {
-          // Keeps indices P*6 through P*6+5, which is six per page. For example, page 1 shows
+          // Keeps indices page*6 through page*6+5, which is six per page. For example, page 1 shows
           // currencies 6 to 11.
-          if (i > (p * 6 - 1) && i <= (p * 6 - 1 + 6))
+          if (i > (page * 6 - 1) && i <= (page * 6 - 1 + 6))
           {
-            ScreenButton xButton = new ScreenButton(AccountsScreen);
+            ScreenButton xButton = new ScreenButton(screen);
             xButton.Name = Currencies[i].ToString();
             xButton.ActionType = ActionTypes.MakeScreen;
             xButton.AutoPosButton = false;
@@ -253,12 +253,12 @@ namespace MobileEconomist
             xButton.NextScreen = NextScreen;
             xButton.BoundsRect.Width = 72;
             xButton.BoundsRect.Height = 90;
-            AccountsScreen.Buttons.Add(xButton);
+            screen.Buttons.Add(xButton);
             j++;
             continue;
           }
         }
-        ScreenButton zButton = new ScreenButton(AccountsScreen);
+        ScreenButton zButton = new ScreenButton(screen);
         zButton.ActionType = ActionTypes.PreviousScreen;
         zButton.Image = @"Images\System\Back.png";
         zButton.Text = GetWord("_Back");
@@ -266,12 +266,12 @@ namespace MobileEconomist
         zButton.BoundsRect.Y = 203;
         zButton.BoundsRect.Width = 72;
         zButton.BoundsRect.Height = 90;
-        AccountsScreen.Buttons.Add(zButton);
+        screen.Buttons.Add(zButton);
         // A More button appears only when some currency lies past this page. With 12 currencies on
         // page 1, 12 < 12 is false, so there is no More.
-        if ((p * 6 + 6) < Currencies.Count)
+        if ((page * 6 + 6) < Currencies.Count)
         {
-          ScreenButton xButton = new ScreenButton(AccountsScreen);
+          ScreenButton xButton = new ScreenButton(screen);
           xButton.ActionType = ActionTypes.MakeScreen;
           xButton.Image = @"Images\System\More.png";
           xButton.Text = GetWord("_More");
@@ -282,11 +282,11 @@ namespace MobileEconomist
           xButton.BoundsRect.Y = 203;
           xButton.BoundsRect.Width = 72;
           xButton.BoundsRect.Height = 90;
-          xButton.NextScreen = "CurrencySelectScreen" + (p + 1).ToString();
-          AccountsScreen.Buttons.Add(xButton);
+          xButton.NextScreen = "CurrencySelectScreen" + (page + 1).ToString();
+          screen.Buttons.Add(xButton);
         }
-        ArrangeButtons(AccountsScreen);
-        return AccountsScreen;
+        ArrangeButtons(screen);
+        return screen;
       }
       catch
       {
@@ -301,78 +301,78 @@ namespace MobileEconomist
       {
         // The screen name carries "<parentId>:<page>". For example, "AccountsScreen12:1" means
         // page 1 of the children of account 12. A parent of 0 means the root list.
-        string Nxt = ScreenName.Replace("AccountsScreen", "");
-        int P = 0, c=0;
-        Item item1 = null;
-        int i2 = Nxt.IndexOf(":");
+        string parentAndPage = ScreenName.Replace("AccountsScreen", "");
+        int page = 0, parentId=0;
+        Item parentItem = null;
+        int colonPos = parentAndPage.IndexOf(":");
         // A name without ":" makes IndexOf return -1, and Substring then throws. The catch turns
         // this into a null screen.
-        c = Convert.ToInt32(Nxt.Substring(0, i2));
-        if (c != 0)
+        parentId = Convert.ToInt32(parentAndPage.Substring(0, colonPos));
+        if (parentId != 0)
         {
           for (int i = 0; i < AccountsRootItem.Items.Count; i++)
           {
-            if (AccountsRootItem.Items[i].ID == c)
+            if (AccountsRootItem.Items[i].ID == parentId)
             {
-              item1 = AccountsRootItem.Items[i];
+              parentItem = AccountsRootItem.Items[i];
               break;
             }
           }
-          P = Convert.ToInt32(Nxt.Substring(i2 + 1, Nxt.Length - i2 - 1));
+          page = Convert.ToInt32(parentAndPage.Substring(colonPos + 1, parentAndPage.Length - colonPos - 1));
         }
-        // If no top-level account has ID c, the root list is shown instead, but the page number
+        // If no top-level account has ID parentId, the root list is shown instead, but the page number
         // from the name is kept.
-        if (item1 == null)
+        if (parentItem == null)
         {
-          item1 = AccountsRootItem;
-          P = Convert.ToInt32(Nxt.Substring(i2 + 1, Nxt.Length - i2 - 1));
+          parentItem = AccountsRootItem;
+          page = Convert.ToInt32(parentAndPage.Substring(colonPos + 1, parentAndPage.Length - colonPos - 1));
         }
         ScreenClass AccountsScreen = new ScreenClass(ExePath);
         AccountsScreen.Name = ScreenName;
         // Paging counts every child here, including any flagged Deleted. The expense and income
         // screens count only active ones.
-        for (int i = 0; i < item1.Items.Count; i++)
+        for (int i = 0; i < parentItem.Items.Count; i++)
         {
-          if (i > (P * 6 - 1) && i <= (P * 6 - 1 + 6))
+          if (i > (page * 6 - 1) && i <= (page * 6 - 1 + 6))
           {
             ScreenButton xButton = new ScreenButton(AccountsScreen);
             xButton.AutoPosButton = true;
             // On a sub-level, the button name is "parentId-childId", so the handler can tell which
             // parent the choice came from.
-            if (c == 0)
-              xButton.Name = item1.Items[i].ID.ToString();
+            if (parentId == 0)
+              xButton.Name = parentItem.Items[i].ID.ToString();
             else
-              xButton.Name = c.ToString() + "-" + item1.Items[i].ID.ToString();
+              xButton.Name = parentId.ToString() + "-" + parentItem.Items[i].ID.ToString();
             // When choosing a transfer target, the current account is disabled so it cannot be
             // picked as its own target.
             if (NextScreen == "TransferScreen")
             {
-              if (CurrentAccount == item1.Items[i].ID.ToString())
+              if (CurrentAccount == parentItem.Items[i].ID.ToString())
                 xButton.Enabled = false;
             }
             if (actionType == ActionTypes.SetDefaultAccount)
             {
-              if (DefaultAccount == item1.Items[i].ID.ToString())
+              if (DefaultAccount == parentItem.Items[i].ID.ToString())
                 xButton.Selected = true;
             }
 
             if (actionType == ActionTypes.ReportAccount)
             {
-              if (Accounts.IndexOf(item1.Items[i].ID.ToString()) != -1)
+              if (Accounts.IndexOf(parentItem.Items[i].ID.ToString()) != -1)
                 xButton.Selected = true;
             }
 
-            xButton.Text = item1.Items[i].Text;
-            xButton.Image = @"Images\" + item1.Items[i].Image;
+            xButton.Text = parentItem.Items[i].Text;
+            xButton.Image = @"Images\" + parentItem.Items[i].Image;
             xButton.BoundsRect.Width = 72;
             xButton.BoundsRect.Height = 90;
-            xButton.item = item1.Items[i];
+            xButton.item = parentItem.Items[i];
             // An account with children opens its own sub-screen starting at page 0. Only leaf
             // accounts perform the requested action.
-            if (item1.Items[i].Items.Count > 0)
+            if (parentItem.Items[i].Items.Count > 0)
             {
               xButton.ActionType = ActionTypes.MakeScreen;
-              xButton.NextScreen = "AccountsScreen" + item1.Items[i].ID.ToString() + ":" + "0";
+              xButton.NextScreen = "AccountsScreen" + parentItem.Items[i].ID.ToString() + ":" + "0";
             }
             else
             {
@@ -394,7 +394,7 @@ namespace MobileEconomist
         AccountsScreen.Buttons.Add(zButton);
         // The All button is named "0", matching the root-level id, and is offered only when there
         // is more than one account to combine.
-        if ((NextScreen == "ReportsMainScreen") && (item1.Items.Count > 1))
+        if ((NextScreen == "ReportsMainScreen") && (parentItem.Items.Count > 1))
         {
           zButton.BoundsRect.X = 32;
           zButton.BoundsRect.X = 32;
@@ -427,13 +427,13 @@ namespace MobileEconomist
           zButton.BoundsRect.Height = 90;
           // The new account is created under the list currently shown, which is either the root or
           // the opened parent.
-          zButton.item = item1;
+          zButton.item = parentItem;
           zButton.ActionType = ActionTypes.MakeScreen;
           zButton.NextScreen = "NewAccountScreen";
           AccountsScreen.Buttons.Add(zButton);
 
         }
-        if ((NextScreen == "DataExportScreen") && (item1.Items.Count>1))
+        if ((NextScreen == "DataExportScreen") && (parentItem.Items.Count>1))
         {
           zButton.BoundsRect.X = 32;
 
@@ -451,7 +451,7 @@ namespace MobileEconomist
 
         }
 
-        if ((NextScreen == "HistoryMainScreen") && (item1.Items.Count > 1))
+        if ((NextScreen == "HistoryMainScreen") && (parentItem.Items.Count > 1))
         {
           zButton.BoundsRect.X = 32;
 
@@ -470,8 +470,8 @@ namespace MobileEconomist
         }
 
         // Same rule as the currency screen: More appears only when items remain beyond index
-        // P*6+5. The next page keeps the same parent id c.
-        if ((P * 6 + 6) < item1.Items.Count)
+        // page*6+5. The next page keeps the same parentId.
+        if ((page * 6 + 6) < parentItem.Items.Count)
         {
           zButton = new ScreenButton(AccountsScreen);
           zButton.ActionType = ActionTypes.MakeScreen;
@@ -479,7 +479,7 @@ namespace MobileEconomist
           zButton.Text = GetWord("_More");
           zButton.BoundsRect.Width = 72;
           zButton.BoundsRect.Height = 90;
-          zButton.NextScreen = "AccountsScreen" + c.ToString() + ":" + (P + 1).ToString();
+          zButton.NextScreen = "AccountsScreen" + parentId.ToString() + ":" + (page + 1).ToString();
           AccountsScreen.Buttons.Add(zButton);
         }
         ArrangeButtons(AccountsScreen);
@@ -499,71 +499,71 @@ namespace MobileEconomist
     {
       try
       {
-        string Nxt = ScreenName.Replace("ExpenseArticles", "");
-        int P = 0, c=0;
-        Item item1 = null;
-        int i2 = Nxt.IndexOf(":");
-        c = Convert.ToInt32(Nxt.Substring(0, i2));
-        if (c != 0)
+        string parentAndPage = ScreenName.Replace("ExpenseArticles", "");
+        int page = 0, parentId=0;
+        Item parentItem = null;
+        int colonPos = parentAndPage.IndexOf(":");
+        parentId = Convert.ToInt32(parentAndPage.Substring(0, colonPos));
+        if (parentId != 0)
         {
           for (int i = 0; i < ExpenseRootArticles.Items.Count; i++)
           {
-            if (ExpenseRootArticles.Items[i].ID == c)
+            if (ExpenseRootArticles.Items[i].ID == parentId)
             {
-              item1 = ExpenseRootArticles.Items[i];
+              parentItem = ExpenseRootArticles.Items[i];
               break;
             }
           }
-          P = Convert.ToInt32(Nxt.Substring(i2 + 1, Nxt.Length - i2 - 1));
+          page = Convert.ToInt32(parentAndPage.Substring(colonPos + 1, parentAndPage.Length - colonPos - 1));
         }
-        if (item1 == null)
+        if (parentItem == null)
         {
-          item1 = ExpenseRootArticles;
-          P = Convert.ToInt32(Nxt.Substring(i2 + 1, Nxt.Length - i2 - 1));
+          parentItem = ExpenseRootArticles;
+          page = Convert.ToInt32(parentAndPage.Substring(colonPos + 1, parentAndPage.Length - colonPos - 1));
         }
-        ScreenClass AccountsScreen = new ScreenClass(ExePath);
-        AccountsScreen.Name = ScreenName;
-        int pp = 0;
-        // pp counts only non-deleted items, so pages hold six visible categories each. Deleted
+        ScreenClass screen = new ScreenClass(ExePath);
+        screen.Name = ScreenName;
+        int activeIndex = 0;
+        // activeIndex counts only non-deleted items, so pages hold six visible categories each. Deleted
         // entries do not leave gaps.
-        for (int i = 0; i < item1.Items.Count; i++)
+        for (int i = 0; i < parentItem.Items.Count; i++)
         {
-          if (item1.Items[i].Deleted)
+          if (parentItem.Items[i].Deleted)
             continue;
-          if (pp > (P * 6 - 1) && pp <= (P * 6 - 1 + 6))
+          if (activeIndex > (page * 6 - 1) && activeIndex <= (page * 6 - 1 + 6))
           {
-            ScreenButton xButton = new ScreenButton(AccountsScreen);
+            ScreenButton xButton = new ScreenButton(screen);
             xButton.AutoPosButton = true;
-            if (c == 0)
-              xButton.Name = item1.Items[i].ID.ToString();
+            if (parentId == 0)
+              xButton.Name = parentItem.Items[i].ID.ToString();
             else
-              xButton.Name = c.ToString() + "-" + item1.Items[i].ID.ToString();
-            xButton.Text = item1.Items[i].Text;
+              xButton.Name = parentId.ToString() + "-" + parentItem.Items[i].ID.ToString();
+            xButton.Text = parentItem.Items[i].Text;
             // Images taken from the image pack are stored with their folder prefix and used as
             // they are. All other images are relative to the local images folder.
-            if (item1.Items[i].Image.StartsWith("MobileEconomistImagesPack"))
-              xButton.Image = item1.Items[i].Image;
+            if (parentItem.Items[i].Image.StartsWith("MobileEconomistImagesPack"))
+              xButton.Image = parentItem.Items[i].Image;
             else
-              xButton.Image = @"Images\" + item1.Items[i].Image;
+              xButton.Image = @"Images\" + parentItem.Items[i].Image;
             xButton.BoundsRect.Width = 72;
             xButton.BoundsRect.Height = 90;
-            xButton.item = item1.Items[i];
+            xButton.item = parentItem.Items[i];
 
             // While editing at the root, every top-level category opens its sub-screen, even an
             // empty one, so its children can be added there.
-            if ((item1 == ExpenseRootArticles) && (NextScreen == "ExpenseArticleEditScreen"))
+            if ((parentItem == ExpenseRootArticles) && (NextScreen == "ExpenseArticleEditScreen"))
             {
               xButton.ActionType = ActionTypes.MakeScreen;
-              xButton.NextScreen = "ExpenseArticles" + item1.Items[i].ID.ToString() + ":" + "0";
+              xButton.NextScreen = "ExpenseArticles" + parentItem.Items[i].ID.ToString() + ":" + "0";
             }
             else
             {
               // Outside root editing, a category with active children drills down. One with none
               // triggers the requested action.
-              if(item1.Items[i].GetActiveCount() > 0)
+              if(parentItem.Items[i].GetActiveCount() > 0)
               {
                 xButton.ActionType = ActionTypes.MakeScreen;
-                xButton.NextScreen = "ExpenseArticles" + item1.Items[i].ID.ToString() + ":" + "0";
+                xButton.NextScreen = "ExpenseArticles" + parentItem.Items[i].ID.ToString() + ":" + "0";
               }
               else
               {
@@ -571,11 +571,11 @@ namespace MobileEconomist
               xButton.NextScreen = NextScreen;
             }
             }
-            AccountsScreen.Buttons.Add(xButton);
+            screen.Buttons.Add(xButton);
           }
-          pp++;
+          activeIndex++;
         }
-        ScreenButton zButton = new ScreenButton(AccountsScreen);
+        ScreenButton zButton = new ScreenButton(screen);
         zButton.ActionType = ActionTypes.PreviousScreen;
         zButton.Image = @"Images\System\Back.png";
         zButton.Text = GetWord("_Back");
@@ -583,27 +583,27 @@ namespace MobileEconomist
         zButton.BoundsRect.Y = 203;
         zButton.BoundsRect.Width = 72;
         zButton.BoundsRect.Height = 90;
-        AccountsScreen.Buttons.Add(zButton);
-        // In Article mode, All selects the whole current parent c. c is 0 at the root.
+        screen.Buttons.Add(zButton);
+        // In Article mode, All selects the whole current parent, parentId. parentId is 0 at the root.
         if (CurrentExpenseActionType == ActionTypes.Article)
         {
-          zButton = new ScreenButton(AccountsScreen);
+          zButton = new ScreenButton(screen);
           zButton.ActionType = ActionTypes.Article;
           zButton.Image = @"Images\System\All.png";
-          zButton.Name = c.ToString();
+          zButton.Name = parentId.ToString();
           zButton.Text = GetWord("_All");
           zButton.BoundsRect.Width = 72;
           zButton.BoundsRect.Height = 90;
           zButton.NextScreen = NextScreen;
-          AccountsScreen.Buttons.Add(zButton);
+          screen.Buttons.Add(zButton);
         }
         if(NextScreen == "ExpenseArticleEditScreen")
         {
-          zButton = new ScreenButton(AccountsScreen);
+          zButton = new ScreenButton(screen);
           zButton.ActionType = ActionTypes.MakeScreen;
           zButton.Image = @"Images\System\Actions.png"; 
-          zButton.Name = c.ToString();
-          zButton.item = item1;
+          zButton.Name = parentId.ToString();
+          zButton.item = parentItem;
           zButton.Text = GetWord("_Actions");
           zButton.BoundsRect.X = 136;
           zButton.BoundsRect.Y = 203;
@@ -611,7 +611,7 @@ namespace MobileEconomist
           zButton.BoundsRect.Height = 90;
           // The Actions menu depends on the level. The root gets Action1. A parent with no
           // children at all gets Action3. Any other parent gets Action2.
-          if (item1 == ExpenseRootArticles)
+          if (parentItem == ExpenseRootArticles)
           {
             zButton.NextScreen = "ExpenseArticleAction1Screen";
           }
@@ -619,7 +619,7 @@ namespace MobileEconomist
           {
             // This tests the raw Items count, so a parent whose children are all deleted still
             // gets Action2.
-            if (item1.Items.Count == 0)
+            if (parentItem.Items.Count == 0)
             {
               zButton.NextScreen = "ExpenseArticleAction3Screen";
             }
@@ -628,22 +628,22 @@ namespace MobileEconomist
               zButton.NextScreen = "ExpenseArticleAction2Screen";
             }
           }
-          AccountsScreen.Buttons.Add(zButton);
+          screen.Buttons.Add(zButton);
         }
-        // The More test uses the active count, which agrees with the pp-based paging above.
-        if ((P * 6 + 6) < item1.GetActiveCount())
+        // The More test uses the active count, which agrees with the activeIndex-based paging above.
+        if ((page * 6 + 6) < parentItem.GetActiveCount())
         {
-          zButton = new ScreenButton(AccountsScreen);
+          zButton = new ScreenButton(screen);
           zButton.ActionType = ActionTypes.MakeScreen;
           zButton.Image = @"Images\System\More.png";
           zButton.Text = GetWord("_More");
           zButton.BoundsRect.Width = 72;
           zButton.BoundsRect.Height = 90;
-          zButton.NextScreen = "ExpenseArticles" + c.ToString() + ":" + (P + 1).ToString();
-          AccountsScreen.Buttons.Add(zButton);
+          zButton.NextScreen = "ExpenseArticles" + parentId.ToString() + ":" + (page + 1).ToString();
+          screen.Buttons.Add(zButton);
         }
-        ArrangeButtons(AccountsScreen);
-        return AccountsScreen;
+        ArrangeButtons(screen);
+        return screen;
       }
       catch
       {
@@ -659,64 +659,64 @@ namespace MobileEconomist
     {
       try
       {
-        string Nxt = ScreenName.Replace("IncomeArticles", "");
-        int P = 0, c=0;
-        Item item1 = null;
-        int i2 = Nxt.IndexOf(":");
-        c = Convert.ToInt32(Nxt.Substring(0, i2));
-        if (c != 0)
+        string parentAndPage = ScreenName.Replace("IncomeArticles", "");
+        int page = 0, parentId=0;
+        Item parentItem = null;
+        int colonPos = parentAndPage.IndexOf(":");
+        parentId = Convert.ToInt32(parentAndPage.Substring(0, colonPos));
+        if (parentId != 0)
         {
           for (int i = 0; i < IncomeRootArticles.Items.Count; i++)
           {
-            if (IncomeRootArticles.Items[i].ID == c)
+            if (IncomeRootArticles.Items[i].ID == parentId)
             {
-              item1 = IncomeRootArticles.Items[i];
+              parentItem = IncomeRootArticles.Items[i];
               break;
             }
           }
-          P = Convert.ToInt32(Nxt.Substring(i2 + 1, Nxt.Length - i2 - 1));
+          page = Convert.ToInt32(parentAndPage.Substring(colonPos + 1, parentAndPage.Length - colonPos - 1));
         }
-        if (item1 == null)
+        if (parentItem == null)
         {
-          item1 = IncomeRootArticles;
-          P = Convert.ToInt32(Nxt.Substring(i2 + 1, Nxt.Length - i2 - 1));
+          parentItem = IncomeRootArticles;
+          page = Convert.ToInt32(parentAndPage.Substring(colonPos + 1, parentAndPage.Length - colonPos - 1));
         }
-        ScreenClass AccountsScreen = new ScreenClass(ExePath);
-        AccountsScreen.Name = ScreenName;
-        int pp = 0;
-        for (int i = 0; i < item1.Items.Count; i++)
+        ScreenClass screen = new ScreenClass(ExePath);
+        screen.Name = ScreenName;
+        int activeIndex = 0;
+        for (int i = 0; i < parentItem.Items.Count; i++)
         {
-          if (item1.Items[i].Deleted)
+          if (parentItem.Items[i].Deleted)
             continue;
-          // pp skips deleted items, so page P shows the active categories P*6 to P*6+5.
-          if (pp >(P * 6 - 1) && pp <= (P * 6 - 1 + 6))
+          // activeIndex skips deleted items, so a page shows the active categories page*6 to page*6+5.
+          if (activeIndex >(page * 6 - 1) && activeIndex <= (page * 6 - 1 + 6))
           {
-            ScreenButton xButton = new ScreenButton(AccountsScreen);
+            ScreenButton xButton = new ScreenButton(screen);
             xButton.AutoPosButton = true;
-            if (c == 0)
-              xButton.Name = item1.Items[i].ID.ToString();
+            if (parentId == 0)
+              xButton.Name = parentItem.Items[i].ID.ToString();
             else
-              xButton.Name = c.ToString() + "-" + item1.Items[i].ID.ToString();
-            xButton.Text = item1.Items[i].Text;
-            if (item1.Items[i].Image.StartsWith("MobileEconomistImagesPack"))
-              xButton.Image = item1.Items[i].Image;
+              xButton.Name = parentId.ToString() + "-" + parentItem.Items[i].ID.ToString();
+            xButton.Text = parentItem.Items[i].Text;
+            if (parentItem.Items[i].Image.StartsWith("MobileEconomistImagesPack"))
+              xButton.Image = parentItem.Items[i].Image;
             else
-              xButton.Image = @"Images\" + item1.Items[i].Image;
+              xButton.Image = @"Images\" + parentItem.Items[i].Image;
             xButton.BoundsRect.Width = 72;
             xButton.BoundsRect.Height = 90;
-            xButton.item = item1.Items[i];
+            xButton.item = parentItem.Items[i];
             // At the root in edit mode, top-level categories always open their sub-screen.
-            if ((item1 == IncomeRootArticles) && (NextScreen == "IncomeArticleEditScreen"))
+            if ((parentItem == IncomeRootArticles) && (NextScreen == "IncomeArticleEditScreen"))
             {
               xButton.ActionType = ActionTypes.MakeScreen;
-              xButton.NextScreen = "IncomeArticles" + item1.Items[i].ID.ToString() + ":" + "0";
+              xButton.NextScreen = "IncomeArticles" + parentItem.Items[i].ID.ToString() + ":" + "0";
             }
             else
             {
-              if(item1.Items[i].GetActiveCount() > 0)
+              if(parentItem.Items[i].GetActiveCount() > 0)
               {
                 xButton.ActionType = ActionTypes.MakeScreen;
-                xButton.NextScreen = "IncomeArticles" + item1.Items[i].ID.ToString() + ":" + "0";
+                xButton.NextScreen = "IncomeArticles" + parentItem.Items[i].ID.ToString() + ":" + "0";
               }
               else
               {
@@ -724,11 +724,11 @@ namespace MobileEconomist
               xButton.NextScreen = NextScreen;
               }
             }
-            AccountsScreen.Buttons.Add(xButton);
+            screen.Buttons.Add(xButton);
           }
-          pp++;
+          activeIndex++;
         }
-        ScreenButton zButton = new ScreenButton(AccountsScreen);
+        ScreenButton zButton = new ScreenButton(screen);
         zButton.ActionType = ActionTypes.PreviousScreen;
         zButton.Image = @"Images\System\Back.png";
         zButton.Text = GetWord("_Back");
@@ -736,26 +736,26 @@ namespace MobileEconomist
         zButton.BoundsRect.Y = 203;
         zButton.BoundsRect.Width = 72;
         zButton.BoundsRect.Height = 90;
-        AccountsScreen.Buttons.Add(zButton);
+        screen.Buttons.Add(zButton);
         if (CurrentIncomeActionType == ActionTypes.Article)
         {
-          zButton = new ScreenButton(AccountsScreen);
+          zButton = new ScreenButton(screen);
           zButton.ActionType = ActionTypes.Article;
           zButton.Image = @"Images\System\All.png";
-          zButton.Name = c.ToString();
+          zButton.Name = parentId.ToString();
           zButton.Text = GetWord("_All");
           zButton.BoundsRect.Width = 72;
           zButton.BoundsRect.Height = 90;
           zButton.NextScreen = NextScreen;
-          AccountsScreen.Buttons.Add(zButton);
+          screen.Buttons.Add(zButton);
         }
         if(NextScreen == "IncomeArticleEditScreen")
         {
-          zButton = new ScreenButton(AccountsScreen);
+          zButton = new ScreenButton(screen);
           zButton.ActionType = ActionTypes.MakeScreen;
           zButton.Image = @"Images\System\Actions.png";
-          zButton.item = item1;
-          zButton.Name = c.ToString();
+          zButton.item = parentItem;
+          zButton.Name = parentId.ToString();
           zButton.Text = GetWord("_Actions");
           zButton.BoundsRect.X = 136;
           zButton.BoundsRect.Y = 203;
@@ -763,13 +763,13 @@ namespace MobileEconomist
           zButton.BoundsRect.Height = 90;
           // The root gets Action1. A parent with no children gets Action3. Otherwise Action2 is
           // used.
-          if (item1 == IncomeRootArticles)
+          if (parentItem == IncomeRootArticles)
           {
             zButton.NextScreen = "IncomeArticleAction1Screen";
           }
           else
           {
-            if (item1.Items.Count == 0)
+            if (parentItem.Items.Count == 0)
             {
               zButton.NextScreen = "IncomeArticleAction3Screen";
             }
@@ -778,22 +778,22 @@ namespace MobileEconomist
               zButton.NextScreen = "IncomeArticleAction2Screen";
             }
           }
-          AccountsScreen.Buttons.Add(zButton);
+          screen.Buttons.Add(zButton);
         }
-        // Counts only active categories, consistent with the pp-based paging.
-        if ((P * 6 + 6) < item1.GetActiveCount())
+        // Counts only active categories, consistent with the activeIndex-based paging.
+        if ((page * 6 + 6) < parentItem.GetActiveCount())
         {
-          zButton = new ScreenButton(AccountsScreen);
+          zButton = new ScreenButton(screen);
           zButton.ActionType = ActionTypes.MakeScreen;
           zButton.Image = @"Images\System\More.png";
           zButton.Text = GetWord("_More");
           zButton.BoundsRect.Width = 72;
           zButton.BoundsRect.Height = 90;
-          zButton.NextScreen = "IncomeArticles" + c.ToString() + ":" + (P + 1).ToString();
-          AccountsScreen.Buttons.Add(zButton);
+          zButton.NextScreen = "IncomeArticles" + parentId.ToString() + ":" + (page + 1).ToString();
+          screen.Buttons.Add(zButton);
         }
-        ArrangeButtons(AccountsScreen);
-        return AccountsScreen;
+        ArrangeButtons(screen);
+        return screen;
       }
       catch
       {
@@ -853,11 +853,11 @@ namespace MobileEconomist
     /// </summary>
     private void LoadImagesList()
     {
-      string[] MainImagesDir1 = new string[0];
-      string[] MainImagesDir2 = new string[0];
+      string[] packImages = new string[0];
+      string[] userImages = new string[0];
       MainImagesDir = new string[0];
 
-      MainImagesDir2 = Directory.GetFiles(ExePath + "Images\\user", "*.png");
+      userImages = Directory.GetFiles(ExePath + "Images\\user", "*.png");
 
       // ExePath is expected to end with a separator. Trimming it and cutting at the last separator
       // gives the parent folder. For example, "\Program Files\ME\" becomes "\Program Files".
@@ -866,16 +866,16 @@ namespace MobileEconomist
 
       if (Directory.Exists(path + "\\MobileEconomistImagesPack"))
       {
-        MainImagesDir1 = Directory.GetFiles(path + "\\MobileEconomistImagesPack", "*.png");
+        packImages = Directory.GetFiles(path + "\\MobileEconomistImagesPack", "*.png");
       }
 
       // The array is sized for both lists. User images occupy indices 0 to n-1, and pack images
       // follow from index n.
-      MainImagesDir = new string[MainImagesDir2.Length + MainImagesDir1.Length];
-      MainImagesDir2.CopyTo(MainImagesDir, 0);
-      if (MainImagesDir1.Length > 0)
+      MainImagesDir = new string[userImages.Length + packImages.Length];
+      userImages.CopyTo(MainImagesDir, 0);
+      if (packImages.Length > 0)
       {
-        MainImagesDir1.CopyTo(MainImagesDir, MainImagesDir2.Length);
+        packImages.CopyTo(MainImagesDir, userImages.Length);
       }
     }
 

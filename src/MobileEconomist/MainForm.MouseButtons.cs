@@ -22,19 +22,19 @@ namespace MobileEconomist
 			// matches no size falls through to the next check.
 			while (true)
 			{
-				Graphics dc1;
+				Graphics graphics;
 				IImage image;
 				IntPtr hdc;
 				RECT r;
 				if (ActiveBitmap != null && sb.BoundsRect.Height == 41 && sb.BoundsRect.Width == 70)
 				{
 					sb.ActiveBitmap = ActiveBitmap;
-					dc1 = Graphics.FromImage(ActiveBitmap);
+					graphics = Graphics.FromImage(ActiveBitmap);
 					// The white fill clears the old face first, so a released image drawn over the
 					// pressed one leaves no trace. Example: with ScaleKoeff 2, a button at (10,20)
 					// fills (20,92) sized 140x82.
-					dc1.FillRectangle(WhiteBrush, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)(70*ScaleKoeff), (int)(41*ScaleKoeff)));
-					hdc = dc1.GetHdc();
+					graphics.FillRectangle(WhiteBrush, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)(70*ScaleKoeff), (int)(41*ScaleKoeff)));
+					hdc = graphics.GetHdc();
 					r = new RECT((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.X + 70) * ScaleKoeff), (int)((26 + sb.BoundsRect.Y + 41) * ScaleKoeff));
 					if (IsPressed) a_LongDigitButtonImage.Draw(hdc, r, null);
 					else LongDigitButtonImage.Draw(hdc, r, null);
@@ -56,18 +56,18 @@ namespace MobileEconomist
 					else
 					{
 						// GDI+ draws nothing on a Graphics while its device context is out.
-						dc1.ReleaseHdc(hdc);
-						SolidBrush sb1 = new SolidBrush(Color.DimGray);
+						graphics.ReleaseHdc(hdc);
+						SolidBrush brush = new SolidBrush(Color.DimGray);
 						StringFormat sf = new StringFormat();
 						sf.LineAlignment = StringAlignment.Center;
 						sf.Alignment = StringAlignment.Center;
-						ActiveScreen.DrawTextButton(dc1, sb, sf, sb1);
+						ActiveScreen.DrawTextButton(graphics, sb, sf, brush);
 						sf.Dispose();
-						sb1.Dispose();
-						hdc = dc1.GetHdc();
+						brush.Dispose();
+						hdc = graphics.GetHdc();
 					}
-					dc1.ReleaseHdc(hdc);
-					dc1.Dispose();
+					graphics.ReleaseHdc(hdc);
+					graphics.Dispose();
 					// The invalidated area is taken from DownButton, not sb, so it only covers the
 					// right spot when sb is the pressed button.
 					PartUpdateRect = new Rectangle((int)(DownButton.BoundsRect.X * ScaleKoeff), (int)((26 + DownButton.BoundsRect.Y) * ScaleKoeff), (int)(70 * ScaleKoeff), (int)(41 * ScaleKoeff));
@@ -78,11 +78,11 @@ namespace MobileEconomist
 				if (ActiveBitmap != null)
 				{
 					sb.ActiveBitmap = ActiveBitmap;
-					dc1 = Graphics.FromImage(ActiveBitmap);
+					graphics = Graphics.FromImage(ActiveBitmap);
 					// The cleared area is a 72x72 square, not the full 90-pixel height, so the
 					// part below it is kept.
-					dc1.FillRectangle(WhiteBrush, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)(72 * ScaleKoeff), (int)(72 * ScaleKoeff)));
-					hdc = dc1.GetHdc();
+					graphics.FillRectangle(WhiteBrush, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)(72 * ScaleKoeff), (int)(72 * ScaleKoeff)));
+					hdc = graphics.GetHdc();
 					r = new RECT((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.X + 70) * ScaleKoeff), (int)((26 + sb.BoundsRect.Y + 70) * ScaleKoeff));
 					if (IsPressed) a_MainButtonImage.Draw(hdc, r, null);
 					else MainButtonImage.Draw(hdc, r, null);
@@ -110,8 +110,8 @@ namespace MobileEconomist
 					}
 					catch { }
 
-					dc1.ReleaseHdc(hdc);
-					dc1.Dispose();
+					graphics.ReleaseHdc(hdc);
+					graphics.Dispose();
 					PartUpdateRect = new Rectangle((int)(DownButton.BoundsRect.X * ScaleKoeff), (int)((26 + DownButton.BoundsRect.Y) * ScaleKoeff), (int)(72 * ScaleKoeff), (int)(72 * ScaleKoeff));
 					Refresh();
 				}
@@ -122,36 +122,36 @@ namespace MobileEconomist
 				if (ActiveBitmap != null)
 				{
 					sb.ActiveBitmap = ActiveBitmap;
-					Graphics dc1 = Graphics.FromImage(ActiveBitmap);
-					var sb1 = new SolidBrush(Color.FromArgb(214, 214, 214));
-					dc1.FillRectangle(sb1, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)(sb.BoundsRect.Width * ScaleKoeff), (int)(sb.BoundsRect.Height * ScaleKoeff)));
-					sb1.Dispose();
-					IImage image, image1;
-					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\p1.png", out image);
-					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\p2.png", out image1);
-					IntPtr hdc = dc1.GetHdc();
+					Graphics graphics = Graphics.FromImage(ActiveBitmap);
+					var brush = new SolidBrush(Color.FromArgb(214, 214, 214));
+					graphics.FillRectangle(brush, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)(sb.BoundsRect.Width * ScaleKoeff), (int)(sb.BoundsRect.Height * ScaleKoeff)));
+					brush.Dispose();
+					IImage releasedImage, pressedImage;
+					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\p1.png", out releasedImage);
+					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\p2.png", out pressedImage);
+					IntPtr hdc = graphics.GetHdc();
 					if (IsPressed)
 					{
 						// The pressed image is drawn 3 pixels smaller to the right and bottom, so
 						// the button looks pushed in.
 						RECT r = new RECT((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.X + sb.BoundsRect.Width - 3) * ScaleKoeff), (int)((26 + sb.BoundsRect.Y + sb.BoundsRect.Height - 3) * ScaleKoeff));
-						image1.Draw(hdc, r, null);
+						pressedImage.Draw(hdc, r, null);
 					}
 					else
 					{
 						RECT r = new RECT((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.X + sb.BoundsRect.Width) * ScaleKoeff), (int)((26 + sb.BoundsRect.Y + sb.BoundsRect.Height) * ScaleKoeff));
-						image.Draw(hdc, r, null);
+						releasedImage.Draw(hdc, r, null);
 					}
 
-					dc1.ReleaseHdc(hdc);
-					sb1 = new SolidBrush(Color.Gray);
+					graphics.ReleaseHdc(hdc);
+					brush = new SolidBrush(Color.Gray);
 					StringFormat sf = new StringFormat();
 					sf.LineAlignment = StringAlignment.Center;
 					sf.Alignment = StringAlignment.Center;
-					ActiveScreen.DrawTextButton(dc1, sb, sf, sb1);
+					ActiveScreen.DrawTextButton(graphics, sb, sf, brush);
 					sf.Dispose();
-					sb1.Dispose();
-					dc1.Dispose();
+					brush.Dispose();
+					graphics.Dispose();
 
 					PartUpdateRect = new Rectangle((int)(DownButton.BoundsRect.X * ScaleKoeff), (int)((26 + DownButton.BoundsRect.Y) * ScaleKoeff), (int)(sb.BoundsRect.Width * ScaleKoeff), (int)(sb.BoundsRect.Height * ScaleKoeff));
 					Refresh();
@@ -163,36 +163,36 @@ namespace MobileEconomist
 				if (ActiveBitmap != null)
 				{
 					sb.ActiveBitmap = ActiveBitmap;
-					Graphics dc1 = Graphics.FromImage(ActiveBitmap);
-					var sb1 = new SolidBrush(Color.FromArgb(214, 214, 214));
+					Graphics graphics = Graphics.FromImage(ActiveBitmap);
+					var brush = new SolidBrush(Color.FromArgb(214, 214, 214));
 					// This fill is 3 pixels wider than the button, so it also clears the wider
 					// released image drawn below.
-					dc1.FillRectangle(sb1, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.Width + 3) * ScaleKoeff), (int)(sb.BoundsRect.Height * ScaleKoeff)));
-					sb1.Dispose();
-					IImage image, image1;
-					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\p3.png", out image);
-					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\p4.png", out image1);
-					IntPtr hdc = dc1.GetHdc();
+					graphics.FillRectangle(brush, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.Width + 3) * ScaleKoeff), (int)(sb.BoundsRect.Height * ScaleKoeff)));
+					brush.Dispose();
+					IImage releasedImage, pressedImage;
+					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\p3.png", out releasedImage);
+					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\p4.png", out pressedImage);
+					IntPtr hdc = graphics.GetHdc();
 					if (IsPressed)
 					{
 						RECT r = new RECT((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.X + sb.BoundsRect.Width) * ScaleKoeff), (int)((26 + sb.BoundsRect.Y + sb.BoundsRect.Height - 3) * ScaleKoeff));
-						image1.Draw(hdc, r, null);
+						pressedImage.Draw(hdc, r, null);
 					}
 					else
 					{
 						RECT r = new RECT((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.X + sb.BoundsRect.Width + 3) * ScaleKoeff), (int)((26 + sb.BoundsRect.Y + sb.BoundsRect.Height) * ScaleKoeff));
-						image.Draw(hdc, r, null);
+						releasedImage.Draw(hdc, r, null);
 					}
 
-					dc1.ReleaseHdc(hdc);
-					sb1 = new SolidBrush(Color.Gray);
+					graphics.ReleaseHdc(hdc);
+					brush = new SolidBrush(Color.Gray);
 					StringFormat sf = new StringFormat();
 					sf.LineAlignment = StringAlignment.Center;
 					sf.Alignment = StringAlignment.Center;
-					ActiveScreen.DrawTextButton(dc1, sb, sf, sb1);
+					ActiveScreen.DrawTextButton(graphics, sb, sf, brush);
 					sf.Dispose();
-					sb1.Dispose();
-					dc1.Dispose();
+					brush.Dispose();
+					graphics.Dispose();
 
 					PartUpdateRect = new Rectangle((int)(DownButton.BoundsRect.X * ScaleKoeff), (int)((26 + DownButton.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.Width +3) * ScaleKoeff), (int)(sb.BoundsRect.Height * ScaleKoeff));
 					Refresh();
@@ -204,28 +204,28 @@ namespace MobileEconomist
 				if (ActiveBitmap != null)
 				{
 					sb.ActiveBitmap = ActiveBitmap;
-					Graphics dc1 = Graphics.FromImage(ActiveBitmap);
-					dc1.FillRectangle(WhiteBrush, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)(108*ScaleKoeff), (int)(41*ScaleKoeff)));
-					IImage image, image1;
-					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\ActiveAction.png", out image);
-					PNGImageFactory.CreateImageFromFile(ExePath + sb.Image, out image1);
-					IntPtr hdc = dc1.GetHdc();
+					Graphics graphics = Graphics.FromImage(ActiveBitmap);
+					graphics.FillRectangle(WhiteBrush, new Rectangle((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)(108*ScaleKoeff), (int)(41*ScaleKoeff)));
+					IImage pressedImage, releasedImage;
+					PNGImageFactory.CreateImageFromFile(ExePath + @"\Images\System\ActiveAction.png", out pressedImage);
+					PNGImageFactory.CreateImageFromFile(ExePath + sb.Image, out releasedImage);
+					IntPtr hdc = graphics.GetHdc();
 
 					// For this size the pressed state uses the shared highlight image, and the
 					// released state uses the button's own image.
 					RECT r = new RECT((int)(sb.BoundsRect.X * ScaleKoeff), (int)((26 + sb.BoundsRect.Y) * ScaleKoeff), (int)((sb.BoundsRect.X + 108) * ScaleKoeff), (int)((26 + sb.BoundsRect.Y + 41) * ScaleKoeff));
-					if (IsPressed) image.Draw(hdc, r, null);
-					else image1.Draw(hdc, r, null);
+					if (IsPressed) pressedImage.Draw(hdc, r, null);
+					else releasedImage.Draw(hdc, r, null);
 
-					dc1.ReleaseHdc(hdc);
-					var sb1 = new SolidBrush(Color.DimGray);
+					graphics.ReleaseHdc(hdc);
+					var brush = new SolidBrush(Color.DimGray);
 					StringFormat sf = new StringFormat();
 					sf.LineAlignment = StringAlignment.Center;
 					sf.Alignment = StringAlignment.Center;
-					ActiveScreen.DrawTextButton(dc1, sb, sf, sb1);
+					ActiveScreen.DrawTextButton(graphics, sb, sf, brush);
 					sf.Dispose();
-					sb1.Dispose();
-					dc1.Dispose();
+					brush.Dispose();
+					graphics.Dispose();
 
 					PartUpdateRect = new Rectangle((int)(DownButton.BoundsRect.X * ScaleKoeff), (int)((26 + DownButton.BoundsRect.Y) * ScaleKoeff), (int)(108 * ScaleKoeff), (int)(41 * ScaleKoeff));
 					Refresh();
@@ -352,32 +352,32 @@ namespace MobileEconomist
 				{
 					if (StartDrag)
 					{
-						int i = 0, pos1, pos2, direction;
+						int i = 0, lastPos, prevPos;
 						// MousePosList and MouseMoveTicksList are ring buffers of 3 entries. The
 						// index before MouseMoveCursorPos is the newest sample, and it wraps from
 						// -1 to 2.
 						i = MouseMoveCursorPos - 1;
 						if (i < 0) i = 2;
-						pos1 = (int)MousePosList[i];
+						lastPos = (int)MousePosList[i];
 						i = MouseMoveCursorPos - 1;
 						if (i < 0) i = 2;
 						i--;
 						if (i < 0) i = 2;
-						pos2 = (int)MousePosList[i];
+						prevPos = (int)MousePosList[i];
 						// When the last two samples are equal, the oldest one is used, so a pause
 						// at release still gives a direction.
-						if (pos2 == pos1)
+						if (prevPos == lastPos)
 						{
 							i--;
 							if (i < 0) i = 2;
-							pos2 = (int)MousePosList[i];
+							prevPos = (int)MousePosList[i];
 						}
 						Tag = 0;
-						if (pos2 - pos1 > 0)
+						if (prevPos - lastPos > 0)
 						{
 							Tag = 1;
 						}
-						if (pos2 - pos1 < 0)
+						if (prevPos - lastPos < 0)
 						{
 							Tag = -1;
 						}

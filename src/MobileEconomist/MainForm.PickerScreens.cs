@@ -102,50 +102,50 @@ namespace MobileEconomist
                 {
                     if ((i >= RealScreenNumber * 4) && (i <= RealScreenNumber * 4 + 4 - 1))
                     {
-                        ScreenButton sb2 = new ScreenButton(scr);
+                        ScreenButton currencyButton = new ScreenButton(scr);
                         // The button name is the text before '=', with spaces trimmed and
                         // underscores removed.
-                        sb2.Name = CurrencyTable[i].Substring(0, CurrencyTable[i].IndexOf("=")).Trim(new char[] { ' ' }).Replace("_", "");
-                        sb2.ActionType = ActionTypes.SetCurrency;
-                        sb2.AutoPosButton = false;
-                        sb2.Text = CurrencyTable[i].Substring(CurrencyTable[i].IndexOf("=") + 1).Trim(new char[] { ' ' });
-                        sb2.Image = "Images\\System\\Digit.png";
-                        sb2.DigitDraw = true;
-                        sb2.BoundsRect.X = 158;
-                        sb2.NextScreen = NextScreen;
+                        currencyButton.Name = CurrencyTable[i].Substring(0, CurrencyTable[i].IndexOf("=")).Trim(new char[] { ' ' }).Replace("_", "");
+                        currencyButton.ActionType = ActionTypes.SetCurrency;
+                        currencyButton.AutoPosButton = false;
+                        currencyButton.Text = CurrencyTable[i].Substring(CurrencyTable[i].IndexOf("=") + 1).Trim(new char[] { ' ' });
+                        currencyButton.Image = "Images\\System\\Digit.png";
+                        currencyButton.DigitDraw = true;
+                        currencyButton.BoundsRect.X = 158;
+                        currencyButton.NextScreen = NextScreen;
                         // Buttons stack in one column at a 46-pixel pitch (40 high plus a 6 gap):
                         // Y is 10, 56, 102, 148.
-                        sb2.BoundsRect.Y = 10 + ButtonNumber * (40 + 6);
-                        sb2.BoundsRect.Width = 70;
-                        sb2.BoundsRect.Height = 40;
-                        scr.Buttons.Add(sb2);
+                        currencyButton.BoundsRect.Y = 10 + ButtonNumber * (40 + 6);
+                        currencyButton.BoundsRect.Width = 70;
+                        currencyButton.BoundsRect.Height = 40;
+                        scr.Buttons.Add(currencyButton);
                         ButtonNumber++;
                     }
                 }
-                ScreenButton sb1 = new ScreenButton(scr);
-                sb1.ActionType = ActionTypes.PreviousScreen;
-                sb1.Image = "Images\\System\\Back.png";
-                sb1.Text = GetWord("_Back");
-                sb1.BoundsRect.X = 88;
-                sb1.BoundsRect.Y = 200 + 3;
-                sb1.BoundsRect.Width = 72;
-                sb1.BoundsRect.Height = 90;
-                scr.Buttons.Add(sb1);
+                ScreenButton backButton = new ScreenButton(scr);
+                backButton.ActionType = ActionTypes.PreviousScreen;
+                backButton.Image = "Images\\System\\Back.png";
+                backButton.Text = GetWord("_Back");
+                backButton.BoundsRect.X = 88;
+                backButton.BoundsRect.Y = 200 + 3;
+                backButton.BoundsRect.Width = 72;
+                backButton.BoundsRect.Height = 90;
+                scr.Buttons.Add(backButton);
                 if (RealScreenNumber * 4 + 4 < CurrencyTable.Count)
                 {
-                    ScreenButton sb3 = new ScreenButton(scr);
-                    sb3.ActionType = ActionTypes.MakeScreen;
-                    sb3.Image = "Images\\System\\More.png";
-                    sb3.Text = GetWord("_More");
+                    ScreenButton moreButton = new ScreenButton(scr);
+                    moreButton.ActionType = ActionTypes.MakeScreen;
+                    moreButton.Image = "Images\\System\\More.png";
+                    moreButton.Text = GetWord("_More");
                     // When "More" is shown, Back shifts from X 88 to 32 and More sits at 136, so
                     // the pair is centred together.
-                    sb1.BoundsRect.X -= 56;
-                    sb3.BoundsRect.X = sb1.BoundsRect.X + 104;
-                    sb3.BoundsRect.Y = 200 + 3;
-                    sb3.BoundsRect.Width = 72;
-                    sb3.BoundsRect.Height = 90;
-                    sb3.NextScreen = "CurrencyScreen" + (RealScreenNumber + 1).ToString();
-                    scr.Buttons.Add(sb3);
+                    backButton.BoundsRect.X -= 56;
+                    moreButton.BoundsRect.X = backButton.BoundsRect.X + 104;
+                    moreButton.BoundsRect.Y = 200 + 3;
+                    moreButton.BoundsRect.Width = 72;
+                    moreButton.BoundsRect.Height = 90;
+                    moreButton.NextScreen = "CurrencyScreen" + (RealScreenNumber + 1).ToString();
+                    scr.Buttons.Add(moreButton);
                 }
                 return scr;
             }
@@ -189,13 +189,13 @@ namespace MobileEconomist
                             FS.Read(ArrByte, 0, 128);
                             FS.Close();
                             // The first two bytes are skipped before decoding.
-                            String TempStr = (Encoding.UTF8.GetString(ArrByte, 2, 125)).Replace("\r", "");
-                            String[] TempArrStr = TempStr.Split(new char[] { '\n' });
+                            String headText = (Encoding.UTF8.GetString(ArrByte, 2, 125)).Replace("\r", "");
+                            String[] headLines = headText.Split(new char[] { '\n' });
                             #endregion
 
                             // The first line of the file, with its brackets stripped, is the
                             // button caption: "[Name]" becomes "Name".
-                            sb.Text = TempArrStr[0].Replace("[", "").Replace("]", "");
+                            sb.Text = headLines[0].Replace("[", "").Replace("]", "");
 
                             // смотрим нет ли у нас для этого языка картинки
                             if (File.Exists(Dirs[i] + "\\" + DI.Name + "_image.png"))

@@ -116,61 +116,61 @@ namespace MobileEconomist
 				CurrentReportArticleFilter1 = GetExpenseArticleFilter1(ExpenseReportCategoryID);
 				// Throws if CurrentAccount is not a number, so it must hold an account id set on
 				// an earlier screen.
-				var aStr = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
+				var accountCondition = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
 
-				GetExpenseHistorySize(aStr);
-				GetExpenseHistory(aStr);
+				GetExpenseHistorySize(accountCondition);
+				GetExpenseHistory(accountCondition);
 			}
 
 			if (NewScreen.Name == "TransfersHistoryScreen")
 			{
 				CurrentHistoryIndex = 0;
-				var aStr = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
+				var accountCondition = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
 
-				GetTransferHistorySize(aStr);
-				GetTransferHistory(aStr);
+				GetTransferHistorySize(accountCondition);
+				GetTransferHistory(accountCondition);
 			}
 			if (NewScreen.Name == "FindHistoryScreen")
 			{
 				CurrentHistoryIndex = 0;
-				var aStr = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
+				var accountCondition = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
 
-				GetFindHistorySize(aStr);
-				GetFindHistory(aStr);
+				GetFindHistorySize(accountCondition);
+				GetFindHistory(accountCondition);
 			}
 			if (NewScreen.Name == "AllHistoryScreen")
 			{
 				CurrentHistoryIndex = 0;
-				var aStr = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
+				var accountCondition = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
 
-				GetAllHistorySize(aStr);
-				GetAllHistory(aStr);
+				GetAllHistorySize(accountCondition);
+				GetAllHistory(accountCondition);
 			}
 
 			if (NewScreen.Name == "IncomeHistoryScreen")
 			{
 				CurrentHistoryIndex = 0;
 				CurrentReportArticleFilter1 = GetIncomeArticleFilter1(IncomeReportCategoryID);
-				var aStr = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
+				var accountCondition = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
 
-				GetIncomeHistorySize(aStr);
-				GetIncomeHistory(aStr);
+				GetIncomeHistorySize(accountCondition);
+				GetIncomeHistory(accountCondition);
 			}
 			if (NewScreen.Name == "DepositeHistoryScreen")
 			{
 				CurrentHistoryIndex = 0;
-				var aStr = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
+				var accountCondition = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
 
-				GetDepositeHistorySize(aStr);
-				GetDepositeHistory(aStr);
+				GetDepositeHistorySize(accountCondition);
+				GetDepositeHistory(accountCondition);
 			}
 			if (NewScreen.Name == "DebtsHistoryScreen")
 			{
 				CurrentHistoryIndex = 0;
-				var aStr = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
+				var accountCondition = GetHistoryAccountString(Convert.ToInt32(CurrentAccount));
 
-				GetDebtsHistorySize(aStr);
-				GetDebtsHistory(aStr);
+				GetDebtsHistorySize(accountCondition);
+				GetDebtsHistory(accountCondition);
 			}
 			if (NewScreen.Name == "Report1ExpenseScreen")
 			{
@@ -180,10 +180,10 @@ namespace MobileEconomist
 				CurrentReportSum = 0;
 				CurrentChartIndex = 0;
 				CurrentReportArticleFilter1 = GetExpenseArticleFilter1(ExpenseReportCategoryID);
-				var aStr = GetReportAccountString();
+				var accountCondition = GetReportAccountString();
 
-				GetExpenseReport1Size(aStr);
-				GetExpenseReport1(aStr);
+				GetExpenseReport1Size(accountCondition);
+				GetExpenseReport1(accountCondition);
 				MakeReportList();
 			}
 			if (NewScreen.Name == "Report1IncomeScreen")
@@ -192,10 +192,10 @@ namespace MobileEconomist
 				CurrentReportSum = 0;
 				CurrentChartIndex = 0;
 				CurrentReportArticleFilter1 = GetIncomeArticleFilter1(IncomeReportCategoryID);
-				var aStr = GetReportAccountString();
+				var accountCondition = GetReportAccountString();
 
-				GetIncomeReport1Size(aStr);
-				GetIncomeReport1(aStr);
+				GetIncomeReport1Size(accountCondition);
+				GetIncomeReport1(accountCondition);
 				MakeReportList();
 			}
 			if (NewScreen.Name == "DataRestoreScreen")
@@ -208,20 +208,20 @@ namespace MobileEconomist
 				CurrentReportIndex = 0;
 				CurrentReportSum = 0;
 				CurrentReportArticleFilter2 = GetExpenseArticleFilter2(ExpenseReportCategoryID);
-				var aStr = GetReportAccountString();
+				var accountCondition = GetReportAccountString();
 
-				GetExpenseReport2Size(aStr);
-				GetExpenseReport2(aStr);
+				GetExpenseReport2Size(accountCondition);
+				GetExpenseReport2(accountCondition);
 			}
 			if (NewScreen.Name == "Report2IncomeScreen")
 			{
 				CurrentReportIndex = 0;
 				CurrentReportSum = 0;
 				CurrentReportArticleFilter2 = GetIncomeArticleFilter2(IncomeReportCategoryID);
-				var aStr = GetReportAccountString();
+				var accountCondition = GetReportAccountString();
 
-				GetIncomeReport2Size(aStr);
-				GetIncomeReport2(aStr);
+				GetIncomeReport2Size(accountCondition);
+				GetIncomeReport2(accountCondition);
 			}
 			if (NewScreen.Name == "IncomeArticleEditScreen" ||
 				NewScreen.Name == "ExpenseArticleEditScreen" ||
@@ -381,8 +381,8 @@ namespace MobileEconomist
 		private Item GetItemParent(Item item, string type)
 		{
 			int i, j;
-			Item tmpItem;
-			Item tmpChItem;
+			Item rootItem;
+			Item childItem;
 			try
 			{
 				if (type == "Account")
@@ -394,18 +394,18 @@ namespace MobileEconomist
 				{
 					for (i = 0; i < IncomeRootArticles.Items.Count; i++)
 					{
-						tmpItem = IncomeRootArticles.Items[i];
-						if (tmpItem == item)
+						rootItem = IncomeRootArticles.Items[i];
+						if (rootItem == item)
 						{
 							return IncomeRootArticles;
 						}
 
-						for (j = 0; j < tmpItem.Items.Count; j++)
+						for (j = 0; j < rootItem.Items.Count; j++)
 						{
-							tmpChItem = tmpItem.Items[j];
-							if (tmpChItem == item)
+							childItem = rootItem.Items[j];
+							if (childItem == item)
 							{
-								return tmpItem;
+								return rootItem;
 							}
 						}
 					}
@@ -416,18 +416,18 @@ namespace MobileEconomist
 				{
 					for (i = 0; i < ExpenseRootArticles.Items.Count; i++)
 					{
-						tmpItem = ExpenseRootArticles.Items[i];
-						if (tmpItem == item)
+						rootItem = ExpenseRootArticles.Items[i];
+						if (rootItem == item)
 						{
 							return ExpenseRootArticles;
 						}
 
-						for (j = 0; j < tmpItem.Items.Count; j++)
+						for (j = 0; j < rootItem.Items.Count; j++)
 						{
-							tmpChItem = tmpItem.Items[j];
-							if (tmpChItem == item)
+							childItem = rootItem.Items[j];
+							if (childItem == item)
 							{
-								return tmpItem;
+								return rootItem;
 							}
 						}
 					}
@@ -451,7 +451,7 @@ namespace MobileEconomist
 		{
 			int i, j, k, subPos;
 			Item RootItem;
-			Item tmpItem;
+			Item childItem;
 
 			try
 			{
@@ -488,9 +488,9 @@ namespace MobileEconomist
 						subPos = 0;
 						for (k = 0; k < RootItem.Items.Count; k++)
 						{
-							tmpItem = RootItem.Items[k];
-							if (tmpItem.Deleted) continue;
-							if (tmpItem == item)
+							childItem = RootItem.Items[k];
+							if (childItem.Deleted) continue;
+							if (childItem == item)
 							{
 								return subPos;
 							}
@@ -516,9 +516,9 @@ namespace MobileEconomist
 						subPos = 0;
 						for (k = 0; k < RootItem.Items.Count; k++)
 						{
-							tmpItem = RootItem.Items[k];
-							if (tmpItem.Deleted) continue;
-							if (tmpItem == item)
+							childItem = RootItem.Items[k];
+							if (childItem.Deleted) continue;
+							if (childItem == item)
 							{
 								return subPos;
 							}
@@ -544,7 +544,7 @@ namespace MobileEconomist
 		{
 			int i, j;
 			Item RootItem;
-			Item tmpItem;
+			Item childItem;
 
 			try
 			{
@@ -574,9 +574,9 @@ namespace MobileEconomist
 
 						for (j = 0; j < RootItem.Items.Count; j++)
 						{
-							tmpItem = RootItem.Items[j];
-							if (tmpItem.Deleted) continue;
-							if (tmpItem == item)
+							childItem = RootItem.Items[j];
+							if (childItem.Deleted) continue;
+							if (childItem == item)
 							{
 								return j;
 							}
@@ -598,9 +598,9 @@ namespace MobileEconomist
 
 						for (j = 0; j < RootItem.Items.Count; j++)
 						{
-							tmpItem = RootItem.Items[j];
-							if (tmpItem.Deleted) continue;
-							if (tmpItem == item)
+							childItem = RootItem.Items[j];
+							if (childItem.Deleted) continue;
+							if (childItem == item)
 							{
 								return j;
 							}
@@ -624,18 +624,18 @@ namespace MobileEconomist
 		private int GetNextItemIndex(Item ParentItem, Item item)
 		{
 			bool FindItem = false;
-			Item tmpItem;
+			Item childItem;
 			for (int i = 0; i < ParentItem.Items.Count; i++)
 			{
-				tmpItem = ParentItem.Items[i];
-				if (tmpItem == item)
+				childItem = ParentItem.Items[i];
+				if (childItem == item)
 				{
 					FindItem = true;
 					// Item itself is skipped, even when it is not deleted.
 					continue;
 				}
 
-				if (!tmpItem.Deleted)
+				if (!childItem.Deleted)
 				{
 					if (FindItem)
 					{
@@ -658,15 +658,15 @@ namespace MobileEconomist
 
 			for (i = 0; i < ParentItem.Items.Count; i++)
 			{
-				Item tmpItem = ParentItem.Items[i];
+				Item childItem = ParentItem.Items[i];
 				// The Deleted check comes after the match, so a deleted item is not returned right
 				// away. The search then goes on to the next live entry.
-				if (tmpItem == item)
+				if (childItem == item)
 				{
 					FindItem = true;
 				}
 
-				if (tmpItem.Deleted) continue;
+				if (childItem.Deleted) continue;
 
 				if (!FindItem)
 				{
@@ -692,27 +692,27 @@ namespace MobileEconomist
 			Item ParentItem = GetItemParent(item, type);
 			if (ParentItem != null)
 			{
-				var index1 = GetItemIndex(item, type);
+				var itemIndex = GetItemIndex(item, type);
 				if (d == 1)
 				{
-					var index2 = GetNextItemIndex(ParentItem, item);
+					var neighbourIndex = GetNextItemIndex(ParentItem, item);
 					// Nothing changes at either end of the list, where the neighbour index is -1
 					// or equals item's own index.
-					if ((index1 != index2) && (index2 != -1))
+					if ((itemIndex != neighbourIndex) && (neighbourIndex != -1))
 					{
-						var tmpItem = ParentItem.Items[index2];
-						ParentItem.Items[index2] = item;
-						ParentItem.Items[index1] = tmpItem;
+						var neighbour = ParentItem.Items[neighbourIndex];
+						ParentItem.Items[neighbourIndex] = item;
+						ParentItem.Items[itemIndex] = neighbour;
 					}
 				}
 				if (d == -1)
 				{
-					var index2 = GetPrevItemIndex(ParentItem, item);
-					if ((index1 != index2) && (index2 != -1))
+					var neighbourIndex = GetPrevItemIndex(ParentItem, item);
+					if ((itemIndex != neighbourIndex) && (neighbourIndex != -1))
 					{
-						var tmpItem = ParentItem.Items[index2];
-						ParentItem.Items[index2] = item;
-						ParentItem.Items[index1] = tmpItem;
+						var neighbour = ParentItem.Items[neighbourIndex];
+						ParentItem.Items[neighbourIndex] = item;
+						ParentItem.Items[itemIndex] = neighbour;
 					}
 				}
 			}
