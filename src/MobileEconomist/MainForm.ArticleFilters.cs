@@ -91,13 +91,13 @@ namespace MobileEconomist
 		private string GetExpenseArticleFilter1(string ID)
 		{
 			string result = " and VALUE<0";
-			string e;
+			string childFilter;
 			
 			if (ID.IndexOf("-")==-1)
 			{
 				if (ID!="0")
 				{
-					e = "";
+					childFilter = "";
 					for(int i=0; i<ExpenseArticleTable.Count; i++)
 					{
 						ArticlesTableRecord r = (ArticlesTableRecord)ExpenseArticleTable[i];
@@ -110,21 +110,21 @@ namespace MobileEconomist
 								// The first match opens the parenthesis. Every later match is
 								// joined with " or ", giving " and (ARTICLE='3-1' or
 								// ARTICLE='3-2')".
-								if (e == "")
-									e = " and (";
-								if (e != " and (")
-									e = e + " or ";
-								e = e + "ARTICLE='" + EscapeSqlText(r.ArticleID) + "'";
+								if (childFilter == "")
+									childFilter = " and (";
+								if (childFilter != " and (")
+									childFilter = childFilter + " or ";
+								childFilter = childFilter + "ARTICLE='" + EscapeSqlText(r.ArticleID) + "'";
 							}
 						}
 					}
-					if (e!="")
-						e = e + ")";
+					if (childFilter!="")
+						childFilter = childFilter + ")";
 					
-					if (e=="")
+					if (childFilter=="")
 						result = result + " and ARTICLE='" + EscapeSqlText(ID) + "-0'";
 					else
-						result = result + e;
+						result = result + childFilter;
 				}
 			}
 			else
@@ -137,13 +137,13 @@ namespace MobileEconomist
 		private string GetIncomeArticleFilter1(string ID)
 		{
 			string result = " and VALUE>0";
-			string e;
+			string childFilter;
 			
 			if (ID.IndexOf("-")==-1)
 			{
 				if (ID!="0")
 				{
-					e = "";
+					childFilter = "";
 					for(int i=0; i<IncomeArticleTable.Count; i++)
 					{
 						ArticlesTableRecord r = (ArticlesTableRecord)IncomeArticleTable[i];
@@ -151,21 +151,21 @@ namespace MobileEconomist
 						{
 							if (r.ArticleID.Split('-')[0] == ID)
 							{
-								if (e == "")
-									e = " and (";
-								if (e != " and (")
-									e = e + " or ";
-								e = e + "ARTICLE='" + EscapeSqlText(r.ArticleID) + "'";
+								if (childFilter == "")
+									childFilter = " and (";
+								if (childFilter != " and (")
+									childFilter = childFilter + " or ";
+								childFilter = childFilter + "ARTICLE='" + EscapeSqlText(r.ArticleID) + "'";
 							}
 						}
 					}
-					if (e!="")
-						e = e + ")";
+					if (childFilter!="")
+						childFilter = childFilter + ")";
 					
-					if (e=="")
+					if (childFilter=="")
 						result = result + " and ARTICLE='" + EscapeSqlText(ID) + "-0'";
 					else
-						result = result + e;
+						result = result + childFilter;
 				}
 			}
 			else
@@ -340,26 +340,25 @@ namespace MobileEconomist
 				// name starts with "DepositArticles", then its <Buttons>, then each <Button>. A
 				// button's Name attribute becomes the ID and its Text attribute goes through
 				// GetWord. Buttons with an empty Name are skipped.
-				XmlNodeList screens = XMLDoc.GetElementsByTagName("Deposite");
-				XmlNode WorkCell = screens[0];
+				XmlNode depositeNode = XMLDoc.GetElementsByTagName("Deposite")[0];
 				
-				for (int i = 0; i < (WorkCell.ChildNodes.Count); i++)
+				for (int i = 0; i < (depositeNode.ChildNodes.Count); i++)
 				{
-					if (WorkCell.ChildNodes[i].Name.IndexOf("DepositeArticles")==0)
+					if (depositeNode.ChildNodes[i].Name.IndexOf("DepositeArticles")==0)
 					{
-						for (int j = 0; j < (WorkCell.ChildNodes[i].ChildNodes.Count); j++)
+						for (int j = 0; j < (depositeNode.ChildNodes[i].ChildNodes.Count); j++)
 						{
-							if (WorkCell.ChildNodes[i].ChildNodes[j].Name == "Buttons")
+							if (depositeNode.ChildNodes[i].ChildNodes[j].Name == "Buttons")
 							{
-								for (int k = 0; k < (WorkCell.ChildNodes[i].ChildNodes[j].ChildNodes.Count); k++)
+								for (int k = 0; k < (depositeNode.ChildNodes[i].ChildNodes[j].ChildNodes.Count); k++)
 								{
-									if (WorkCell.ChildNodes[i].ChildNodes[j].ChildNodes[k].Name == "Button")
+									if (depositeNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].Name == "Button")
 									{
-										if (WorkCell.ChildNodes[i].ChildNodes[j].ChildNodes[k].Attributes["Name"].Value != "")
+										if (depositeNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].Attributes["Name"].Value != "")
 										{
 											r = new ArticlesTableRecord();
-											r.ArticleID = WorkCell.ChildNodes[i].ChildNodes[j].ChildNodes[k].Attributes["Name"].Value;
-											r.ArticleName = GetWord(WorkCell.ChildNodes[i].ChildNodes[j].ChildNodes[k].Attributes["Text"].Value);
+											r.ArticleID = depositeNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].Attributes["Name"].Value;
+											r.ArticleName = GetWord(depositeNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].Attributes["Text"].Value);
 											DepositeArticleTable.Add(r);
 										}
 									}
