@@ -365,19 +365,19 @@ namespace MobileEconomist
 				XmlNodeList nl=XMLDoc.GetElementsByTagName(Name);
 				if(nl.Count==0) return null;
 				ScreenClass sc=new ScreenClass(ExePath);
-				XmlNode n=nl[0];
-				sc.Name=n.Name;
+				XmlNode screenNode=nl[0];
+				sc.Name=screenNode.Name;
 				// Digit and password entry screens start with an empty value so typed characters
 				// build from nothing. Other screens start at "0".
 				if(sc.Name=="EnterExpenseDigitsScreen" || sc.Name=="SetPassword1Screen"  || sc.Name=="SetPassword2Screen") 
 					sc.ScreenValue="";
 				else sc.ScreenValue="0";
 				XmlNode ButtonsNode=null;
-				for(int i=0;i<n.ChildNodes.Count;i++)
+				for(int i=0;i<screenNode.ChildNodes.Count;i++)
 				{
-					if(n.ChildNodes[i].Name=="Buttons")
+					if(screenNode.ChildNodes[i].Name=="Buttons")
 					{
-						ButtonsNode=n.ChildNodes[i];
+						ButtonsNode=screenNode.ChildNodes[i];
 						break;
 					}
 				}
@@ -385,24 +385,24 @@ namespace MobileEconomist
 				// A screen may reference a shared button set by element name. The Main* fields are
 				// only assigned when the attribute is present, so a screen that omits one keeps
 				// the value left by a previously loaded screen.
-				if(n.Attributes["Buttons"]!=null)
+				if(screenNode.Attributes["Buttons"]!=null)
 				{
-					string Buttons=n.Attributes["Buttons"].Value;
-					if(n.Attributes["NextScreen"]!=null)
+					string sharedButtonsName=screenNode.Attributes["Buttons"].Value;
+					if(screenNode.Attributes["NextScreen"]!=null)
 					{
-						MainNextScreen=n.Attributes["NextScreen"].Value;
+						MainNextScreen=screenNode.Attributes["NextScreen"].Value;
 					}
-					if(n.Attributes["DefaultButton"]!=null)
+					if(screenNode.Attributes["DefaultButton"]!=null)
 					{
-						MainDefaultActionButton=n.Attributes["DefaultButton"].Value;
+						MainDefaultActionButton=screenNode.Attributes["DefaultButton"].Value;
 					}
-					if(n.Attributes["Action_Type"]!=null)
+					if(screenNode.Attributes["Action_Type"]!=null)
 					{
-						MainActionType=n.Attributes["Action_Type"].Value;
+						MainActionType=screenNode.Attributes["Action_Type"].Value;
 					}
-					if(Buttons!="")
+					if(sharedButtonsName!="")
 					{
-						nl=XMLDoc.GetElementsByTagName(Buttons);
+						nl=XMLDoc.GetElementsByTagName(sharedButtonsName);
 						if(nl.Count==0 || nl[0].ChildNodes.Count==0) return null;
 
 						// Shared buttons are loaded before the screen's own buttons. They
@@ -691,24 +691,23 @@ namespace MobileEconomist
 		/// </summary>
 		private void DrawListFromString(Graphics gr, string text, Rectangle r,Brush br, Font f, char Separator,StringAlignment sa)
 		{
-			string text1=text;
-			string [] chartTitles=text1.Split(Separator);
+			string [] lines=text.Split(Separator);
 			StringFormat strFormat=new StringFormat();
 			strFormat.Alignment=sa;
 			strFormat.LineAlignment=StringAlignment.Center;
 			int total_height=0;
-			for(int i=0;i<chartTitles.Length;i++)
+			for(int i=0;i<lines.Length;i++)
 			{
-				total_height=total_height+(int)(gr.MeasureString(chartTitles[i],f).Height+2*MainForm.ScaleKoeff);
+				total_height=total_height+(int)(gr.MeasureString(lines[i],f).Height+2*MainForm.ScaleKoeff);
 			}
 			total_height=total_height-2;
 			int y_displ=(r.Height-total_height)/2;
 			if(y_displ<0) y_displ=0;
 
-			for(int i=0;i<chartTitles.Length;i=i+1)
+			for(int i=0;i<lines.Length;i=i+1)
 			{
-				if(chartTitles[i]=="") continue;
-				if(chartTitles[i][0]==Separator) continue;
+				if(lines[i]=="") continue;
+				if(lines[i][0]==Separator) continue;
 
 				// At most five entries (indices 0-4) are drawn. Reaching a sixth non-empty entry
 				// draws "..." in its place and stops.
@@ -724,7 +723,7 @@ namespace MobileEconomist
 					break;
 				}
 				gr.DrawString(
-					chartTitles[i],
+					lines[i],
 					f,
 					br,
 					new Rectangle(r.Left,y_displ+r.Top+(int)(i*14*MainForm.ScaleKoeff),r.Width,(int)(14f*MainForm.ScaleKoeff)),
