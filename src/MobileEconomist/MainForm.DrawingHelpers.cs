@@ -38,45 +38,45 @@ namespace MobileEconomist
             }
             else
             {
-                string stringLine1 = text;
+                string remainingText = text;
 
-                string firstWord = "";
-                string secondWord = "";
+                string firstLine = "";
+                string chunk = "";
 
-                int ind;
+                int separatorIndex;
 
-                // Each pass moves one chunk, up to and including the separator, from stringLine1
-                // to firstWord until firstWord measures at least r.Width.
+                // Each pass moves one chunk, up to and including the separator, from remainingText
+                // to firstLine until firstLine measures at least r.Width.
                 while (true)
                 {
-                    stringLength = (int)gr.MeasureString(firstWord, f).Width;
+                    stringLength = (int)gr.MeasureString(firstLine, f).Width;
                     if (stringLength >= r.Width)
                     {
                         // The last separator-terminated chunk pushed the width over the rectangle,
                         // so it is taken back off line one and carried to line two.
-                        firstWord = firstWord.Remove(firstWord.LastIndexOf(secondWord), secondWord.Length);
-                        gr.DrawString(firstWord, f, br, new Rectangle(r.Left, r.Top, r.Width, (r.Height / 2)), sf);
+                        firstLine = firstLine.Remove(firstLine.LastIndexOf(chunk), chunk.Length);
+                        gr.DrawString(firstLine, f, br, new Rectangle(r.Left, r.Top, r.Width, (r.Height / 2)), sf);
                         // Line two starts with the carried chunk; the leading space left after the
                         // separator is trimmed.
-                        stringLine1 = (secondWord + stringLine1).TrimStart(' ');
+                        remainingText = (chunk + remainingText).TrimStart(' ');
                         if (!DrawLastChar)
-                            stringLine1 = stringLine1.Substring(0, stringLine1.Length - 1);
+                            remainingText = remainingText.Substring(0, remainingText.Length - 1);
                         // Line two never wraps further; any excess is drawn past the rectangle
                         // since NoClip stays set.
                         sf.FormatFlags = StringFormatFlags.NoWrap;
-                        gr.DrawString(stringLine1, f, br, new Rectangle(r.Left, r.Top + (r.Height/2), r.Width, (r.Height / 2)), sf);
+                        gr.DrawString(remainingText, f, br, new Rectangle(r.Left, r.Top + (r.Height/2), r.Width, (r.Height / 2)), sf);
                         break;
                     }
 
-                    ind = stringLine1.IndexOf(Separator);
+                    separatorIndex = remainingText.IndexOf(Separator);
 
-                    if (ind != -1)
-                        secondWord = stringLine1.Substring(0, ind + 1);
+                    if (separatorIndex != -1)
+                        chunk = remainingText.Substring(0, separatorIndex + 1);
                     else
-                        secondWord = stringLine1;
+                        chunk = remainingText;
 
-                    firstWord += secondWord;
-                    stringLine1 = stringLine1.Remove(0, secondWord.Length);
+                    firstLine += chunk;
+                    remainingText = remainingText.Remove(0, chunk.Length);
                 }
             }
             sf.Dispose();
@@ -84,33 +84,33 @@ namespace MobileEconomist
 
         private void MakeContentScreen(Bitmap bm, ScreenClass CurrentScreen)
         {
-            Graphics gr1 = Graphics.FromImage(bm);
-            string ms = "";
+            Graphics gr = Graphics.FromImage(bm);
+            string pathTitle = "";
             for (int i = 0; i < ScreenPath.Count; i++)
             {
                 ScreenPathItem spi = (ScreenPathItem)ScreenPath[i];
                 if (spi.ButtonText != "")
                 {
                     
-                    if (ms != "")
-                        ms += " - ";
+                    if (pathTitle != "")
+                        pathTitle += " - ";
 
 
-                    ms += spi.ButtonText;
+                    pathTitle += spi.ButtonText;
 
                 }
             }
 
             // With no titled screen visited, the program name is shown instead.
-            if (ms == "")
-                ms = GetWord("_Program_name");
+            if (pathTitle == "")
+                pathTitle = GetWord("_Program_name");
 
 
 
-            DrawMultiLineString(gr1, ms, new Rectangle((int)(12 * ScaleKoeff), 0, (int)(216 * ScaleKoeff), (int)(25 * ScaleKoeff)),
+            DrawMultiLineString(gr, pathTitle, new Rectangle((int)(12 * ScaleKoeff), 0, (int)(216 * ScaleKoeff), (int)(25 * ScaleKoeff)),
                                                        WhiteBrush, Font8, '-', StringAlignment.Near, true);
 
-            gr1.Dispose();
+            gr.Dispose();
 
 
         }
@@ -140,9 +140,7 @@ namespace MobileEconomist
 
             // Keeps the chart colour's RGB and replaces its alpha with 0xB0, e.g. 0xFF3366CC
             // becomes 0xB03366CC.
-            Color c = Color.FromArgb((alpha << 24) + (ChartColors[i].ToArgb() & 0x00FFFFFF));
-
-            return c;
+            return Color.FromArgb((alpha << 24) + (ChartColors[i].ToArgb() & 0x00FFFFFF));
 
 
         }
@@ -170,9 +168,7 @@ namespace MobileEconomist
                 try
                 {
                     command.CommandText = "select VALUE from misc where KEY='VERSION'";
-                    object o = command.ExecuteScalar();
-
-                    VersionNumber = Convert.ToInt32(o);
+                    VersionNumber = Convert.ToInt32(command.ExecuteScalar());
                 }
                 catch
                 {
