@@ -97,9 +97,9 @@ namespace MobileEconomist
             {
                 // The text before the first '-' is the top-level category. For example,
                 // "Food-Bread" and "Food-Milk" both match "Food".
-                string[] items = ReportList[i].category_name.Split('-');
-                string[] name = ri.category_name.Split('-');
-                if (items[0] == name[0])
+                string[] listNameParts = ReportList[i].category_name.Split('-');
+                string[] nameParts = ri.category_name.Split('-');
+                if (listNameParts[0] == nameParts[0])
                 {
                     return ReportList[i];
                 }
@@ -112,9 +112,9 @@ namespace MobileEconomist
         /// </summary>
         private void MakeReportList()
         {
-            string[] name;
-            ReportItem tr;
-            ReportItem item;
+            string[] nameParts;
+            ReportItem reportItem;
+            ReportItem existingGroup;
 
             ReportList.Clear();
             switch (reportMode)
@@ -122,29 +122,29 @@ namespace MobileEconomist
                 case ReportMode.Collapsed:
                     for (int i = 0; i < ReportTable.Rows.Count; i++)
                     {
-                        tr = new ReportItem();
-                        tr.category_name = ReportTable.Rows[i]["ARTICLE_NAME"].ToString();
-                        tr.value = Convert.ToDouble(ReportTable.Rows[i]["VALUE"]);
-                        item = GetReportItemByName(tr);
-                        if (item == null)
+                        reportItem = new ReportItem();
+                        reportItem.category_name = ReportTable.Rows[i]["ARTICLE_NAME"].ToString();
+                        reportItem.value = Convert.ToDouble(ReportTable.Rows[i]["VALUE"]);
+                        existingGroup = GetReportItemByName(reportItem);
+                        if (existingGroup == null)
                         {
-                            ReportList.Add(tr);
+                            ReportList.Add(reportItem);
                         }
                         else
                         {
                             // A row that matches an existing group is added into it, so the
                             // collapsed total is the sum of all its subcategories.
-                            item.value += tr.value;
+                            existingGroup.value += reportItem.value;
                         }
                     }
                     break;
                 case ReportMode.Expanded:
                     for (int i = 0; i < ReportTable.Rows.Count; i++)
                     {
-                        tr = new ReportItem();
-                        tr.category_name = ReportTable.Rows[i]["ARTICLE_NAME"].ToString();
-                        tr.value = Convert.ToDouble(ReportTable.Rows[i]["VALUE"]);
-                        ReportList.Add(tr);
+                        reportItem = new ReportItem();
+                        reportItem.category_name = ReportTable.Rows[i]["ARTICLE_NAME"].ToString();
+                        reportItem.value = Convert.ToDouble(ReportTable.Rows[i]["VALUE"]);
+                        ReportList.Add(reportItem);
                     }
                     CurrentReportSize = ReportList.Count;
                     // Expanded mode returns here, so its items keep their full "parent-child"
@@ -159,12 +159,11 @@ namespace MobileEconomist
             // GetReportItemByName splits names itself.
             for (int i = 0; i < ReportList.Count; i++)
             {
-                tr = ReportList[i];
-                name = tr.category_name.Split('-');
-                tr.category_name = name[0];
+                reportItem = ReportList[i];
+                nameParts = reportItem.category_name.Split('-');
+                reportItem.category_name = nameParts[0];
             }
-            ReportItemComparer ric = new ReportItemComparer();
-            ReportList.Sort(ric);
+            ReportList.Sort(new ReportItemComparer());
             CurrentReportSize = ReportList.Count;
         }
         private void GetDebtsHistory(string Account)
