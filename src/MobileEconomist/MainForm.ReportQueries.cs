@@ -39,8 +39,8 @@ namespace MobileEconomist
 
                 Account = "";
                 XmlDocument xdoc = new XmlDocument();
-                XmlNode child = null;
-                XmlNode child2 = null;
+                XmlNode accountNode = null;
+                XmlNode transactionNode = null;
                 XmlAttribute att = null;
                 string Category = "";
                 string AccountName = "";
@@ -54,15 +54,15 @@ namespace MobileEconomist
                     if (Account != AccountName)
                     {
                         Currency = GetAccountCurrency(ReportTable.Rows[i]["ACCOUNT"].ToString());
-                        child = xdoc.CreateNode(XmlNodeType.Element, "Account", "");
+                        accountNode = xdoc.CreateNode(XmlNodeType.Element, "Account", "");
                         att = xdoc.CreateAttribute("Name");
                         att.Value = AccountName;
-                        child.Attributes.Append(att);
+                        accountNode.Attributes.Append(att);
 
                         att = xdoc.CreateAttribute("Currency");
                         att.Value = Currency;
-                        child.Attributes.Append(att);
-                        RootNode.AppendChild(child);
+                        accountNode.Attributes.Append(att);
+                        RootNode.AppendChild(accountNode);
                         Account = AccountName;
                     }
 
@@ -83,24 +83,24 @@ namespace MobileEconomist
                         }
                     }
 
-                    child2 = xdoc.CreateNode(XmlNodeType.Element, "Transaction", "");
+                    transactionNode = xdoc.CreateNode(XmlNodeType.Element, "Transaction", "");
                     att = xdoc.CreateAttribute("Category");
                     att.Value = Category;
-                    child2.Attributes.Append(att);
+                    transactionNode.Attributes.Append(att);
 
                     att = xdoc.CreateAttribute("Amount");
                     att.Value = ReportTable.Rows[i]["VALUE"].ToString();
-                    child2.Attributes.Append(att);
+                    transactionNode.Attributes.Append(att);
 
                     att = xdoc.CreateAttribute("Date");
                     att.Value = ReportTable.Rows[i]["DT"].ToString();
-                    child2.Attributes.Append(att);
+                    transactionNode.Attributes.Append(att);
 
                     att = xdoc.CreateAttribute("Comment");
                     att.Value = ReportTable.Rows[i]["COMMENT"].ToString();
-                    child2.Attributes.Append(att);
+                    transactionNode.Attributes.Append(att);
 
-                    child.AppendChild(child2);
+                    accountNode.AppendChild(transactionNode);
                 }
 
                 if (!Directory.Exists(ExePath + "export"))
@@ -130,8 +130,7 @@ namespace MobileEconomist
                     Postfix = " [" + Postfix + DateExtender + "]";
                 }
 
-                String Path = ExePath + "export\\Data" + Postfix + ".xml";
-                xdoc.Save(Path);
+                xdoc.Save(ExePath + "export\\Data" + Postfix + ".xml");
                 ReportTable.Clear();
                 xdoc = null;
                 cmd.Dispose();
@@ -193,7 +192,7 @@ namespace MobileEconomist
                     {
                         string y = ReportTable.Rows[i]["MONTH"].ToString().Substring(0, 4);
                         string m = ReportTable.Rows[i]["MONTH"].ToString().Substring(5, ReportTable.Rows[i]["MONTH"].ToString().Length - 5);
-                        m = GetWord("_Month" + m.TrimStart('0').ToString());
+                        m = GetWord("_Month" + m.TrimStart('0'));
                         if (Language == "he")
                         {
                             ReportTable.Rows[i]["MONTH"] = m + " " + y;
@@ -268,7 +267,7 @@ namespace MobileEconomist
                     {
                         string y = ReportTable.Rows[i]["MONTH"].ToString().Substring(0, 4);
                         string m = ReportTable.Rows[i]["MONTH"].ToString().Substring(5, ReportTable.Rows[i]["MONTH"].ToString().Length - 5);
-                        m = GetWord("_Month" + m.TrimStart('0').ToString());
+                        m = GetWord("_Month" + m.TrimStart('0'));
 
                         if (Language == "he")
                         {
@@ -425,9 +424,9 @@ namespace MobileEconomist
                 cmd.Parameters.Add(new SQLiteParameter("@Account", Account));
 
                 cmd.CommandText = "select STATE from transactions where ID=" + CurrentTransactionID;
-                object o = cmd.ExecuteScalar();
+                object state = cmd.ExecuteScalar();
 
-                if (o.ToString() == "1")
+                if (state.ToString() == "1")
                 {
                     transaction.Commit();
                     transaction.Dispose();
@@ -481,63 +480,63 @@ namespace MobileEconomist
             }
             try
             {
-                DateTime dt1 = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1, 0, 0, 0);
-                DateTime dt2 = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month), 23, 59, 59);
+                DateTime monthStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1, 0, 0, 0);
+                DateTime monthEnd = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month), 23, 59, 59);
                 SQLiteCommand cmd = new SQLiteCommand(Connection);
                 cmd.CommandType = CommandType.Text;
                 cmd.Parameters.Add(new SQLiteParameter("@Account", AccountID));
-                string s = "";
+                string sumText = "";
 
                 cmd.CommandText = "select sum(value) as V from transactions where STATE=-1 AND TR_TYPE=0 AND value>0 "+
-                                    Account + " and ARTICLE<>'0' " + GetDateTimeFilterStringForReport(dt1, dt2);
+                                    Account + " and ARTICLE<>'0' " + GetDateTimeFilterStringForReport(monthStart, monthEnd);
                 try
                 {
-                    s = cmd.ExecuteScalar().ToString();
+                    sumText = cmd.ExecuteScalar().ToString();
                 }
                 catch
                 {
-                    s = "0";
+                    sumText = "0";
                 }
-                if (s == "")
+                if (sumText == "")
                 {
-                    s = "0";
+                    sumText = "0";
                 }
 
-                Income = s.Replace(',', '.');
+                Income = sumText.Replace(',', '.');
 
 
                 cmd.CommandText = "select sum(value) as V from transactions where STATE=-1 AND TR_TYPE=0 AND value<0 " +
-                                    Account + " and ARTICLE<>'0' " + GetDateTimeFilterStringForReport(dt1, dt2);
+                                    Account + " and ARTICLE<>'0' " + GetDateTimeFilterStringForReport(monthStart, monthEnd);
                 try
                 {
-                    s = cmd.ExecuteScalar().ToString();
+                    sumText = cmd.ExecuteScalar().ToString();
                 }
                 catch
                 {
-                    s = "0";
+                    sumText = "0";
                 }
-                if (s == "")
+                if (sumText == "")
                 {
-                    s = "0";
+                    sumText = "0";
                 }
-                Expense = s.Replace(',', '.');
+                Expense = sumText.Replace(',', '.');
 
                 cmd.CommandText = "select sum(value)+0 from transactions where STATE=-1 AND TR_TYPE=0 "+
                                     Account+" and ARTICLE='0'";
                 try
                 {
-                    s = cmd.ExecuteScalar().ToString();
+                    sumText = cmd.ExecuteScalar().ToString();
                 }
                 catch
                 {
-                    s = "0";
+                    sumText = "0";
                 }
-                if (s == "")
+                if (sumText == "")
                 {
-                    s = "0";
+                    sumText = "0";
                 }
                 
-                Sum = s.Replace(',', '.');
+                Sum = sumText.Replace(',', '.');
 
                 cmd.Dispose();
 
@@ -615,10 +614,10 @@ namespace MobileEconomist
             string result;
 
             cmd.CommandText = "select sum(value) as _value from transactions where STATE=-1 AND TR_TYPE=0 AND ARTICLE<>'0' " +  Account + GetDateTimeFilterStringForReport(DT1, DT2);
-            string s = cmd.ExecuteScalar().ToString();
-            if (s != "")
+            string sumText = cmd.ExecuteScalar().ToString();
+            if (sumText != "")
             {
-                result = s.Replace(',', '.');
+                result = sumText.Replace(',', '.');
             }
             else
             {
