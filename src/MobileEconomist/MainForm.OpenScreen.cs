@@ -77,11 +77,11 @@ namespace MobileEconomist
             // plus a third. For example, a width of 240 gives -80 or 80.
             if (OpenType == 1)
             {
-                ScreenSizeCounter = -ScreenWidth / 3;
+                SlideOffset = -ScreenWidth / 3;
             }
             else
             {
-                ScreenSizeCounter = ScreenWidth / 3;
+                SlideOffset = ScreenWidth / 3;
             }
             ScreenChangeMode = OpenType;
             // The timer is enabled only after the mode and offset are set, so its first tick reads

@@ -146,24 +146,24 @@ namespace MobileEconomist
 			profiler.AddItem("MainForm Paint - MainDrawing");
 
 			// During a slide transition both the outgoing and the incoming bitmap are drawn, side
-			// by side. ScreenSizeCounter is the current offset, and the sign of ScreenChangeMode
+			// by side. SlideOffset is the current offset, and the sign of ScreenChangeMode
 			// sets which side the new screen comes in from.
 			if(HideTimer.Enabled)
 			{
 				if(wideScreenType == WideScreenType.wstNone)
 				{
-					e.Graphics.DrawImage(ActiveBitmap, ScreenSizeCounter, (this.Height - ScreenHeight) / 2);
-					e.Graphics.DrawImage(NextBitmap, ScreenChangeMode * ScreenWidth + ScreenSizeCounter, (this.Height - ScreenHeight) / 2);
+					e.Graphics.DrawImage(ActiveBitmap, SlideOffset, (this.Height - ScreenHeight) / 2);
+					e.Graphics.DrawImage(NextBitmap, ScreenChangeMode * ScreenWidth + SlideOffset, (this.Height - ScreenHeight) / 2);
 				}
 				if(wideScreenType == WideScreenType.wstWhite)
 				{
-					e.Graphics.DrawImage(ActiveBitmap, ScreenSizeCounter, 0);
-					e.Graphics.DrawImage(NextBitmap, ScreenChangeMode * ScreenWidth + ScreenSizeCounter, 0);
+					e.Graphics.DrawImage(ActiveBitmap, SlideOffset, 0);
+					e.Graphics.DrawImage(NextBitmap, ScreenChangeMode * ScreenWidth + SlideOffset, 0);
 				}
 				if(wideScreenType == WideScreenType.wstBalance)
 				{
-					e.Graphics.DrawImage(ActiveBitmap, ScreenSizeCounter, 0);
-					e.Graphics.DrawImage(NextBitmap, ScreenChangeMode * ScreenWidth + ScreenSizeCounter, 0);
+					e.Graphics.DrawImage(ActiveBitmap, SlideOffset, 0);
+					e.Graphics.DrawImage(NextBitmap, ScreenChangeMode * ScreenWidth + SlideOffset, 0);
 				}
 				return;
 			}
@@ -693,13 +693,13 @@ namespace MobileEconomist
 						gMain.Clip = clipRegion;
 						// Space is kept for the 9-pixel scrollbar. It is set to 0 below when
 						// everything fits.
-						ScrolDX = 9;
+						ScrollBarWidth = 9;
             
 						// A negative scroll position is clamped to 0 and kinetic scrolling stops.
-						if(StartItem <= 0)
+						if(ScrollOffset <= 0)
 						{
 							SlowTimer.Enabled = false;
-							StartItem = 0;
+							ScrollOffset = 0;
 						}
 
 						int maxTableItems = 0;
@@ -720,21 +720,21 @@ namespace MobileEconomist
 						// The scroll position is clamped to the content height minus the viewport
 						// height. When the content is no taller than the viewport, scrolling and
 						// the scrollbar are turned off.
-						if((float)StartItem >= (float)maxTableItems * ItemSize * ScaleKoeff - clipRect.Height)
+						if((float)ScrollOffset >= (float)maxTableItems * ItemSize * ScaleKoeff - clipRect.Height)
 						{
 							SlowTimer.Enabled = false;
-							StartItem = (int)((float)maxTableItems * ItemSize * ScaleKoeff - clipRect.Height - 1);
+							ScrollOffset = (int)((float)maxTableItems * ItemSize * ScaleKoeff - clipRect.Height - 1);
 							if((float)maxTableItems * ItemSize * ScaleKoeff <= clipRect.Height)
 							{
-								StartItem = 0;
-								ScrolDX = 0;
+								ScrollOffset = 0;
+								ScrollBarWidth = 0;
 							}
 						}
 						Pen tablePen = new Pen(Color.FromArgb(70, 174, 252));
 
 						// totalRect is the visible window in content coordinates. Rows outside it
 						// are skipped, not drawn and clipped.
-						Rectangle totalRect = new Rectangle(clipRect.Left, clipRect.Top + StartItem, clipRect.Width, clipRect.Height);
+						Rectangle totalRect = new Rectangle(clipRect.Left, clipRect.Top + ScrollOffset, clipRect.Width, clipRect.Height);
 						int currentTablePos = 0;
 						currentTableAccount = "";
 						int realTableItems = 0;
@@ -742,7 +742,7 @@ namespace MobileEconomist
 						for(j = 0; j < ReportTable.Rows.Count; j++)
 						{
 							// A row's position in content coordinates is (data rows so far +
-							// headers so far) times the row height. StartItem is subtracted only
+							// headers so far) times the row height. ScrollOffset is subtracted only
 							// for rows that are drawn.
 							tempRect2 = new Rectangle(clipRect.Left,
 								clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * ScaleKoeff)), clipRect.Width, (int)((float)ItemSize * ScaleKoeff));
@@ -752,7 +752,7 @@ namespace MobileEconomist
 							if(totalRect.IntersectsWith(tempRect2))
 							{
 								tempRect2 = new Rectangle(clipRect.Left,
-								clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * ScaleKoeff) - (float)StartItem), clipRect.Width - ScrolDX, (int)((float)ItemSize * ScaleKoeff));
+								clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * ScaleKoeff) - (float)ScrollOffset), clipRect.Width - ScrollBarWidth, (int)((float)ItemSize * ScaleKoeff));
                 
                 sf.LineAlignment = StringAlignment.Center;
 								// Header text sits on the side away from the row labels: left for
@@ -778,7 +778,7 @@ namespace MobileEconomist
 							if(totalRect.IntersectsWith(tempRect2))
 							{
 								tempRect2 = new Rectangle(clipRect.Left,
-									clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * ScaleKoeff) - (float)StartItem), clipRect.Width - ScrolDX, (int)((float)ItemSize * ScaleKoeff));
+									clipRect.Top + (int)(((float)(currentTablePos + realTableItems) * ItemSize * ScaleKoeff) - (float)ScrollOffset), clipRect.Width - ScrollBarWidth, (int)((float)ItemSize * ScaleKoeff));
 								
 								sf.LineAlignment = StringAlignment.Center;
 								if(Language == "he")
@@ -811,17 +811,17 @@ namespace MobileEconomist
 							currentTablePos++;
 						}
 						headerBrush.Dispose();
-						if(ScrolDX > 0)
+						if(ScrollBarWidth > 0)
 						{
-							// The scrollbar is drawn in the right margin kept free by ScrolDX. The
+							// The scrollbar is drawn in the right margin kept free by ScrollBarWidth. The
 							// thumb travels across the viewport height minus 4. Its offset is
-							// StartItem divided by the maximum scroll, and that maximum is above 0
-							// whenever ScrolDX is non-zero.
+							// ScrollOffset divided by the maximum scroll, and that maximum is above 0
+							// whenever ScrollBarWidth is non-zero.
 							clipRect.X = (int)(clipRect.Left - 4 * ScaleKoeff);
 							tablePen.Color = Color.FromArgb(70, 174, 252);
 							gMain.DrawLine(tablePen, clipRect.Left + clipRect.Width - 4, clipRect.Top, clipRect.Left + clipRect.Width - 4, clipRect.Top + clipRect.Height);
 							
-							int startY = (int)(((float)clipRect.Height-4) * (float)StartItem / ((float)maxTableItems * ItemSize * ScaleKoeff - (float)clipRect.Height));
+							int startY = (int)(((float)clipRect.Height-4) * (float)ScrollOffset / ((float)maxTableItems * ItemSize * ScaleKoeff - (float)clipRect.Height));
 							tablePen.Color = Color.FromArgb(246, 204, 38);
 							// Each vertical line draws one column of a 7-unit-high rounded thumb.
 							// A 2-pixel white notch goes in the middle column.

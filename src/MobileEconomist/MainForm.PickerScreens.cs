@@ -276,9 +276,9 @@ namespace MobileEconomist
                         MouseMoveTicksPos++;
                         if (MouseMoveTicksPos > 2)
                             MouseMoveTicksPos = 0;
-                        // Moving the finger up increases StartItem. Resetting MouseDownPos.Y
+                        // Moving the finger up increases ScrollOffset. Resetting MouseDownPos.Y
                         // afterwards makes the next move add only its own delta.
-                        StartItem += MouseDownPos.Y - MouseMovePos.Y;
+                        ScrollOffset += MouseDownPos.Y - MouseMovePos.Y;
                         MouseDownPos.Y = MouseMovePos.Y;
                         InvalidateScreen();
                     }

@@ -1654,12 +1654,12 @@ namespace MobileEconomist
                                             ScreenClass Scr = LoadScreen("MainMenuScreen");
 
                                             // On a match, the main menu is shown through HideTimer
-                                            // with ScreenChangeMode -1 and ScreenSizeCounter at
+                                            // with ScreenChangeMode -1 and SlideOffset at
                                             // full width. Nothing is added to the screen path
                                             // here.
                                             NextScreen = Scr;
                                             NextBitmap = NextScreen.GetScreen(); MakeContentScreen(NextBitmap, NextScreen); NeedBotomPanelUpdate = true;
-                                            ScreenSizeCounter = ScreenWidth;
+                                            SlideOffset = ScreenWidth;
                                             ScreenChangeMode = -1;
                                             HideTimer.Enabled = true;
                                             return;

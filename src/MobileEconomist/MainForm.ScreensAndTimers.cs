@@ -490,12 +490,12 @@ namespace MobileEconomist
 			// Tag holds a signed integer multiplier for the scroll direction. Starting from a
 			// count of 9, the steps are 18, 16, ... 2, which sums to 90 per unit of Tag. The final
 			// -5 brings the net move to 85.
-			StartItem=StartItem+(int)this.Tag*SlowTimerCount*2;
+			ScrollOffset=ScrollOffset+(int)this.Tag*SlowTimerCount*2;
 			InvalidateScreen();
 			SlowTimerCount--;
 			if(SlowTimerCount<=0)
 			{
-				StartItem=StartItem-(int)this.Tag*5;
+				ScrollOffset=ScrollOffset-(int)this.Tag*5;
 				// Reset so the next scroll starts from the same count.
 				SlowTimerCount=9;
 				SlowTimer.Enabled=false;
@@ -622,10 +622,10 @@ namespace MobileEconomist
 				// positive one.
 				if(ScreenChangeMode!=1) 
 				{
-					ScreenSizeCounter=ScreenSizeCounter+8*ScreenStep;
-					if(ScreenSizeCounter>ScreenWidth)
+					SlideOffset=SlideOffset+8*ScreenStep;
+					if(SlideOffset>ScreenWidth)
 					{
-						ScreenSizeCounter=0;
+						SlideOffset=0;
 						// The outgoing bitmap is disposed and ownership of NextBitmap passes to
 						// ActiveBitmap. The Next* references are cleared so they are not reused.
 						ActiveBitmap.Dispose();
@@ -646,10 +646,10 @@ namespace MobileEconomist
 				}
 				if(ScreenChangeMode==1) 
 				{
-					ScreenSizeCounter=ScreenSizeCounter-8*ScreenStep;
-					if(ScreenSizeCounter<-ScreenWidth)
+					SlideOffset=SlideOffset-8*ScreenStep;
+					if(SlideOffset<-ScreenWidth)
 					{
-						ScreenSizeCounter=0;
+						SlideOffset=0;
 						ActiveBitmap.Dispose();
 						ActiveBitmap=NextBitmap;
 						NextBitmap=null;
@@ -667,7 +667,7 @@ namespace MobileEconomist
 			}
 			else
 			{
-				ScreenSizeCounter=0;
+				SlideOffset=0;
 				ActiveBitmap.Dispose();
 				ActiveBitmap=NextBitmap;
 				NextBitmap=null;

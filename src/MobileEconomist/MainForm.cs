@@ -119,7 +119,7 @@ namespace MobileEconomist
         ScreenClass ActiveScreen = null;
         ScreenClass NextScreen = null;
         ArrayList ScreenPath = new ArrayList();
-        int ScreenSizeCounter = 0;
+        int SlideOffset = 0;
         int ScreenChangeMode = -1;
         Point MouseDownPos = new Point(0, 0);
         Point MouseMovePos = new Point(0, 0);
@@ -244,11 +244,11 @@ namespace MobileEconomist
         internal static IImage LongDigitButtonImage = null;
         internal static IImage a_LongDigitButtonImage = null;
         string Password1Value = "";
-        int ScrolDX = 9;
+        int ScrollBarWidth = 9;
         int ScrolSpeed;
         bool StartDrag = false;
         int ItemSize = 18;
-        int StartItem = 0;
+        int ScrollOffset = 0;
         Timer SlowTimer = new Timer();
         int SlowTimerCount = 9;
         ArrayList MouseMoveTicksList = new ArrayList(3);

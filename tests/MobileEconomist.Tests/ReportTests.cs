@@ -291,10 +291,10 @@ namespace MobileEconomist.Tests
                 Assert.Equal("Box2012 Sum  12", rows[7]);
 
                 Drag(app, 200, 60);
-                int scrolled = (int)app.Get("StartItem");
+                int scrolled = (int)app.Get("ScrollOffset");
                 Assert.True(scrolled > 0, "no scroll");
                 Drag(app, 60, 200);
-                Assert.True((int)app.Get("StartItem") < scrolled, "no scroll back");
+                Assert.True((int)app.Get("ScrollOffset") < scrolled, "no scroll back");
             }
         }
 
