@@ -43,13 +43,13 @@ namespace Config
         private string GetKeyValueString(string SectionName, string KeyName)
         {
             int i;
-            string src = "";
+            string keyValue = "";
 
             try
             {
-                string str1 = "";
-                string str2 = "";
-                string str3 = "";
+                string line = "";
+                string keyLine = "";
+                string key = "";
                 int index = -1;
                 char[] trimChars = new char[] { ' ' };
 
@@ -58,32 +58,32 @@ namespace Config
 
                 for (i = 0; i < Data.Length; i++)
                 {
-                    str1 = Data[i];
-                    str1 = str1.TrimStart(trimChars).TrimEnd(trimChars);
+                    line = Data[i];
+                    line = line.TrimStart(trimChars).TrimEnd(trimChars);
 
-                    if (str1.Length == 0) continue;
-                    if ((str1[0].ToString() == "[") && (str1[str1.Length - 1].ToString() == "]"))
+                    if (line.Length == 0) continue;
+                    if ((line[0].ToString() == "[") && (line[line.Length - 1].ToString() == "]"))
                     {
-                        str1 = str1.Substring(1, (str1.Length - 2)).TrimEnd(trimChars).TrimStart(trimChars);
-                        if (SectionName.ToLower() == str1.ToLower())
+                        line = line.Substring(1, (line.Length - 2)).TrimEnd(trimChars).TrimStart(trimChars);
+                        if (SectionName.ToLower() == line.ToLower())
                         {
                             // Поиск ключа
                             for (int j = (i + 1); j < (Data.Length); j++)
                             {
-                                str2 = Data[j].TrimStart(trimChars).TrimEnd(trimChars);
-                                if (str2 == "") continue;
+                                keyLine = Data[j].TrimStart(trimChars).TrimEnd(trimChars);
+                                if (keyLine == "") continue;
                                 // Any line starting with "[" ends the section, even one that is
                                 // not a well-formed header.
-                                if (str2[0].ToString() == "[") break;
+                                if (keyLine[0].ToString() == "[") break;
 
-                                index = str2.IndexOf("=");
+                                index = keyLine.IndexOf("=");
                                 if (index == -1) continue;
-                                str3 = str2.Substring(0, index);
-                                str3 = str3.TrimStart(trimChars).TrimEnd(trimChars);
-                                if (str3.ToLower() == KeyName.ToLower())
+                                key = keyLine.Substring(0, index);
+                                key = key.TrimStart(trimChars).TrimEnd(trimChars);
+                                if (key.ToLower() == KeyName.ToLower())
                                 {
-                                    src = str2.Substring(index + 1, (str2.Length - index - 1));
-                                    src = src.TrimStart(trimChars).TrimEnd(trimChars);
+                                    keyValue = keyLine.Substring(index + 1, (keyLine.Length - index - 1));
+                                    keyValue = keyValue.TrimStart(trimChars).TrimEnd(trimChars);
                                     break;
                                 }
                             }
@@ -96,23 +96,23 @@ namespace Config
             }
             catch { }
 
-            return src;
+            return keyValue;
         }
 
         /// <summary>
         /// Copies through an ArrayList and replaces the caller's array; pos may equal the length to
         /// append at the end.
         /// </summary>
-        private void InsertString(ref string[] ar, string Value, int pos)
+        private void InsertString(ref string[] lines, string Value, int pos)
         {
-            ArrayList arrl = new ArrayList(ar.Length + 1);
-            foreach (string s0 in ar) arrl.Add(s0);
+            ArrayList list = new ArrayList(lines.Length + 1);
+            foreach (string line in lines) list.Add(line);
             
-            arrl.Insert(pos, Value);
-            ar= new string[arrl.Count];
+            list.Insert(pos, Value);
+            lines= new string[list.Count];
 
-            for (int i = 0; i < arrl.Count; i++) { string s2 = (string)arrl[i]; ar[i]= s2; }
-            arrl.Clear();
+            for (int i = 0; i < list.Count; i++) { lines[i]= (string)list[i]; }
+            list.Clear();
         }
 
         /// <summary>
@@ -123,50 +123,50 @@ namespace Config
         {
             try
             {
-                string str1 = "";
-                string str2 = "";
-                string str3 = "";
+                string line = "";
+                string keyLine = "";
+                string key = "";
                 int index = -1;
                 char[] trimChars = new char[]{' '};
 
                 SectionName = SectionName.TrimEnd(trimChars).TrimStart(trimChars);
                 KeyName = KeyName.TrimEnd(trimChars).TrimStart(trimChars);
                 
-                // i3 ends up equal to Data.Length when no section matches, because it counts every
+                // newSectionPos ends up equal to Data.Length when no section matches, because it counts every
                 // line, including skipped blank ones.
                 bool SectionIsFinded=false;
-                int i3=0;
+                int newSectionPos=0;
                 for (int i = 0; i < Data.Length; i++)
                 {
-                    i3++;
-                    str1 = Data[i];
-                    str1 = str1.TrimStart(trimChars).TrimEnd(trimChars);
+                    newSectionPos++;
+                    line = Data[i];
+                    line = line.TrimStart(trimChars).TrimEnd(trimChars);
 
-                    if (str1.Length==0) continue;
-                    if ((str1[0].ToString() == "[") && (str1[str1.Length - 1].ToString() == "]"))
+                    if (line.Length==0) continue;
+                    if ((line[0].ToString() == "[") && (line[line.Length - 1].ToString() == "]"))
                     {
-                        str1 = str1.Substring(1, (str1.Length - 2)).TrimEnd(trimChars).TrimStart(trimChars);
-                        if (SectionName.ToLower() == str1.ToLower())
+                        line = line.Substring(1, (line.Length - 2)).TrimEnd(trimChars).TrimStart(trimChars);
+                        if (SectionName.ToLower() == line.ToLower())
                         {
                             SectionIsFinded = true;
                             // Поиск ключа
                             bool KeyIsFinded = false;
-                            // i4 starts at the header index and gains one per scanned line, so it
+                            // newKeyPos starts at the header index and gains one per scanned line, so it
                             // points just past the last line scanned; on hitting the next header
                             // it is moved back to that header's index.
-                            int i4 = i;
+                            int newKeyPos = i;
                             for (int j = i; j < (Data.Length); j++)
                             {
-                                i4++;
-                                str2 = Data[j].TrimStart(trimChars).TrimEnd(trimChars);
-                                if (str2 == "") continue;
-                                if ((j > i) && (str2[0].ToString() == "[")) { i4--; break; }
+                                newKeyPos++;
+                                keyLine = Data[j].TrimStart(trimChars).TrimEnd(trimChars);
+                                if (keyLine == "") continue;
+                                if ((j > i) && (keyLine[0].ToString() == "[")) { newKeyPos--; break; }
 
-                                index = str2.IndexOf("=");
+                                index = keyLine.IndexOf("=");
                                 if (index == -1) continue;
-                                str3 = str2.Substring(0, index);
-                                str3 = str3.TrimStart(trimChars).TrimEnd(trimChars);
-                                if (str3.ToLower() == KeyName.ToLower())
+                                key = keyLine.Substring(0, index);
+                                key = key.TrimStart(trimChars).TrimEnd(trimChars);
+                                if (key.ToLower() == KeyName.ToLower())
                                 {
                                     KeyIsFinded = true;
                                     Data[j] = KeyName + " = " + Value;
@@ -181,12 +181,12 @@ namespace Config
                                 {
                                     // If the section ends with a blank line, the new key goes
                                     // before it so the blank line keeps separating sections. The
-                                    // try guards i4 of zero.
-                                    if (Data[i4 - 1].TrimStart(trimChars).TrimEnd(trimChars) == "") i4--;
+                                    // try guards newKeyPos of zero.
+                                    if (Data[newKeyPos - 1].TrimStart(trimChars).TrimEnd(trimChars) == "") newKeyPos--;
                                 }
                                 catch { }
 
-                                InsertString(ref Data, KeyName + " = " + Value, i4);
+                                InsertString(ref Data, KeyName + " = " + Value, newKeyPos);
                                 return;
                             }
 
@@ -199,16 +199,16 @@ namespace Config
                 {
                     try
                     {
-                        if (Data[i3 - 1].TrimStart(trimChars).TrimEnd(trimChars) == "") i3--;
+                        if (Data[newSectionPos - 1].TrimStart(trimChars).TrimEnd(trimChars) == "") newSectionPos--;
                     }
                     catch { }
 
 
                     // With existing lines, a blank separator is inserted first. With an empty
-                    // file, i3 becomes -1 so the header lands at index 0 and the key at index 1.
-                    if (i3 > 0) InsertString(ref Data, "", i3); else i3--;
-                    InsertString(ref Data, "[" + SectionName + "]", (i3 + 1));
-                    InsertString(ref Data, KeyName + " = " + Value, (i3 + 2));
+                    // file, newSectionPos becomes -1 so the header lands at index 0 and the key at index 1.
+                    if (newSectionPos > 0) InsertString(ref Data, "", newSectionPos); else newSectionPos--;
+                    InsertString(ref Data, "[" + SectionName + "]", (newSectionPos + 1));
+                    InsertString(ref Data, KeyName + " = " + Value, (newSectionPos + 2));
                 }
             }
             catch {}
@@ -228,11 +228,11 @@ namespace Config
             try
             {
                 FileStream fs = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
-                string str1 = "";
+                string text = "";
                 
-                for (int i = 0; i < Data.Length; i++) str1 = str1 + Data[i] + "\r\n";
+                for (int i = 0; i < Data.Length; i++) text = text + Data[i] + "\r\n";
                 
-                byte[] buffer = Encoding.UTF8.GetBytes(str1);
+                byte[] buffer = Encoding.UTF8.GetBytes(text);
                 fs.Write(buffer,0,buffer.Length);
                 
                 fs.Close();
@@ -246,10 +246,10 @@ namespace Config
             int Value = DefaultValue;
             try
             {
-                string tmpStr = GetKeyValueString(SectionName, KeyName);
+                string keyText = GetKeyValueString(SectionName, KeyName);
                 // A missing key gives an empty string, which fails to convert, so the default is
                 // returned; non-numeric text does the same.
-                Value = Convert.ToInt32(tmpStr);
+                Value = Convert.ToInt32(keyText);
             }
             catch { }
             return Value;
@@ -260,10 +260,10 @@ namespace Config
             bool Value = DefaultValue;
             try
             {
-                string tmpStr = GetKeyValueString(SectionName, KeyName);
+                string keyText = GetKeyValueString(SectionName, KeyName);
                 // Booleans are stored as integers: "0" reads false and any other integer reads
                 // true; text such as "true" falls back to the default.
-                Value = Convert.ToBoolean(Convert.ToInt32(tmpStr));
+                Value = Convert.ToBoolean(Convert.ToInt32(keyText));
             }
             catch { }
             return Value;
