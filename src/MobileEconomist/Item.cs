@@ -100,7 +100,7 @@ namespace MobileEconomist
         {
             // Counts only direct children whose Deleted flag is false; grandchildren are not
             // visited. This throws if Items has been set to null.
-            int b = 0; int a = 0; for (; a < Items.Count; a++) if (Items[a]._Deleted == false) b ++; return b;
+            int activeCount = 0; int i = 0; for (; i < Items.Count; i++) if (Items[i]._Deleted == false) activeCount ++; return activeCount;
         }
 
         /// <summary>

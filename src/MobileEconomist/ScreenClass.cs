@@ -34,8 +34,8 @@ namespace MobileEconomist
 			try
 			{
 				Bitmap bmp = new Bitmap((ExePath+btn.Image).Replace('\\', Path.DirectorySeparatorChar));
-				Graphics tmpGraphics = Graphics.FromImage(bmp);
-				SolidBrush sb = new SolidBrush(Color.DimGray);
+				Graphics buttonGraphics = Graphics.FromImage(bmp);
+				SolidBrush shadowBrush = new SolidBrush(Color.DimGray);
 				StringFormat format = new StringFormat();
 				format.LineAlignment = StringAlignment.Center;
 				format.Alignment = StringAlignment.Center;
@@ -43,15 +43,15 @@ namespace MobileEconomist
 				Font font = new Font(MainForm.FontName,(int)(18/MainForm.ScaleKoeff),FontStyle.Regular);
 				// The dim-gray shadow at (1,1) is drawn before the white text at (0,0), so the
 				// white lies on top. The text box is 4 pixels shorter than the button.
-				tmpGraphics.DrawString(text.ToUpper(),font,sb,new Rectangle(1,1,btn.BoundsRect.Width,btn.BoundsRect.Height-4),format);
-				tmpGraphics.DrawString(text.ToUpper(),font,MainForm.WhiteBrush,new Rectangle(0,0,btn.BoundsRect.Width,btn.BoundsRect.Height-4),format);
+				buttonGraphics.DrawString(text.ToUpper(),font,shadowBrush,new Rectangle(1,1,btn.BoundsRect.Width,btn.BoundsRect.Height-4),format);
+				buttonGraphics.DrawString(text.ToUpper(),font,MainForm.WhiteBrush,new Rectangle(0,0,btn.BoundsRect.Width,btn.BoundsRect.Height-4),format);
 				font.Dispose();
 				// Only the destination is scaled and it includes the header offset. With
 				// ScaleKoeff 2, a button at (10,20) sized 50x40 lands at (20,92) sized 100x80.
 				ScreenGraphics.DrawImage(bmp,new Rectangle((int)(btn.BoundsRect.X*ScaleKoeff),(int)((btn.BoundsRect.Y+26)*ScaleKoeff),(int)(btn.BoundsRect.Width*ScaleKoeff),(int)(btn.BoundsRect.Height*ScaleKoeff)),new Rectangle(0,0,btn.BoundsRect.Width,btn.BoundsRect.Height),GraphicsUnit.Pixel);
 				format.Dispose();
-				tmpGraphics.Dispose();
-				sb.Dispose();
+				buttonGraphics.Dispose();
+				shadowBrush.Dispose();
 				bmp.Dispose();
 			}
 			catch{}
@@ -254,9 +254,9 @@ namespace MobileEconomist
                     {
                         // This branch has no try, so a missing or unreadable bitmap throws out of
                         // GetScreen.
-                        Bitmap tmp = new Bitmap((ExePath + btn.Image).Replace('\\', Path.DirectorySeparatorChar));
-                        canvas.DrawImage(tmp, btn.BoundsRect.X, 26 + btn.BoundsRect.Y);
-                        tmp.Dispose();
+                        Bitmap buttonBitmap = new Bitmap((ExePath + btn.Image).Replace('\\', Path.DirectorySeparatorChar));
+                        canvas.DrawImage(buttonBitmap, btn.BoundsRect.X, 26 + btn.BoundsRect.Y);
+                        buttonBitmap.Dispose();
                     }
                     DC = canvas.GetHdc();
                 }
@@ -360,16 +360,16 @@ namespace MobileEconomist
                 sf.Alignment = StringAlignment.Center;
                 sf.LineAlignment = StringAlignment.Center;
                 sf.FormatFlags = StringFormatFlags.NoClip;
-                Rectangle rr = btn.BoundsRect;
+                Rectangle captionRect = btn.BoundsRect;
                 // The caption strip is 15 high and starts 6 pixels below the tile's bottom edge,
                 // given in design coordinates before ScaleRect.
-                rr = MainForm.ScaleRect(new Rectangle(rr.X, rr.Y + rr.Height + 6, rr.Width - 2, 15));
+                captionRect = MainForm.ScaleRect(new Rectangle(captionRect.X, captionRect.Y + captionRect.Height + 6, captionRect.Width - 2, 15));
 
                 // Disabled overrides selected, and selected overrides normal.
-                SolidBrush SB = MainForm.BlackBrush;
-                if (btn.Selected) SB = MainForm.BlueBrush;
-                if (!btn.Enabled) SB = MainForm.GrayBrush;
-                gr.DrawString(btn.Text, MainForm.Font10, SB, rr, sf);
+                SolidBrush textBrush = MainForm.BlackBrush;
+                if (btn.Selected) textBrush = MainForm.BlueBrush;
+                if (!btn.Enabled) textBrush = MainForm.GrayBrush;
+                gr.DrawString(btn.Text, MainForm.Font10, textBrush, captionRect, sf);
             }
             catch { }
 
@@ -389,12 +389,12 @@ namespace MobileEconomist
 			ArrayList resalt = new ArrayList();
 			for(int i=0;i<Buttons.Count;i++)
 			{
-				ScreenButton b = (ScreenButton)Buttons[i];
-				if(b.Name=="Value" || b.Name=="IncomeHistoryTable" || b.Name=="ExpenseHistoryTable" || b.Name=="DepositeHistoryTable" || b.Name=="DebtsHistoryTable" || b.Name=="IncomeReportTable" || b.Name=="TransfersHistoryTable" || b.Name=="ExpenseReportTable" || b.Name=="DataRestoreTable" || b.Name=="CompositeReportTable" || b.Name=="AllHistoryTable" || b.Name=="FindHistoryTable")
+				ScreenButton btn = (ScreenButton)Buttons[i];
+				if(btn.Name=="Value" || btn.Name=="IncomeHistoryTable" || btn.Name=="ExpenseHistoryTable" || btn.Name=="DepositeHistoryTable" || btn.Name=="DebtsHistoryTable" || btn.Name=="IncomeReportTable" || btn.Name=="TransfersHistoryTable" || btn.Name=="ExpenseReportTable" || btn.Name=="DataRestoreTable" || btn.Name=="CompositeReportTable" || btn.Name=="AllHistoryTable" || btn.Name=="FindHistoryTable")
 				{
-					Rectangle r1 = b.BoundsRect;
-					r1.Y = r1.Y + 26;
-					resalt.Add(r1);
+					Rectangle rect = btn.BoundsRect;
+					rect.Y = rect.Y + 26;
+					resalt.Add(rect);
 
 				}
 			}
@@ -404,15 +404,15 @@ namespace MobileEconomist
 		/// <summary>
 		/// Returns the first button with this name, or null when none matches.
 		/// </summary>
-		internal MobileEconomist.ScreenButton GetButtonByName(string Name)
+		internal MobileEconomist.ScreenButton GetButtonByName(string buttonName)
 		{
 			ScreenButton resalt=null;
 			for(int i=0;i<Buttons.Count;i++)
 			{
-				ScreenButton b = (ScreenButton)Buttons[i];
-				if(b.Name==Name)
+				ScreenButton btn = (ScreenButton)Buttons[i];
+				if(btn.Name==buttonName)
 				{
-					resalt = b;
+					resalt = btn;
 					break;
 				}
 			}
@@ -428,12 +428,12 @@ namespace MobileEconomist
 			ScreenButton resalt=null;
 			for(int i=0;i<Buttons.Count;i++)
 			{
-				ScreenButton b = (ScreenButton)Buttons[i];
-				Rectangle r = b.BoundsRect;
+				ScreenButton btn = (ScreenButton)Buttons[i];
+				Rectangle r = btn.BoundsRect;
 				r.Y = r.Y + 26;
 				if(r.Contains(X,Y))
 				{
-					resalt = b;
+					resalt = btn;
 				}
 			}
 			return resalt;

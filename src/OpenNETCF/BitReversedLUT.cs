@@ -9,16 +9,16 @@ namespace OpenNETCF
 		public BitReversedLUT(int bits)
 		{
 			long hbit;
-			long num1 = 1 << bits;
-			this.m_data = new long[num1];
-			long num2 = 0;
+			long size = 1 << bits;
+			this.m_data = new long[size];
+			long reversed = 0;
 			this.m_data[0] = 0;
-			for (int index0 = 1; index0 < num1; index0++)
+			for (int i = 1; i < size; i++)
 			{
-				for (hbit = num1 >> 1; ((num2 ^= hbit) & hbit) == 0; hbit = hbit >> 1)
+				for (hbit = size >> 1; ((reversed ^= hbit) & hbit) == 0; hbit = hbit >> 1)
 				{
 				}
-				this.m_data[index0] = num2;
+				this.m_data[i] = reversed;
 			}
 		}
 		

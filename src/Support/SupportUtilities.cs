@@ -16,9 +16,8 @@ namespace Support
     /// </summary>
     internal static string GetExePath()
     {
-      string ss = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
-      ss = ss.Substring(0, ss.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
-      return ss;
+      string modulePath = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
+      return modulePath.Substring(0, modulePath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
     }
 
     /// <summary>
@@ -116,8 +115,7 @@ namespace Support
 
       if (!IsDigitPanel)
       {
-        double numberValue = Convert.ToDouble(value, nfi);
-        value = numberValue.ToString("F10", nfi);
+        value = Convert.ToDouble(value, nfi).ToString("F10", nfi);
       }
 
       #region Расчитывем целую часть

@@ -45,7 +45,7 @@ namespace OpenNETCF.ComponentModel
         /// argumentName.
         /// </summary>
         public InvalidEnumArgumentException(string argumentName, int invalidValue, Type enumClass)
-            : base(string.Format("The value of argument '{0}' ({1}) is invalid for Enum type '{2}'.", new object[] { argumentName, invalidValue.ToString((IFormatProvider)CultureInfo.CurrentCulture), enumClass.Name }), argumentName)
+            : base(string.Format("The value of argument '{0}' ({1}) is invalid for Enum type '{2}'.", new object[] { argumentName, invalidValue.ToString(CultureInfo.CurrentCulture), enumClass.Name }), argumentName)
         {
         }
 	}

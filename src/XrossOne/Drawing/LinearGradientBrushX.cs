@@ -6,7 +6,7 @@ namespace XrossOne.Drawing
         /// Integer points are widened to float and passed to the same base constructor as the
         /// PointF overload, so both overloads give the same gradient for the same coordinates.
         /// </summary>
-        public LinearGradientBrushX(System.Drawing.Point point1, System.Drawing.Point point2, System.Drawing.Color color1, System.Drawing.Color color2) : base(new System.Drawing.PointF((float)point1.X, (float)point1.Y), new System.Drawing.PointF((float)point2.X, (float)point2.Y), color1, color2)
+        public LinearGradientBrushX(System.Drawing.Point point1, System.Drawing.Point point2, System.Drawing.Color color1, System.Drawing.Color color2) : base(new System.Drawing.PointF(point1.X, point1.Y), new System.Drawing.PointF(point2.X, point2.Y), color1, color2)
         {
         }
 

@@ -35,7 +35,7 @@ namespace System.Data.SQLite
         return;
 
       this.ReleaseHandle();
-      GC.SuppressFinalize((object)this);
+      GC.SuppressFinalize(this);
     }
 
     public void Close()
@@ -64,7 +64,7 @@ namespace System.Data.SQLite
     public void SetHandleAsInvalid()
     {
       this._isClosed = true;
-      GC.SuppressFinalize((object)this);
+      GC.SuppressFinalize(this);
     }
 
     public bool IsClosed
