@@ -270,7 +270,7 @@ namespace MobileEconomist
 			if (wideScreenType == WideScreenType.wstNone) MouseDownPos.Y = (int)((e.Y - (Height - ScreenHeight) / 2) / ScaleKoeff);
 			if (wideScreenType == WideScreenType.wstBalance) MouseDownPos.Y = (int)(e.Y / ScaleKoeff);
 			if (wideScreenType == WideScreenType.wstWhite) MouseDownPos.Y = (int)(e.Y / ScaleKoeff);
-			DownButton = ActiveScreen.IsButtonClicked(X, Y);
+			DownButton = ActiveScreen.GetButtonAt(X, Y);
 			if (DownButton != null && DownButton.Enabled)
 			{
 				if (DownButton.ActionType != ActionTypes.Expand && DoPlaySound) SoundOutput.Play();

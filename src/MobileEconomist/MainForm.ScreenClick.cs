@@ -25,7 +25,7 @@ namespace MobileEconomist
             // There is nothing to hit-test before a screen has been shown.
             if (ActiveScreen == null)
                 return;
-            ScreenButton Button = ActiveScreen.IsButtonClicked(e.X, e.Y);
+            ScreenButton Button = ActiveScreen.GetButtonAt(e.X, e.Y);
             if (Button != null)
             {
                 // Disabled buttons swallow the tap with no feedback and no state change.
@@ -1095,7 +1095,7 @@ namespace MobileEconomist
                                             }
                                             // The synthetic point is one pixel inside the button's
                                             // left edge and 27 pixels below its top. It must fall
-                                            // inside the rectangle that IsButtonClicked tests.
+                                            // inside the rectangle that GetButtonAt tests.
                                             OnScreenClick(new Point(DefaultScreenButton.BoundsRect.Left + 1, DefaultScreenButton.BoundsRect.Top + 26 + 1), true);
                                             return;
                                         }

@@ -470,7 +470,7 @@ namespace MobileEconomist
 					continue;
 				}
 				// calculating buttons position
-				Point p=ScreenInfoClass.GetButtonPositions(AutoButtonCount,pos);
+				Point p=ScreenInfoClass.GetButtonPosition(AutoButtonCount,pos);
 				btn.BoundsRect.X=p.X;
 				btn.BoundsRect.Y=p.Y;
 				pos++;

@@ -423,7 +423,7 @@ namespace MobileEconomist
 		/// There is no break, so where rectangles overlap the last matching button in Buttons wins.
 		/// Returns null when nothing is hit. Coordinates are compared against unscaled rectangles.
 		/// </summary>
-		internal ScreenButton IsButtonClicked (int X, int Y)
+		internal ScreenButton GetButtonAt (int X, int Y)
 		{
 			ScreenButton resalt=null;
 			for(int i=0;i<Buttons.Count;i++)

@@ -71,7 +71,7 @@ namespace MobileEconomist
         /// <summary>
         /// A count or position outside the layouts returns (0,0) instead of throwing.
         /// </summary>
-        internal static Point GetButtonPositions(int ButtonsCount, int ButtonsNumber)
+        internal static Point GetButtonPosition(int ButtonsCount, int ButtonsNumber)
         {
             try
             {
