@@ -2422,7 +2422,7 @@ namespace MobileEconomist
                             // this month is found before moving back a month, so a shorter
                             // previous month cannot clamp the day.
                             ExportDate1 = DateTime.Today.AddDays(-DateTime.Today.Day + 1).AddMonths(-1);
-                            ExportDate2 = DateTime.Today.AddDays(-DateTime.Today.Day + 1).AddMonths(-1).AddMonths(1).AddSeconds(-1); ;
+                            ExportDate2 = ExportDate1.AddMonths(1).AddSeconds(-1);
 
                             string ScreenName = ((ScreenPathItem)ScreenPath[ScreenPath.Count - 3]).ScreenName;
                             ScreenClass Scr = LoadScreen(ScreenName);
@@ -2509,7 +2509,7 @@ namespace MobileEconomist
                     case ActionTypes.HistoryIncomeLastMonth:
                         {
                             ReportDate1 = DateTime.Today.AddDays(-DateTime.Today.Day + 1).AddMonths(-1);
-                            ReportDate2 = DateTime.Today.AddDays(-DateTime.Today.Day + 1).AddMonths(-1).AddMonths(1).AddSeconds(-1); ;
+                            ReportDate2 = ReportDate1.AddMonths(1).AddSeconds(-1);
 
                             string ScreenName = ((ScreenPathItem)ScreenPath[ScreenPath.Count - 3]).ScreenName;
                             ScreenClass Scr = LoadScreen(ScreenName);
